@@ -1,0 +1,11 @@
+namespace Loyalty.Mobile.Enums
+{
+    /// <summary>
+    /// Receipt kinds.
+    /// </summary>
+    public enum ChequeTypes
+    {
+        Sale,
+        Return,
+    }
+}

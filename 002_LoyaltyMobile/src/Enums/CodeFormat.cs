@@ -1,0 +1,12 @@
+namespace Loyalty.Mobile.Enums
+{
+    /// <summary>
+    /// Supported barcode formats.
+    /// </summary>
+    public enum CodeFormat
+    {
+        EAN_13,
+        PDF_417,
+        QR_CODE
+    }
+}

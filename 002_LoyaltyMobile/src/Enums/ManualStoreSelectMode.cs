@@ -1,0 +1,13 @@
+namespace Loyalty.Mobile.Enums
+{
+    /// <summary>
+    /// State of manual store picking.
+    /// </summary>
+    public enum ManualStoreSelectMode
+    {
+        Default,
+        Unavailable,
+        Available,
+        Loading
+    }
+}

@@ -1,0 +1,12 @@
+namespace Loyalty.Mobile.Enums
+{
+    /// <summary>
+    /// Allowed move directions.
+    /// </summary>
+    public enum MoveDirections
+    {
+        Default,
+        Horizontal,
+        Vertical
+    }
+}

@@ -1,0 +1,12 @@
+namespace Loyalty.Mobile.Enums
+{
+    /// <summary>
+    /// Platform kinds; the first is the default value.
+    /// </summary>
+    public enum PlatformTypes
+    {
+        Deafult,
+        Android,
+        IOs
+    }
+}

@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+
+namespace Loyalty.Mobile.Enums
+{
+    /// <summary>
+    /// Preset property kinds serialized by name.
+    /// </summary>
+    public enum PresetPropertyType
+    {
+        [EnumMember]
+        MODE
+    }
+}

@@ -1,0 +1,11 @@
+namespace Loyalty.Mobile.Enums
+{
+    /// <summary>
+    /// Direction of a fade.
+    /// </summary>
+    public enum TransparencyDirections
+    {
+        ToTransparency,
+        ToColority
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Threading.Tasks;
+
+namespace Loyalty.Mobile.ViewModels.Args
+{
+    /// <summary>
+    /// Receiver completes the source with the committed item; the sender awaits it.
+    /// </summary>
+    public class WishItemCommitedEventArgs : EventArgs
+    {
+        public object UncommitedItem { get; set; }
+        public TaskCompletionSource<object> СommitedItemSource { get; set; }
+        public string Title { get; set; }
+    }
+}

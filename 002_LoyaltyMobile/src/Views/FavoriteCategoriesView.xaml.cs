@@ -1,0 +1,62 @@
+using System;
+using System.Windows.Input;
+using Loyalty.Mobile.Services.Interfaces;
+using Loyalty.Mobile.Stores;
+using Loyalty.Mobile.ViewModels;
+using Loyalty.Mobile.Constraints;
+using Loyalty.Mobile.Stores.Interfaces;
+using Loyalty.Mobile.Views.Common;
+using Loyalty.Mobile.Extensions;
+using Xamarin.CommunityToolkit.Extensions;
+using Loyalty.Mobile.Views.Popups;
+using Xamarin.Forms;
+using static Xamarin.Forms.PancakeView.PancakeView;
+
+namespace Loyalty.Mobile.Views
+{
+    public partial class FavoriteCategoriesView : DisposableView
+    {
+        public static readonly BindableProperty DraggableOnHidedCommandProperty = BindableProperty.Create(nameof(DraggableOnHidedCommand), typeof(ICommand), typeof(FavoriteCategoriesView));
+        
+        public ICommand DraggableOnHidedCommand
+        {
+            get => (ICommand)GetValue(DraggableOnHidedCommandProperty);
+            set => SetValue(DraggableOnHidedCommandProperty, value);
+        }
+
+        public FavoriteCategoriesView()
+        {
+            InitializeComponent();
+            SetBinding(DraggableOnHidedCommandProperty, new Binding($"{nameof(AssociatedViewModel)}.DraggableOnHidedCommand", BindingMode.OneTime));
+        }
+        
+        
+        protected override void OnSizeAllocated(double width, double height)
+        {
+            base.OnSizeAllocated(width, height);
+
+            if (height <= 0)
+                return;
+
+            JsWebView.HeightRequest = height;
+        }
+        
+        private void DraggableView_OnHide(object sender, EventArgs e)
+        {
+            DraggableOnHidedCommand?.Execute(default);
+        }
+        
+        public override void Dispose()
+        {
+            JsWebView.Dispose();
+            
+            ModerActivityIndicatorView.Triggers.Clear();
+            ModerActivityIndicatorView.Dispose();
+
+            ModernEmptySplashView.Triggers.Clear();
+            ModernEmptySplashView.Dispose();
+            
+            base.Dispose();
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System.Linq;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Loyalty.Mobile.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PhysicalCardView : DisposableView
+    {
+        public PhysicalCardView()
+        {
+            InitializeComponent();
+        }
+
+        public override void Dispose()
+        {
+            StackLayout.GestureRecognizers.ToList().ForEach(x =>
+            {
+                if (x is TapGestureRecognizer gestureRecognizer)
+                {
+                    gestureRecognizer.RemoveBinding(TapGestureRecognizer.CommandProperty);
+                    gestureRecognizer.RemoveBinding(TapGestureRecognizer.CommandParameterProperty);
+                }
+            });
+
+            StackLayout.GestureRecognizers.Clear();
+            ActionButton.Dispose();
+            ModerActivityIndicatorView.Triggers.Clear();
+            ModerActivityIndicatorView.Dispose();
+
+            base.Dispose();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using Xamarin.Forms.Xaml;
+using Xamarin.Forms;
+
+namespace Loyalty.Mobile.Views
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ProfileView : DisposableView
+	{
+	}
+}

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using Loyalty.Mobile.Services.Abstract;
+
+namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
+{
+    /// <summary>
+    /// No-op implementation: Set stores nothing and Get always returns an empty string.
+    /// </summary>
+    internal class DataShareService : IDataShareService
+    {
+        public void Set(IEnumerable<(string key, string value)> pairs)
+        {
+        }
+
+        public string Get(string key)
+        {
+            return string.Empty;
+        }
+    }
+}

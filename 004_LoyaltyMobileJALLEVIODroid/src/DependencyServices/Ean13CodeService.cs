@@ -1,0 +1,17 @@
+using Loyalty.Mobile.Enums;
+using Loyalty.Mobile.Services.Abstract;
+
+namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
+{
+    /// <summary>
+    /// Draws member codes as EAN-13, a wide rectangle rather than a square.
+    /// </summary>
+    public class Ean13CodeService: BarcodeService, IEan13CodeService
+    {
+        public Ean13CodeService()
+        {
+            CodeFormat = CodeFormat.Ean13;
+            IsResultSquare = false; 
+        }
+    }
+}

@@ -1,0 +1,16 @@
+#pragma warning disable 1591
+
+namespace Loyalty.Mobile.JALLEVIO.Droid {
+	
+	
+	/// <summary>
+	/// Класс, с помощью которого создаются ссылки на все ресурсы из папки /res .
+	/// </summary>
+	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.1.111")]
+	public partial class Resource {
+		
+		static Resource() {
+			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+		}
+	}
+}
