@@ -1,0 +1,60 @@
+// Stand-in for the ZXing.Net.Mobile.Forms package (not served here): the scanner view the app's
+// XAML and code use. The camera is a device part: here a scan comes only through RaiseScanResult.
+using System.Collections.Generic;
+using Xamarin.Forms;
+using ZXing;
+using ZXing.Mobile;
+
+namespace ZXing.Mobile
+{
+    public class MobileBarcodeScanningOptions
+    {
+        /// <summary>The formats to decode; empty means all.</summary>
+        public List<BarcodeFormat> PossibleFormats { get; set; } = new List<BarcodeFormat>();
+    }
+}
+
+namespace ZXing.Net.Mobile.Forms
+{
+    /// <summary>
+    /// Camera preview that decodes barcodes: while IsScanning and IsAnalyzing, each decoded code
+    /// raises OnScanResult.
+    /// </summary>
+    public class ZXingScannerView : View
+    {
+        public delegate void ScanResultDelegate(Result result);
+
+        public static readonly BindableProperty IsScanningProperty =
+            BindableProperty.Create(nameof(IsScanning), typeof(bool), typeof(ZXingScannerView), false);
+
+        public event ScanResultDelegate OnScanResult;
+
+        /// <summary>Whether the camera runs.</summary>
+        public bool IsScanning
+        {
+            get => (bool)GetValue(IsScanningProperty);
+            set => SetValue(IsScanningProperty, value);
+        }
+
+        /// <summary>Whether decoding runs while the camera does.</summary>
+        public bool IsAnalyzing { get; set; } = true;
+
+        public MobileBarcodeScanningOptions Options { get; set; } = new MobileBarcodeScanningOptions();
+
+        /// <summary>
+        /// The camera's part: a code in front of it was decoded. Raises OnScanResult when scanning
+        /// and analyzing and the code's format is one of Options.PossibleFormats (or that list is
+        /// empty), and returns whether it did.
+        /// </summary>
+        public bool RaiseScanResult(Result result)
+        {
+            if (!IsScanning || !IsAnalyzing)
+                return false;
+            var formats = Options?.PossibleFormats;
+            if (formats != null && formats.Count > 0 && !formats.Contains(result.BarcodeFormat))
+                return false;
+            OnScanResult?.Invoke(result);
+            return true;
+        }
+    }
+}
