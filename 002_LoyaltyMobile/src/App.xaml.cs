@@ -23,6 +23,7 @@ using Plugin.FirebasePushNotification;
 using Plugin.Settings.Abstractions;
 using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using ApplicationResources = Loyalty.Mobile.Resources.AppResources;
 
 [assembly: XamlCompilation(XamlCompilationOptions.Compile)]

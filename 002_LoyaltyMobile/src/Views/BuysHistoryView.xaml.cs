@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Loyalty.Mobile.Resources.Strings;
 using Loyalty.Mobile.ViewModels.BuysHistoryViewModels;
 using Loyalty.Mobile.ViewModels.Extensions;
 using Loyalty.Mobile.Views.Enums;
