@@ -88,7 +88,7 @@ namespace Loyalty.Mobile.JALLEVIO.Droid
 
             // Opens the screen for a push tapped while the activity already existed.
             var pushData = GetPushData(intent);
-            App.Instance.SetPushNotificationView(pushData);
+            App.Instance.SetPushNotificationView(pushData, true);
         }
 
         private (string chapter, long? objectId) GetPushData(Intent intent)

@@ -1,9 +1,8 @@
 #pragma warning disable 1591
 
 namespace Loyalty.Mobile.JALLEVIO.Droid {
-	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.1.111")]
 	public partial class Resource {
-		public class Drawable {
+		public partial class Drawable {
 			public const int abc_ab_share_pack_mtrl_alpha = 2131165190;
 			public const int abc_action_bar_item_background_material = 2131165191;
 			public const int abc_btn_borderless_material = 2131165192;

@@ -27,6 +27,23 @@ using Xamarin.Forms.Platform.Android;
 
 namespace Xamarin.Forms
 {
+    public static class Forms
+    {
+        public static bool IsInitialized { get; private set; }
+
+        public static Context Context { get; private set; }
+
+        public static void Init(Context activity, Bundle bundle)
+        {
+            Context = activity;
+            Device.PlatformServices = new AndroidPlatformServices();
+            Device.Info = new AndroidDeviceInfo();
+            Device.SetIdiom(TargetIdiom.Phone);
+            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
+            IsInitialized = true;
+        }
+    }
+
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     public sealed class ExportRendererAttribute : HandlerAttribute
     {
@@ -48,23 +65,6 @@ namespace Xamarin
 
 namespace Xamarin.Forms.Platform.Android
 {
-    public static class Forms
-    {
-        public static bool IsInitialized { get; private set; }
-
-        public static Context Context { get; private set; }
-
-        public static void Init(Context activity, Bundle bundle)
-        {
-            Context = activity;
-            Device.PlatformServices = new AndroidPlatformServices();
-            Device.Info = new AndroidDeviceInfo();
-            Device.SetIdiom(TargetIdiom.Phone);
-            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
-            IsInitialized = true;
-        }
-    }
-
     /// <summary>The screen of global::Android.Content.Res.Resources.System, in pixels and in dp.</summary>
     sealed class AndroidDeviceInfo : DeviceInfo
     {

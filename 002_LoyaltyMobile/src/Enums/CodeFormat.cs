@@ -7,6 +7,7 @@ namespace Loyalty.Mobile.Enums
     {
         EAN_13,
         PDF_417,
-        QR_CODE
+        QR_CODE,
+        CODE_128
     }
 }

@@ -6,6 +6,7 @@ using Android.Widget;
 using Android.Content.Res;
 using Loyalty.Mobile.Services.Abstract;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Loyalty.Mobile.JALLEVIO.Droid.DependencyServices.ApplicationService))]
 namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
 {
     [Android.Runtime.Preserve(AllMembers = true)]

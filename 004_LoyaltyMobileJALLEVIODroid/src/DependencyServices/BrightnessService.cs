@@ -1,6 +1,7 @@
 using Android.Views;
 using Loyalty.Mobile.Services.Abstract;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Loyalty.Mobile.JALLEVIO.Droid.DependencyServices.BrightnessService))]
 namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
 {
     /// <summary>

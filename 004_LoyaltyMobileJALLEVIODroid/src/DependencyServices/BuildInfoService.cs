@@ -5,6 +5,7 @@ using Android.App;
 using Android.Content.PM;
 using Loyalty.Mobile.Services.Abstract;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Loyalty.Mobile.JALLEVIO.Droid.DependencyServices.BuildInfoService))]
 namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
 {
     [Android.Runtime.Preserve(AllMembers = true)]

@@ -6,6 +6,7 @@ using Loyalty.Mobile.ViewModels.IndicatorViewModels;
 using Loyalty.Mobile.Views;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Loyalty.Mobile.JALLEVIO.Droid.DependencyServices.CustomerProvider))]
 namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
 {
     public class CustomerProvider : ICustomerProvider
@@ -75,7 +76,7 @@ namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
         /// <summary>
         /// Member cards are drawn as Code128.
         /// </summary>
-        public CodeFormat CodeFormat => CodeFormat.Code128;
+        public CodeFormat CodeFormat => CodeFormat.CODE_128;
 
         public string MainPageTitle => "КАРТА BRIGHTLEAF";
 

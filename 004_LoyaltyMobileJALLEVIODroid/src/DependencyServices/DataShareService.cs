@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Loyalty.Mobile.Services.Abstract;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Loyalty.Mobile.JALLEVIO.Droid.DependencyServices.DataShareService))]
 namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
 {
     /// <summary>
@@ -8,7 +9,7 @@ namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
     /// </summary>
     internal class DataShareService : IDataShareService
     {
-        public void Set(IEnumerable<(string key, string value)> pairs)
+        public void Set(IEnumerable<(string, string)> pairs)
         {
         }
 

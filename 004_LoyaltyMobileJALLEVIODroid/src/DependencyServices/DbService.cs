@@ -3,6 +3,7 @@ using SQLite;
 using System;
 using System.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Loyalty.Mobile.JALLEVIO.Droid.DependencyServices.DbService))]
 namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
 {
     [Android.Runtime.Preserve(AllMembers = true)]

@@ -7,6 +7,7 @@ using Android.Views.InputMethods;
 using Loyalty.Mobile.Enums;
 using Loyalty.Mobile.Services.Abstract;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Loyalty.Mobile.JALLEVIO.Droid.DependencyServices.DeviceService))]
 namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
 {
     internal class DeviceService : IDeviceService

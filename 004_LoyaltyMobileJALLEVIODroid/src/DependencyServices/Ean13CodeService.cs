@@ -1,6 +1,7 @@
 using Loyalty.Mobile.Enums;
 using Loyalty.Mobile.Services.Abstract;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Loyalty.Mobile.JALLEVIO.Droid.DependencyServices.Ean13CodeService))]
 namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
 {
     /// <summary>
@@ -10,7 +11,7 @@ namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
     {
         public Ean13CodeService()
         {
-            CodeFormat = CodeFormat.Ean13;
+            CodeFormat = CodeFormat.EAN_13;
             IsResultSquare = false; 
         }
     }

@@ -6,6 +6,7 @@ using Android.Content;
 using Loyalty.Mobile.Services.Abstract;
 using Android.Content.Res;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Loyalty.Mobile.JALLEVIO.Droid.DependencyServices.ImageSizeService))]
 namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
 {
     public class ImageSizeService : IImageSizeService

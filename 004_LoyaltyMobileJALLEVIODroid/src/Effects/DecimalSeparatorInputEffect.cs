@@ -2,6 +2,7 @@ using Android.Text;
 using Android.Widget;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportEffect(typeof(Loyalty.Mobile.JALLEVIO.Droid.Effects.DecimalSeparatorInputEffect), nameof(Loyalty.Mobile.JALLEVIO.Droid.Effects.DecimalSeparatorInputEffect))]
 namespace Loyalty.Mobile.JALLEVIO.Droid.Effects
 {
     /// <summary>

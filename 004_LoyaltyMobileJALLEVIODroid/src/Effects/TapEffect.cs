@@ -3,6 +3,8 @@ using Android.Views;
 using Loyalty.Mobile.Views.Abstract;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ResolutionGroupName("Valvonix")]
+[assembly: Xamarin.Forms.ExportEffect(typeof(Loyalty.Mobile.JALLEVIO.Droid.Effects.TapEffect), nameof(Loyalty.Mobile.JALLEVIO.Droid.Effects.TapEffect))]
 namespace Loyalty.Mobile.JALLEVIO.Droid.Effects
 {
     /// <summary>

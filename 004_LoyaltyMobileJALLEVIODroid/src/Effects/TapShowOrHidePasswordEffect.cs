@@ -3,6 +3,7 @@ using Android.Widget;
 using Loyalty.Mobile.Views;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportEffect(typeof(Loyalty.Mobile.JALLEVIO.Droid.Effects.TapShowOrHidePasswordEffect), nameof(Loyalty.Mobile.JALLEVIO.Droid.Effects.TapShowOrHidePasswordEffect))]
 namespace Loyalty.Mobile.JALLEVIO.Droid.Effects
 {
     /// <summary>

@@ -4,6 +4,7 @@ using Loyalty.Mobile.JALLEVIO.Droid.Views;
 using Loyalty.Mobile.Views;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Loyalty.Mobile.Views.ContentFrame), typeof(Loyalty.Mobile.JALLEVIO.Droid.Renderers.ContentFrameRenderer))]
 namespace Loyalty.Mobile.JALLEVIO.Droid.Renderers
 {
     /// <summary>

@@ -15,6 +15,7 @@ using Xamarin.Forms.Platform.Android;
 using Loyalty.Mobile.Resources;
 using Android.Content;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Loyalty.Mobile.Views.CustomXamarinMap), typeof(Loyalty.Mobile.JALLEVIO.Droid.Renderers.CustomMapRenderer))]
 namespace Loyalty.Mobile.JALLEVIO.Droid.Renderers
 {
     /// <summary>

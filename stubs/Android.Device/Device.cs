@@ -1,0 +1,254 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Xamarin.Forms;
+using Application = Xamarin.Forms.Application;
+
+namespace Android.Device
+{
+    /// <summary>
+    /// Starts the app as Android does, runs the user's commands on its main thread, and shows the
+    /// screen: the visible elements of the page in front, numbered, with their text.
+    /// </summary>
+    public sealed class Device
+    {
+        readonly Assembly mApp;
+        readonly List<object> mNumbered = new List<object>();
+        readonly ConditionalWeakTable<object, View> mItemViews = new ConditionalWeakTable<object, View>();
+        Page mShown;
+        bool mInBackground;
+
+        public Device(Assembly app)
+        {
+            mApp = app;
+        }
+
+        /// <summary>Creates the application, starts the launcher activity and returns the first screen.</summary>
+        public string Start()
+        {
+            ActivityStack.Launch(mApp);
+            return Settle();
+        }
+
+        /// <summary>Runs one command and returns the screen after it.</summary>
+        public string Run(string command)
+        {
+            var words = command.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            int n = words.Length > 1 && int.TryParse(words[1], out var number) ? number : 0;
+            switch (words[0])
+            {
+                case "tap" when n > 0 && n <= mNumbered.Count:
+                    Looper.MainLooper.Post(() => Tap(mNumbered[n - 1]));
+                    break;
+                case "type" when n > 0 && n <= mNumbered.Count && mNumbered[n - 1] is InputView input:
+                    Looper.MainLooper.Post(() => input.Text = words.Length > 2 ? words[2] : "");
+                    break;
+                case "back":
+                    Looper.MainLooper.Post(Back);
+                    break;
+                case "sleep":
+                    mInBackground = true;
+                    ActivityStack.Pause();
+                    break;
+                case "resume":
+                    mInBackground = false;
+                    ActivityStack.Resume();
+                    break;
+                case "push" when words.Length > 2:
+                    // A tapped notification opens the app's launch activity with the push's extras.
+                    var launcher = mApp.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+                    mInBackground = false;
+                    ActivityStack.Start(new Intent(Android.App.Application.Context, launcher).PutExtra("chapter", words[1]).PutExtra("objectId", words[2]));
+                    break;
+                case "screen":
+                    break;
+                default:
+                    return "commands: tap N, type N TEXT, back, sleep, resume, push CHAPTER OBJECTID, screen, quit";
+            }
+            return Settle();
+        }
+
+        /// <summary>Waits for the app to finish its work, shows a new page in front as a phone does, and prints the screen.</summary>
+        string Settle()
+        {
+            var quiet = TimeSpan.FromMilliseconds(300);
+            Looper.MainLooper.WaitIdle(quiet, TimeSpan.FromSeconds(15));
+            if (Looper.MainLooper.Invoke(Show))
+                Looper.MainLooper.WaitIdle(quiet, TimeSpan.FromSeconds(15));
+            return Looper.MainLooper.Invoke(Render);
+        }
+
+        static Page Front()
+        {
+            var main = Application.Current?.MainPage;
+            return main?.Navigation.ModalStack.LastOrDefault() ?? main;
+        }
+
+        bool Show()
+        {
+            var page = Front();
+            if (page == mShown)
+                return false;
+            mShown?.SendDisappearing();
+            mShown = page;
+            page?.Layout(new Rectangle(0, 0, Xamarin.Forms.Device.Info.ScaledScreenSize.Width, Xamarin.Forms.Device.Info.ScaledScreenSize.Height));
+            page?.SendAppearing();
+            return true;
+        }
+
+        string Render()
+        {
+            mNumbered.Clear();
+            var screen = new StringBuilder();
+            if (mInBackground)
+                return "(the app is in the background)";
+            if (mShown == null)
+                return "(no page)";
+            RenderPage(mShown, screen);
+            return screen.ToString().TrimEnd();
+        }
+
+        void RenderPage(Page page, StringBuilder screen)
+        {
+            if (!string.IsNullOrEmpty(page.Title))
+                screen.AppendLine("== " + page.Title + " ==");
+            foreach (var item in page.ToolbarItems)
+                Line(screen, item, "[menu] " + item.Text);
+            switch (page)
+            {
+                case NavigationPage navigation:
+                    RenderPage(navigation.CurrentPage, screen);
+                    break;
+                case FlyoutPage flyout:
+                    RenderPage(flyout.IsPresented ? flyout.Flyout : flyout.Detail, screen);
+                    break;
+                case TabbedPage tabbed:
+                    foreach (var tab in tabbed.Children)
+                        Line(screen, tab, (tab == tabbed.CurrentPage ? "[tab*] " : "[tab] ") + tab.Title);
+                    RenderPage(tabbed.CurrentPage, screen);
+                    break;
+                default:
+                    foreach (var child in page.LogicalChildren)
+                        Walk(child, screen);
+                    break;
+            }
+        }
+
+        void Walk(Element element, StringBuilder screen)
+        {
+            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0))
+                return;
+            var text = element switch
+            {
+                Label label => label.FormattedText?.ToString() ?? label.Text,
+                Button button => "[button] " + button.Text,
+                ImageButton _ => "[button]",
+                Entry entry => "[entry] " + (string.IsNullOrEmpty(entry.Text) ? "(" + entry.Placeholder + ")" : entry.IsPassword ? "****" : entry.Text),
+                Editor editor => "[editor] " + (string.IsNullOrEmpty(editor.Text) ? "(" + editor.Placeholder + ")" : editor.Text),
+                Switch toggle => toggle.IsToggled ? "[switch on]" : "[switch off]",
+                CheckBox check => check.IsChecked ? "[x]" : "[ ]",
+                View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() => "[tap]",
+                _ => null
+            };
+            if (!string.IsNullOrWhiteSpace(text))
+                Line(screen, element, text);
+            if (element is ListView list)
+                foreach (Cell cell in ((ITemplatedItemsView<Cell>)list).TemplatedItems)
+                {
+                    Line(screen, cell, "[item] " + (cell as TextCell)?.Text);
+                    if (cell is ViewCell viewCell)
+                        Walk(viewCell.View, screen);
+                }
+            else if (element is ItemsView items && items.ItemsSource != null)
+                foreach (var item in items.ItemsSource)
+                {
+                    var view = mItemViews.GetValue(item, i => ItemView(items, i));
+                    if (view == null)
+                        Line(screen, (items, item), "[item] " + item);
+                    else
+                        Walk(view, screen);
+                }
+            else
+                foreach (var child in element.LogicalChildren)
+                    Walk(child, screen);
+        }
+
+        /// <summary>The item's view from the item template, as a renderer makes it.</summary>
+        static View ItemView(ItemsView items, object item)
+        {
+            var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
+            if (template?.CreateContent() is not View view)
+                return null;
+            view.BindingContext = item;
+            items.AddLogicalChild(view);
+            return view;
+        }
+
+        void Line(StringBuilder screen, object target, string text)
+        {
+            mNumbered.Add(target);
+            screen.AppendLine($"{mNumbered.Count,3}  {text}");
+        }
+
+        /// <summary>Does what a finger does on the element: the first one that takes a tap, from it outwards.</summary>
+        void Tap(object target)
+        {
+            switch (target)
+            {
+                case Page tab when tab.Parent is TabbedPage tabbed:
+                    tabbed.CurrentPage = tab;
+                    return;
+                case ToolbarItem item:
+                    ((IMenuItemController)item).Activate();
+                    return;
+                case Cell cell when cell.Parent is ListView list:
+                    list.NotifyRowTapped(((ITemplatedItemsView<Cell>)list).TemplatedItems.GetGlobalIndexOfItem(cell.BindingContext), cell);
+                    return;
+                case ValueTuple<ItemsView, object> item when item.Item1 is SelectableItemsView selectable:
+                    selectable.SelectedItem = item.Item2;
+                    return;
+            }
+            for (var element = target as Element; element != null; element = element.Parent)
+                switch (element)
+                {
+                    case IButtonController button when element is VisualElement { IsEnabled: true }:
+                        button.SendClicked();
+                        return;
+                    case Switch toggle:
+                        toggle.IsToggled = !toggle.IsToggled;
+                        return;
+                    case CheckBox check:
+                        check.IsChecked = !check.IsChecked;
+                        return;
+                    case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap:
+                        tap.SendTapped(view);
+                        return;
+                    case View item when item.Parent is SelectableItemsView { SelectionMode: not SelectionMode.None } items:
+                        items.SelectedItem = item.BindingContext;
+                        return;
+                }
+        }
+
+        /// <summary>Back goes to the page in front; unhandled on the last page, it sends the app to the background.</summary>
+        void Back()
+        {
+            var page = Front();
+            if (page == null || page.SendBackButtonPressed())
+                return;
+            if (page.Navigation.ModalStack.Count > 0)
+            {
+                page.Navigation.PopModalAsync();
+                return;
+            }
+            mInBackground = true;
+            ActivityStack.Pause();
+        }
+    }
+}

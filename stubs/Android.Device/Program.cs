@@ -1,0 +1,21 @@
+// The device program: plays Android for the app (stubs/Android) and shows its screen as text.
+// Commands on standard input: tap N, type N TEXT, back, sleep, resume, push CHAPTER OBJECTID,
+// screen, quit.
+using System;
+using System.Reflection;
+
+namespace Android.Device
+{
+    static class Program
+    {
+        static void Main(string[] args)
+        {
+            var device = new Device(Assembly.Load(args.Length > 0 ? args[0] : "Loyalty.Mobile.JALLEVIO.Droid"));
+            Console.WriteLine(device.Start());
+            string line;
+            while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+                if (line.Trim().Length > 0)
+                    Console.WriteLine(device.Run(line.Trim()));
+        }
+    }
+}
