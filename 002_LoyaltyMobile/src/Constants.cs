@@ -593,7 +593,7 @@ namespace Loyalty.Mobile
 
         public const string cChequeReportDiscountCardIdParameterName = "discountcardid";
 
-        public const string cMobileAppServerUrl = "https://mironor.example/mobile";
+        public static readonly string cMobileAppServerUrl = System.Environment.GetEnvironmentVariable("LOYALTY_SERVER_URL") ?? "https://mironor.example/mobile";
 
         /// <summary>
         /// A mutable static shared across the whole process, not a constant. Any code may overwrite

@@ -138,7 +138,7 @@ namespace Loyalty.Mobile.Services
         {
             return RestClientFuncExtrensions.WithoutAuthorization<CaptchaModel>(
               (client, uri) => client.GetAsync(uri, token),
-              "https://mironor.example/mobile/config",
+              $"{Constants.cMobileAppServerUrl}/config",
               companyId,
               applicationVersion);
         }
@@ -152,7 +152,7 @@ namespace Loyalty.Mobile.Services
         {
             return RestClientFuncExtrensions.WithoutAuthorization<VerificationCodeDTO>(
                 (client, uri) => client.GetAsync(uri, token),
-                "https://mironor.example/mobile/login",
+                $"{Constants.cMobileAppServerUrl}/login",
                 companyId,
                 applicationVersion,
                 new List<Tuple<string, object>>
@@ -173,7 +173,7 @@ namespace Loyalty.Mobile.Services
         {
             return RestClientFuncExtrensions.WithoutAuthorization<VerificationCodeInfoDTO>(
                         (client, uri) => client.GetAsync(uri, token),
-                        "https://mironor.example/mobile/checkcode",
+                        $"{Constants.cMobileAppServerUrl}/checkcode",
                         companyId,
                         applicationVersion,
                         new List<Tuple<string, object>>
@@ -220,7 +220,7 @@ namespace Loyalty.Mobile.Services
         {
             return RestClientFuncExtrensions.WithAuthorization<string>(
                 (client, uri) => client.GetAsync(uri, token),
-                "https://mironor.example/mobile/loyaltyurl",
+                $"{Constants.cMobileAppServerUrl}/loyaltyurl",
                 serverMpToken,
                 companyId);
         }
@@ -614,7 +614,7 @@ namespace Loyalty.Mobile.Services
         {
             return RestClientFuncExtrensions.WithoutAuthorization<string>(
                 (client, uri) => client.GetAsync(uri, token),
-                "https://mironor.example/mobile/term",
+                $"{Constants.cMobileAppServerUrl}/term",
                 companyId,
                 applicationVersion);
         }
@@ -630,7 +630,7 @@ namespace Loyalty.Mobile.Services
         {
             return RestClientFuncExtrensions.WithAuthorization<bool>(
                 (client, uri) => client.GetAsync(uri, token),
-                "https://mironor.example/mobile/check",
+                $"{Constants.cMobileAppServerUrl}/check",
                 serverMpToken,
                 companyId);
         }
@@ -696,7 +696,7 @@ namespace Loyalty.Mobile.Services
 
             return RestClientFuncExtrensions.WithAuthorization(
                    (client, uri) => client.PutAsync(uri, httpContent),
-                   "https://mironor.example/mobile/messaging",
+                   $"{Constants.cMobileAppServerUrl}/messaging",
                    serverMpToken,
                    companyId,
                    string.Empty);
@@ -730,7 +730,7 @@ namespace Loyalty.Mobile.Services
 
             return RestClientFuncExtrensions.WithAuthorization(
                    (client, uri) => client.PutAsync(uri, httpContent, token),
-                   "https://mironor.example/mobile/counters",
+                   $"{Constants.cMobileAppServerUrl}/counters",
                    serverMpToken,
                    companyId,
                    applicationVersion);
@@ -761,7 +761,7 @@ namespace Loyalty.Mobile.Services
 
             return RestClientFuncExtrensions.WithAuthorization<SuccessRegistrationDTO>(
                 async (client, uri) => await client.PostAsync(uri, content, token),
-                "https://mironor.example/mobile/saveclient",
+                $"{Constants.cMobileAppServerUrl}/saveclient",
                 serverMpToken,
                 companyId,
                 parameters);

@@ -31,7 +31,7 @@ namespace Loyalty.Mobile.Services.Abstract
         /// <summary>
         /// Area and locality ids are nullable, so either may be unknown.
         /// </summary>
-        Task<IEnumerable<StoreViewModel>> GetByUserLocationAsync(long? areaId, long? localityId, bool sameLocationUpdate);
+        Task<IEnumerable<StoreViewModel>> GetByUserLocationAsync(long? areaId = null, long? localityId = null, bool sameLocationUpdate = false);
 
         Task<IEnumerable<StoreViewModel>> GetByAreaAsync(long areaId, bool sameLocationUpdate);
 

@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using Loyalty.Mobile.Popups;
 using Newtonsoft.Json;
 
 namespace Loyalty.Mobile.Services.DTOs

@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using Loyalty.Mobile.Services.JSON;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 

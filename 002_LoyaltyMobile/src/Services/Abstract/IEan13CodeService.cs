@@ -1,0 +1,6 @@
+namespace Loyalty.Mobile.Services.Abstract
+{
+    public interface IEan13CodeService : IBarcodeService
+    {
+    }
+}

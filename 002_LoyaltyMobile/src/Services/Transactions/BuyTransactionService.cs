@@ -1,0 +1,40 @@
+using AutoMapper;
+using Loyalty.Mobile.Providers;
+using Loyalty.Mobile.Services.Abstract;
+using Loyalty.Mobile.Services.DTOs;
+using Loyalty.Mobile.ViewModels.Abstract;
+using Loyalty.Mobile.ViewModels.Buys;
+
+namespace Loyalty.Mobile.Services.Transactions
+{
+    /// <summary>
+    /// Purchase and return receipts of every card, in groups of ten like the bonuses.
+    /// </summary>
+    public class BuyTransactionService
+        : TransactionService<ModernChequeRefDTO, ChequeViewModel>
+    {
+        public BuyTransactionService(ICustomerProvider customerProvider,
+            IRemoteDataService remoteDataService,
+            IMapper mapper,
+            ILoyaltyCredentialsProvider loyaltyCredentialsProvider)
+            : base(customerProvider, remoteDataService, mapper, loyaltyCredentialsProvider)
+        {
+            _getForPeriodFunc = async (lower, upper, groupsLoaded, cancellationToken) =>
+            {
+                var token = await loyaltyCredentialsProvider.GetTokenAsync();
+                return await _remoteDataService
+                    .GetChequeGroupsAsync(null, groupsLoaded * 10, 10, lower, upper,
+                        loyaltyCredentialsProvider.Url, token, _customerProvider.ApplicationId, cancellationToken)
+                    .ConfigureAwait(false);
+            };
+            _getPrevGroupDescFunc = async (dateTime, groupsLoaded, cancellationToken) =>
+            {
+                var token = await loyaltyCredentialsProvider.GetTokenAsync();
+                return await _remoteDataService
+                    .GetChequeGroupsAsync(null, groupsLoaded * 10, 10, dateTime.Date, dateTime.AddMonths(1),
+                        loyaltyCredentialsProvider.Url, token, _customerProvider.ApplicationId, cancellationToken)
+                    .ConfigureAwait(false);
+            };
+        }
+    }
+}
