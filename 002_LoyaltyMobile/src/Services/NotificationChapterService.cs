@@ -34,7 +34,7 @@ namespace Loyalty.Mobile.Services
 
         #region Methods
 
-        public async Task<(string Title, string Body)> GetContent(long id)
+        public async Task<(string Header, string Content)> GetContent(long id)
         {
             var dto = await _notificationUpdateService.GetNotificationAsync(id);
 
@@ -48,7 +48,7 @@ namespace Loyalty.Mobile.Services
             {
                 // Not awaited: the content is returned without waiting for the read status to be
                 // saved.
-                _notificationUpdateService.SetNotificationReadStatusAsync(id, isRead: true, isOnly: true).SuppressWarning();
+                _notificationUpdateService.SetNotificationReadStatusAsync(id, isRead: true, shouldFireEvent: true).SuppressWarning();
             }
 
             return (dto.Subject, dto.Message);

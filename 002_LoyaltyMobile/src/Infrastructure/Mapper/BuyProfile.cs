@@ -10,7 +10,7 @@ namespace Loyalty.Mobile.Infrastructure.Mapper
         /// BonusAccuracy are therefore read when each map runs, not when this profile is created.
         /// </summary>
         public BuyProfile(Loyalty.Mobile.Providers.ICustomerProvider customerProvider,
-            Autofac.ILifetimeScope resolvingScope,
+            global::Autofac.ILifetimeScope resolvingScope,
             Loyalty.Mobile.ViewModels.Abstract.ILoyaltyCredentialsProvider loyaltyCredentialsProvider,
             Loyalty.Mobile.Views.Infrastructure.IViewNavigation viewNavigation,
             System.Func<AutoMapper.IMapper> getMapperFunc,

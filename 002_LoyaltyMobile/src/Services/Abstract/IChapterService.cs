@@ -9,6 +9,6 @@ namespace Loyalty.Mobile.Services.Abstract
     {
         string Chapter { get; }
 
-        Task<(string, string)> GetContent(long id);
+        Task<(string Header, string Content)> GetContent(long id);
     }
 }

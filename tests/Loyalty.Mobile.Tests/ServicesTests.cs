@@ -1,0 +1,175 @@
+using Loyalty.Mobile.Exceptions;
+using Loyalty.Mobile.Services;
+using Loyalty.Mobile.Services.DTOs;
+using Loyalty.Mobile.Services.Transactions;
+using Loyalty.Mobile.ViewModels.Abstract;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Loyalty.Mobile.Tests
+{
+    public class ServicesTests
+    {
+        /// <summary>
+        /// Answers one request on 127.0.0.1 with the given status and body, and hands back the request.
+        /// </summary>
+        private static (string Url, Task<HttpListenerRequest> Request) Serve(int status, string body, int delayMs = 0)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            var request = Task.Run(async () =>
+            {
+                var context = await listener.GetContextAsync();
+                await Task.Delay(delayMs);
+                context.Response.StatusCode = status;
+                var bytes = Encoding.UTF8.GetBytes(body);
+                try { await context.Response.OutputStream.WriteAsync(bytes); context.Response.Close(); } catch { }
+                listener.Stop();
+                return context.Request;
+            });
+            return ($"http://127.0.0.1:{port}", request);
+        }
+
+        [Fact]
+        public async Task HelperBuildsQueryAndHeadersAndReadsJson()
+        {
+            var (url, request) = Serve(200, "{\"ActionType\":1,\"Description\":\"Соглашение\"}");
+            var parameters = new List<Tuple<string, object>>
+            {
+                new Tuple<string, object>("phone", "+998 90"),
+                new Tuple<string, object>("skip", null),
+                new Tuple<string, object>("dtFrom", ""),
+                new Tuple<string, object>("take", 10)
+            };
+
+            var dto = await RestClientFuncExtrensions.WithAuthorization<CardVerificationDTO>((c, u) => c.GetAsync(u),
+                $"{url}/api/x", "tok", "brightleaf", parameters, "2.0");
+
+            var r = await request;
+            Assert.Equal("?phone=%2B998%2090&take=10", r.Url.Query);
+            Assert.Equal("Bearer tok", r.Headers["Authorization"]);
+            Assert.Equal("brightleaf", r.Headers["Company"]);
+            Assert.Equal("2.0", r.Headers["api-version"]);
+            Assert.Equal(ActionType.Dialog, dto.ActionType);
+            Assert.Equal("Соглашение", dto.Description);
+        }
+
+        [Fact]
+        public async Task HelperWithoutAuthorizationSendsVersionAndCaptchaToken()
+        {
+            var (url, request) = Serve(200, "");
+            Constants.hCaptchaToken = "captcha";
+            try
+            {
+                var dto = await RestClientFuncExtrensions.WithoutAuthorization<VerificationCodeDTO>((c, u) => c.GetAsync(u),
+                    $"{url}/mobile/login", "brightleaf", "1.2.3");
+                Assert.Null(dto);
+            }
+            finally
+            {
+                Constants.hCaptchaToken = string.Empty;
+            }
+
+            var r = await request;
+            Assert.Null(r.Headers["Authorization"]);
+            Assert.Equal("1.2.3", r.Headers["Version"]);
+            Assert.Equal("captcha", r.Headers["Request-Token"]);
+        }
+
+        [Fact]
+        public async Task HelperTurnsAnErrorBodyIntoLoyaltyException()
+        {
+            var (url, _) = Serve(400, "{\"loyalty-code\":7,\"Message\":\"Неверный проверочный код\"}");
+
+            var ex = await Assert.ThrowsAsync<LoyaltyException>(() =>
+                RestClientFuncExtrensions.WithAuthorization((c, u) => c.GetAsync(u), $"{url}/api/x", "tok", "brightleaf"));
+
+            Assert.Equal(7, ex.LoyaltyCode);
+            Assert.Equal("Неверный проверочный код", ex.Message);
+        }
+
+        [Fact]
+        public async Task HelperMapsNotFoundWithALatinMessageToAPlainException()
+        {
+            var (url, _) = Serve(404, "{\"Message\":\"Not found\"}");
+
+            var ex = await Assert.ThrowsAnyAsync<Exception>(() =>
+                RestClientFuncExtrensions.WithAuthorization<CardDTO>((c, u) => c.GetAsync(u), $"{url}/api/x", "tok", "brightleaf"));
+
+            Assert.IsNotType<LoyaltyException>(ex);
+            Assert.NotEqual("Not found", ex.Message);
+        }
+
+        [Fact]
+        public async Task HelperTurnsACancelIntoOperationCanceledByUserException()
+        {
+            var (url, _) = Serve(200, "[]", 3000);
+            var cts = new CancellationTokenSource(200);
+
+            await Assert.ThrowsAsync<OperationCanceledByUserException>(() =>
+                RestClientFuncExtrensions.WithAuthorization<IEnumerable<CardDTO>>((c, u) => c.GetAsync(u, cts.Token),
+                    $"{url}/api/x", "tok", "brightleaf"));
+        }
+
+        private class Item : ITransactionItem
+        {
+            public int Value { get; set; }
+        }
+
+        /// <summary>
+        /// Serves groups of a month from a fixed list, ten at a time, as the server pages them.
+        /// </summary>
+        private class ListTransactionService : TransactionService<int, Item>
+        {
+            public List<int> Requested { get; } = new List<int>();
+
+            public ListTransactionService(int count) : base(null, null, null, null)
+            {
+                _getPrevGroupDescFunc = (month, groupsLoaded, token) =>
+                {
+                    Requested.Add(groupsLoaded);
+                    return Task.FromResult(Enumerable.Range(0, count).Skip(groupsLoaded * 10).Take(10));
+                };
+            }
+
+            protected override IEnumerable<Item> GetCustomizedMap(IEnumerable<int> dtoCollection, IEnumerable<ITransactionItem> items)
+            {
+                return dtoCollection.Select(x => new Item { Value = x });
+            }
+        }
+
+        [Fact]
+        public async Task TransactionServiceLoadsAMonthGroupByGroupUntilAShortGroup()
+        {
+            var service = new ListTransactionService(15);
+            var month = new DateTime(2024, 3, 17);
+
+            Assert.False(service.IsRequested(month));
+            await service.GetNextGroupAsync(month, null, CancellationToken.None);
+            Assert.True(service.IsRequested(new DateTime(2024, 3, 1)));
+            Assert.False(service.IsCompletelyUpdated(month));
+
+            await service.GetNextGroupAsync(month, null, CancellationToken.None);
+            Assert.True(service.IsCompletelyUpdated(month));
+            Assert.Equal(new[] { 0, 1 }, service.Requested);
+            Assert.Equal(15, service.GetExisting(month).Count());
+            Assert.Empty(service.GetExisting(new DateTime(2024, 4, 1)));
+
+            service.ResetTransactionsForMonth(month);
+            Assert.False(service.IsRequested(month));
+            Assert.Empty(service.GetExisting(month));
+        }
+    }
+}
