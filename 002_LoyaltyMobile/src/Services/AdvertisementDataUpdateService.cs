@@ -44,7 +44,7 @@ namespace Loyalty.Mobile.Services
             return
                 Task.WhenAll(
                     new Func<Task>(() => _pointUpdateService.UpdateRemotelyAsync())
-                        .WithTryAsync(onCatch: ex =>
+                        .WithTryAsync((Action)null, ex =>
                         {
                             // A failed points update still counts as reported, so gift content
                             // alone can be published.
@@ -52,7 +52,7 @@ namespace Loyalty.Mobile.Services
                             TryRaiseUpdated();
                         }),
                     new Func<Task>(() => _giftsUpdateService.UpdateRemotelyAsync())
-                        .WithTryAsync(onCatch: ex =>
+                        .WithTryAsync((Action)null, ex =>
                         {
                             // Same as for points: a failure marks gifts as reported so the
                             // combined event is not blocked forever.

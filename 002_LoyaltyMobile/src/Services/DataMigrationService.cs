@@ -71,7 +71,7 @@ namespace Loyalty.Mobile.Services
                 // migrate
 
                 new Action(() => _migrationRepository.Migrate(migration.migration.GetMigration(), i))
-                    .WithTry(onCatch: ex =>
+                    .WithTry(null, ex =>
                         {
                             // if migration sql statement is null
                             _migrationRepository.SetMigrationVersion(i);

@@ -1,3 +1,4 @@
+using Loyalty.Mobile.Extensions;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Services.Abstract;
 using Loyalty.Mobile.Services.Anstract;

@@ -80,7 +80,7 @@ namespace Loyalty.Mobile.Services
 
         private Task<IEnumerable<StorePropertyViewModel>> GetLocalProperties(long storeId)
         {
-            return Task.Run(() =>
+            return Task.Run<IEnumerable<StorePropertyViewModel>>(() =>
             {
                 // Filters on StoreId only. A store with nothing cached yields an empty list, not
                 // null.
