@@ -87,7 +87,7 @@ namespace Loyalty.Mobile.Providers
         /// <summary>
         /// Возвращает черновой токен, который записывался во время регистрации.
         /// </summary>
-        public Task<string> GetDraftTokenAsync() => CommonFuncExtentions.WithTryAsync(() => _secureStorage.GetAsync(LoyaltyTokenKeyName));
+        public Task<string> GetDraftTokenAsync() => CommonFuncExtentions.WithTryAsync(() => _secureStorage.GetAsync(LoyaltyTokenKeyName), (Action<string>)null, null);
 
         /// <summary>
         /// Устанавливает адресс лоялти.
@@ -137,7 +137,7 @@ namespace Loyalty.Mobile.Providers
                 }
 
                 HandleTokenSet();
-            });
+            }, null);
 
             TryRaiseOnSetEvent();
         }

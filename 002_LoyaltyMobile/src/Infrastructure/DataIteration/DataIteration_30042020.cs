@@ -42,7 +42,7 @@ namespace Loyalty.Mobile.Infrastructure.DataIteration
             
             // The settings entry is removed only through the callback given to WithTryAsync, after
             // the secure write.
-            await CommonFuncExtentions.WithTryAsync(() => _secureStorage.SetAsync("loyalty_token_key_name", token), () => _settings.Remove("LoyaltyToken")).ConfigureAwait(false);
+            await CommonFuncExtentions.WithTryAsync(() => _secureStorage.SetAsync("loyalty_token_key_name", token), () => _settings.Remove("LoyaltyToken"), null).ConfigureAwait(false);
         }
 
         private async Task MoveMobileServerTokenToSecureStorageAsync()
@@ -55,7 +55,7 @@ namespace Loyalty.Mobile.Infrastructure.DataIteration
             }
 
             // The same pattern as the loyalty token, under its own secure key.
-            await CommonFuncExtentions.WithTryAsync(() => _secureStorage.SetAsync("mobile_server_token_key_name", token), () => _settings.Remove("MobileServerToken")).ConfigureAwait(false);
+            await CommonFuncExtentions.WithTryAsync(() => _secureStorage.SetAsync("mobile_server_token_key_name", token), () => _settings.Remove("MobileServerToken"), null).ConfigureAwait(false);
         }
 
         private async Task MovePhoneNumberToSecureStorageAsync()
@@ -69,7 +69,7 @@ namespace Loyalty.Mobile.Infrastructure.DataIteration
 
             // The phone number is stored under the secure key "phone"; the settings entry is
             // removed afterwards.
-            await CommonFuncExtentions.WithTryAsync(() => _secureStorage.SetAsync("phone", phoneNumber), () => _settings.Remove("PhoneNumber")).ConfigureAwait(false);
+            await CommonFuncExtentions.WithTryAsync(() => _secureStorage.SetAsync("phone", phoneNumber), () => _settings.Remove("PhoneNumber"), null).ConfigureAwait(false);
         }
     }
 }
