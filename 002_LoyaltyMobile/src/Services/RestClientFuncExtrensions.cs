@@ -36,13 +36,13 @@ namespace Loyalty.Mobile.Services
         public static Task WithAuthorization(Func<HttpClient, Uri, Task<HttpResponseMessage>> request, string url,
             string token, string companyId, IEnumerable<Tuple<string, object>> parameters = null)
         {
-            return SendAsync<object>(request, url, parameters, token, companyId, null, null);
+            return SendAsync<HttpResponseMessage>(request, url, parameters, token, companyId, null, null);
         }
 
         public static Task WithAuthorization(Func<HttpClient, Uri, Task<HttpResponseMessage>> request, string url,
             string token, string companyId, string applicationVersion)
         {
-            return SendAsync<object>(request, url, null, token, companyId, applicationVersion, null);
+            return SendAsync<HttpResponseMessage>(request, url, null, token, companyId, applicationVersion, null);
         }
 
         public static Task<T> WithoutAuthorization<T>(Func<HttpClient, Uri, Task<HttpResponseMessage>> request, string url,

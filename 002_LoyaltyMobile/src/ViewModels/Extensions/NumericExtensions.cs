@@ -7,12 +7,17 @@ namespace Loyalty.Mobile.ViewModels.Extensions
     {
         /// <summary>
         /// Bonuses with accuracy digits after the point, e.g. 12.345 with accuracy 2 gives "12.35"
-        /// (in the current culture); withSign puts "+" before a positive value.
+        /// (in the current culture). withSign puts "+" before a positive value and gives an empty
+        /// string for zero, so the receipt hides a line without bonuses.
         /// </summary>
         public static string GetAccurateBonusesStringValue(this decimal value, int accuracy, bool withSign = false)
         {
-            var text = Math.Round(value, accuracy, MidpointRounding.AwayFromZero).ToString("F" + accuracy);
-            return withSign && value > 0 ? "+" + text : text;
+            var rounded = Math.Round(value, accuracy, MidpointRounding.AwayFromZero);
+            if (withSign && rounded == 0)
+                return string.Empty;
+
+            var text = rounded.ToString("F" + accuracy);
+            return withSign && rounded > 0 ? "+" + text : text;
         }
 
         /// <summary>
