@@ -6,17 +6,14 @@ using Xamarin.Forms.Xaml;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BuyView : DisposableView
     {
         /// <summary>
         /// Row template is built in code; each row is a vertical stack of name, quantity and
         /// amount, then rating and discount.
         /// </summary>
-        public BuyView()
+        private void InitializeChequeLineTemplate()
         {
-            InitializeComponent();
-
             CollectionViewItems.ItemTemplate = new DataTemplate(() =>
             {
                 var container = new StackLayout

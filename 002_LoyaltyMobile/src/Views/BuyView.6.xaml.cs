@@ -7,8 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views/BuyView.xaml")]
     public partial class BuyView : DisposableView
     {
         /// <summary>
@@ -17,7 +15,7 @@ namespace Loyalty.Mobile.Views
         /// </summary>
         private object CreateReasonPicker()
         {
-            var reasonPicker = new DraggableView { StyleId = "ReasonPicker" };
+            var reasonPicker = new DraggableView { AutomationId = "ReasonPicker" };
             reasonPicker.SetValue(DraggableView.IsDragEnabledProperty, true);
             reasonPicker.SetValue(FlyoutView.SnapTypeProperty, SnapType.Down);
             // The panel's bindings resolve against ProductEvaluationViewModel, read once; if the

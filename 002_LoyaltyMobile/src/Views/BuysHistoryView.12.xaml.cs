@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BuysHistoryView : DisposableView
     {
         private View CreateDateChooser()

@@ -4,7 +4,6 @@ using Loyalty.Mobile.Models;
 using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.Views.Actions;
 using Loyalty.Mobile.Views.Behaviors;
-using Loyalty.Mobile.Views.Controls;
 using Loyalty.Mobile.Views.Converters;
 using Loyalty.Mobile.Views.Selectors;
 
@@ -12,58 +11,15 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
-using static Loyalty.Mobile.Views.Enums;
+using Loyalty.Mobile.Views.Enums;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BuysHistoryView : DisposableView
     {
         private const double FadeDuration = 150d;
 
-        public BuysHistoryView() => InitializeComponent();
-
-        protected override void OnBindingContextChanged()
-        {
-            base.OnBindingContextChanged();
-
-            if (this.BindingContext is BuysHistoryViewModel viewModel)
-            {
-                // Subscribes on every binding context change without unsubscribing from the
-                // previous view model; Dispose only detaches from the current one.
-                viewModel.Connectivity.ConnectivityChanged += OnConnectivityChanged;
-            }
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            base.Dispose(disposing);
-
-            if (disposing)
-            {
-                if (this.BindingContext is BuysHistoryViewModel viewModel)
-                {
-                    // Detaches the handler so the view model's connectivity source stops holding
-                    // this view after disposal.
-                    viewModel.Connectivity.ConnectivityChanged -= OnConnectivityChanged;
-                }
-
-                this.ReleaseUnmanagedResources();
-            }
-        }
-
         #region -- Private helpers --
-
-        private void OnConnectivityChanged(object sender, Plugin.Connectivity.Abstractions.ConnectivityChangedEventArgs e)
-        {
-            // Reloads only when the connection comes back, not when it drops.
-            if (this.BindingContext is BuysHistoryViewModel viewModel && e.IsConnected)
-            {
-                // Fire-and-forget: the returned task is discarded, so exceptions from the reload
-                // are not observed here.
-                _ = viewModel.UpdateListOnConnectionRestoredAsync();
-            }
-        }
 
         private DataTemplate CreateRangeTransactionsTemplate() => new DataTemplate(CreateRangeTransactionsView);
 

@@ -5,7 +5,6 @@ using Loyalty.Mobile.Views;
 
 namespace Loyalty.Mobile.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class BuysHistoryView : DisposableView
     {
 		/// <summary>
@@ -14,11 +13,6 @@ namespace Loyalty.Mobile.Views
 		/// styles are dynamic resources, a change to a theme resource restyles labels that are
 		/// already created.
 		/// </summary>
-		public BuysHistoryView ()
-		{
-			InitializeComponent ();
-		}
-
 		public DataTemplate TitleItemTemplate { get; } = new DataTemplate(() =>
 		{
 			var label = new Label

@@ -11,7 +11,6 @@ using iOSListView = Xamarin.Forms.PlatformConfiguration.iOSSpecific.ListView;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BuysHistoryView : DisposableView
     {
         /// <summary>

@@ -1,25 +1,19 @@
 using Loyalty.Mobile.ViewModels.Buys;
 using System;
 using System.Collections.Generic;
-using Loyalty.Domain.Enums;
 using Loyalty.Mobile.Services.Abstract;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.Views.Abstract;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
-using Loyalty.Mobile.Assets.Behaviours;
-using Loyalty.Mobile.Assets.Behaviours.Abstract;
 using Loyalty.Mobile.Views.Actions;
 using Loyalty.Mobile.Views.Converters;
 using Loyalty.Mobile.Views.Enums;
 using Loyalty.Mobile.Views.Selectors;
-using Loyalty.Mobile.Views.Stuff;
 using Xamarin.CommunityToolkit.Converters;
-using ViewModelBase = Loyalty.Mobile.ViewModels.Abstract.ViewModelBase;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BuysHistoryView : DisposableView
     {
         /// <summary>

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Loyalty.Mobile.Resources.Strings;
 using Loyalty.Mobile.ViewModels.BuysHistoryViewModels;
 using Loyalty.Mobile.ViewModels.Extensions;
 using Loyalty.Mobile.Views.Enums;
@@ -180,10 +179,10 @@ namespace Loyalty.Mobile.Views
 
         public BuysHistoryView()
         {
-            SetBinding(BuysHistoryProperty, nameof(BuysHistory));
-            SetBinding(SelectedMonthProperty, nameof(SelectedMonth), BindingMode.OneTime);
-            SetBinding(IsDateRangeVisibleProperty, nameof(IsDateRangeVisible));
-            SetBinding(IsDateChooserVisibleProperty, nameof(IsDateChooserVisible));
+            this.SetBinding(BuysHistoryProperty, nameof(BuysHistory));
+            this.SetBinding(SelectedMonthProperty, nameof(SelectedMonth), BindingMode.OneTime);
+            this.SetBinding(IsDateRangeVisibleProperty, nameof(IsDateRangeVisible));
+            this.SetBinding(IsDateChooserVisibleProperty, nameof(IsDateChooserVisible));
             
             SetDynamicResource(DynamicTonnedBackgroundColorProperty, "TonnedBackgroundColor");
             SetDynamicResource(DynamicItemCommonBackgroundColorProperty, "ItemCommonBackgroundColor");
@@ -223,6 +222,7 @@ namespace Loyalty.Mobile.Views
 
         private async void View_SizeChanged(object sender, EventArgs e)
         {
+            LoadDeferredViews();
         }
         
         private async void MonthRootItem_Tapped(object sender, EventArgs e)

@@ -12,17 +12,8 @@ using ZXing.Net.Mobile.Forms;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FeedbackView : DisposableView
     {
-        public FeedbackView()
-        {
-            InitializeComponent();
-        }
-
-        private void StorePicker_OnSelected(object sender, EventArgs e)
-        {
-        }
 
         private View CreateStorePickerFlyout()
         {

@@ -1,14 +1,13 @@
 namespace Loyalty.Mobile.Views
 {
 	using System.Collections.Generic;
-	using Loyalty.Mobile.Helpers;
 	using Loyalty.Mobile.ViewModels;
 	using Xamarin.CommunityToolkit.Converters;
 	using Xamarin.CommunityToolkit.Extensions;
 	using Xamarin.Forms;
+	using Xamarin.Forms.Internals;
 	using Xamarin.Forms.Xaml;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class FeedbackView : DisposableView
 	{
 		/// <summary>
@@ -37,6 +36,8 @@ namespace Loyalty.Mobile.Views
 		private void InitializeComponent()
 		{
 			View = this;
+			NameScope.SetNameScope(this, new NameScope());
+			NameScope.GetNameScope(this).RegisterName("View", this);
 
 			var reasonItemLoader = new ReasonItemTemplateLoader { root = this };
 			var reasonItemTemplate = new DataTemplate(reasonItemLoader.LoadDataTemplate);

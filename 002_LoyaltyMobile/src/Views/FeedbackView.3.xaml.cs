@@ -11,22 +11,12 @@ using Xamarin.Forms.Xaml;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FeedbackView : DisposableView
     {
         #region Binding properties
 
         public static readonly BindableProperty DynamicTonnedBackgroundColorProperty =
             BindableProperty.Create(nameof(DynamicTonnedBackgroundColor), typeof(Color), typeof(FeedbackView));
-
-        public Color DynamicTonnedBackgroundColor
-        {
-            get => (Color)GetValue(DynamicTonnedBackgroundColorProperty);
-            set
-            {
-                SetValue(DynamicTonnedBackgroundColorProperty, value);
-            }
-        }
 
         /// <summary>
         /// Each visibility flag below runs a change callback, so setting the property from a
@@ -35,96 +25,33 @@ namespace Loyalty.Mobile.Views
         public static readonly BindableProperty IsSupportCallDialogVisibleProperty =
          BindableProperty.Create(nameof(IsSupportCallDialogVisible), typeof(bool), typeof(FeedbackView), propertyChanged: IsSupportCallDialogVisiblePropertyChanged);
 
-        public bool IsSupportCallDialogVisible
-        {
-            get => (bool)GetValue(IsSupportCallDialogVisibleProperty);
-            set => SetValue(IsSupportCallDialogVisibleProperty, value);
-        }
-
         public static readonly BindableProperty IsReasonPickerVisibleProperty =
             BindableProperty.Create(nameof(IsReasonPickerVisible), typeof(bool), typeof(FeedbackView), propertyChanged: IsReasonPickerVisiblePropertyChanged);
 
 
-        public bool IsReasonPickerVisible
-        {
-            get => (bool)GetValue(IsReasonPickerVisibleProperty);
-            set => SetValue(IsReasonPickerVisibleProperty, value);
-        }
-
         public static readonly BindableProperty IsPhotoSourcePickerVisibleProperty =
             BindableProperty.Create(nameof(IsPhotoSourcePickerVisible), typeof(bool), typeof(FeedbackView), propertyChanged: IsPhotoSourcePickerVisiblePropertyChanged);
-
-        public bool IsPhotoSourcePickerVisible
-        {
-            get => (bool)GetValue(IsPhotoSourcePickerVisibleProperty);
-            set => SetValue(IsPhotoSourcePickerVisibleProperty, value);
-        }
 
         public static readonly BindableProperty IsTonnedBackgroundVisibleProperty =
             BindableProperty.Create(nameof(IsTonnedBackgroundVisible), typeof(bool), typeof(FeedbackView), propertyChanged: IsTonnedBackgroundVisiblePropertyChanged);
 
-        public bool IsTonnedBackgroundVisible
-        {
-            get => (bool)GetValue(IsTonnedBackgroundVisibleProperty);
-            set => SetValue(IsTonnedBackgroundVisibleProperty, value);
-        }
-
         public static readonly BindableProperty IsStorePickerVisibleProperty =
             BindableProperty.Create(nameof(IsStorePickerVisible), typeof(bool), typeof(FeedbackView), propertyChanged: IsStorePickerVisiblePropertyChanged);
-
-        public bool IsStorePickerVisible
-        {
-            get => (bool)GetValue(IsStorePickerVisibleProperty);
-            set
-            {
-                SetValue(IsStorePickerVisibleProperty, value);
-            }
-        }
 
         public static readonly BindableProperty CallSupportCommandProperty =
             BindableProperty.Create(nameof(CallSupportCommand), typeof(ICommand), typeof(FeedbackView));
 
-        public ICommand CallSupportCommand
-        {
-            get => (ICommand)GetValue(CallSupportCommandProperty);
-            set => SetValue(CallSupportCommandProperty, value);
-        }
-
         public static readonly BindableProperty CapturePhotoCommandProperty =
             BindableProperty.Create(nameof(CapturePhotoCommand), typeof(ICommand), typeof(FeedbackView));
-
-        public ICommand CapturePhotoCommand
-        {
-            get => (ICommand)GetValue(CapturePhotoCommandProperty);
-            set => SetValue(CapturePhotoCommandProperty, value);
-        }
 
         public static readonly BindableProperty PickPhotoCommandProperty =
             BindableProperty.Create(nameof(PickPhotoCommand), typeof(ICommand), typeof(FeedbackView));
 
-        public ICommand PickPhotoCommand
-        {
-            get => (ICommand)GetValue(PickPhotoCommandProperty);
-            set => SetValue(PickPhotoCommandProperty, value);
-        }
-
         public static readonly BindableProperty SetReasonCommandProperty =
             BindableProperty.Create(nameof(SetReasonCommand), typeof(ICommand), typeof(FeedbackView));
 
-        public ICommand SetReasonCommand
-        {
-            get => (ICommand)GetValue(SetReasonCommandProperty);
-            set => SetValue(SetReasonCommandProperty, value);
-        }
-
         public static readonly BindableProperty IsAttachmentsVisibleProperty =
             BindableProperty.Create(nameof(IsAttachmentsVisible), typeof(bool), typeof(FeedbackView), propertyChanged: IsAttachmentsVisiblePropertyChanged);
-
-        public bool IsAttachmentsVisible
-        {
-            get => (bool)GetValue(IsAttachmentsVisibleProperty);
-            set => SetValue(IsAttachmentsVisibleProperty, value);
-        }
 
         /// <summary>
         /// Written once in the first-layout handler from measured sizes, so it keeps that value if
@@ -133,20 +60,8 @@ namespace Loyalty.Mobile.Views
         public static readonly BindableProperty WorkAreaHeightProperty =
             BindableProperty.Create(nameof(WorkAreaHeight), typeof(double), typeof(FeedbackView));
 
-        public double WorkAreaHeight
-        {
-            get => (double)GetValue(WorkAreaHeightProperty);
-            set => SetValue(WorkAreaHeightProperty, value);
-        }
-
         public static readonly BindableProperty IsCameraSupportedProperty =
             BindableProperty.Create(nameof(IsCameraSupported), typeof(bool), typeof(FeedbackView));
-
-        public bool IsCameraSupported
-        {
-            get => (bool)GetValue(IsCameraSupportedProperty);
-            set => SetValue(IsCameraSupportedProperty, value);
-        }
 
 
         #endregion

@@ -1,4 +1,3 @@
-using Loyalty.Data.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
@@ -8,7 +7,6 @@ using Xamarin.Essentials;
 
 namespace Loyalty.Mobile.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class FeedbackView : DisposableView
     {
         /// <summary>

@@ -10,7 +10,6 @@ using Loyalty.Mobile.Views.Converters;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FeedbackView : DisposableView
     {
         /// <summary>
@@ -43,7 +42,7 @@ namespace Loyalty.Mobile.Views
             stackLayout.Children.Add(captionLabel);
 
             var modernPicker = new ModernPicker();
-            modernPicker.SetValue(View.MarginProperty, new Thickness(0, 15, 0, 0));
+            modernPicker.SetValue(Xamarin.Forms.View.MarginProperty, new Thickness(0, 15, 0, 0));
             modernPicker.SetValue(ModernPicker.PathProperty, "Caption");
             modernPicker.SetBinding(ModernPicker.ItemsSourceProperty, new Binding("Reasons", BindingMode.OneWay));
             // OneWay: the picker's choice never writes SelectedReason; the pick reaches the tap
@@ -54,7 +53,7 @@ namespace Loyalty.Mobile.Views
 
             var actionButton = new ActionButton();
             actionButton.SetValue(Element.AutomationIdProperty, "ActionButton");
-            actionButton.SetValue(View.MarginProperty, new Thickness(0, 15, 0, 0));
+            actionButton.SetValue(Xamarin.Forms.View.MarginProperty, new Thickness(0, 15, 0, 0));
             actionButton.SetValue(ActionButton.IsActiveProperty, true);
             actionButton.SetBinding(ActionButton.CaptionProperty,
                 ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = "Choose" }).ProvideValue(null));

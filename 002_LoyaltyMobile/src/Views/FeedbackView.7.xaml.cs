@@ -1,6 +1,4 @@
 using System;
-using Loyalty.Mobile.Constants;
-using Loyalty.Mobile.Infrastructure.Utils;
 using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.Views.Actions;
 using Loyalty.Mobile.Views.Enums;
@@ -10,12 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FeedbackView : DisposableView
     {
-        public FeedbackView()
-        {
-        }
 
         private object CreateSupportCallDialog()
         {
@@ -76,13 +70,5 @@ namespace Loyalty.Mobile.Views
             return ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = key }).ProvideValue(null);
         }
 
-        /// <summary>
-        /// Async void because it is an event handler; an exception thrown by the awaited call is
-        /// not returned to any caller.
-        /// </summary>
-        private async void SupportCallDialog_Tapped(object sender, EventArgs e)
-        {
-            await CallWrapper.ShowSupportCallDialog();
-        }
     }
 }

@@ -1,32 +1,19 @@
-using LoyaltyAPI.Mobile.Core.Models;
-using LoyaltyAPI.Mobile.Repository;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Loyalty.Mobile.Core;
 using Refractored.XamForms.PullToRefresh;
 using Loyalty.Mobile.ViewModels;
-using LoyaltyAPI.Mobile.WCFTransactions;
 using MvvmHelpers.Commands;
-using static LoyaltyAPI.Mobile.Core.Constants;
-using LoyaltyAPI.Mobile.Core.Models.Map;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.CommunityToolkit.UI.Views;
 using Loyalty.Mobile.Models;
-using LoyaltyAPI.Mobile.Repository.DataProviders;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Loyalty.Mobile.Views.Actions;
-using Loyalty.Mobile.Views.Helpers;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FeedbackView : DisposableView
     {
-        public FeedbackView()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Each use of the template builds a new indicator with its own trigger, so no state is

@@ -8,13 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FeedbackView : DisposableView
     {
-        public FeedbackView()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Each read builds a new DataTemplate, and the factory runs once for every view the
@@ -142,13 +137,5 @@ namespace Loyalty.Mobile.Views
             }
         }
 
-        /// <summary>
-        /// This calls the markup extension from code, with a null service provider, to get the same
-        /// translated text binding that XAML would produce.
-        /// </summary>
-        private static BindingBase Translate(string key)
-        {
-            return ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = key }).ProvideValue(null);
-        }
     }
 }

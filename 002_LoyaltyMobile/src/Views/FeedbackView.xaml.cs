@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Loyalty.Mobile.Configuration;
-using Loyalty.Mobile.Services.Abstractions;
-using Loyalty.Mobile.Services.Helpers.Extensions;
-using Loyalty.Mobile.ViewModels.Abstractions;
+using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.Views.Args;
 using Loyalty.Mobile.Views.CustomViews;
 using Loyalty.Mobile.Views.Effects;
@@ -213,48 +210,35 @@ namespace Loyalty.Mobile.Views
             // Command bindings.
 
             SetBinding(CallSupportCommandProperty,
-                new Binding($"AssociatedViewModel.{nameof(ISupportContactPageViewModel.CallSupportCommand)}",
+                new Binding($"AssociatedViewModel.{nameof(FeedbackViewModel.CallSupportCommand)}",
                     BindingMode.OneTime));
 
             SetBinding(CapturePhotoCommandProperty,
-                new Binding($"AssociatedViewModel.{nameof(IFeedbackViewModel.CapturePhotoCommand)}",
+                new Binding($"AssociatedViewModel.{nameof(FeedbackViewModel.CapturePhotoCommand)}",
                     BindingMode.OneTime));
 
             SetBinding(PickPhotoCommandProperty,
-                new Binding($"AssociatedViewModel.{nameof(IFeedbackViewModel.PickPhotoCommand)}",
+                new Binding($"AssociatedViewModel.{nameof(FeedbackViewModel.PickPhotoCommand)}",
                     BindingMode.OneTime));
 
             SetBinding(SetReasonCommandProperty,
-                new Binding($"AssociatedViewModel.{nameof(IFeedbackViewModel.SetReasonCommand)}",
+                new Binding($"AssociatedViewModel.{nameof(FeedbackViewModel.SetReasonCommand)}",
                     BindingMode.OneTime));
 
 
             // For photo visibility handle.
 
             SetBinding(IsAttachmentsVisibleProperty,
-                new Binding($"AssociatedViewModel.{nameof(IFeedbackViewModel.Attachments)}.Count", BindingMode.OneWay));
+                new Binding($"AssociatedViewModel.{nameof(FeedbackViewModel.Attachments)}.Count", BindingMode.OneWay));
 
             SetBinding(IsCameraSupportedProperty,
-                new Binding($"AssociatedViewModel.{nameof(IFeedbackViewModel.IsCameraSupported)}",
+                new Binding($"AssociatedViewModel.{nameof(FeedbackViewModel.IsCameraSupported)}",
                     BindingMode.OneTime));
 
             // Initialize component.
             InitializeComponent();
         }
 
-        /// <summary>
-        /// Reads the parent height twice, 50 ms after the layout change and again 1 ms later, so a
-        /// parent height that is still settling after the first read is picked up by the second.
-        /// The handler is async void, so exceptions here are not returned to any caller.
-        /// </summary>
-        private async void LocationView_LayoutChanged(object sender, EventArgs e)
-        {
-            await Task.Delay(50);
-            WorkAreaHeight = ((VisualElement) Parent).Height;
-            await Task.Delay(1);
-            WorkAreaHeight = ((VisualElement) Parent).Height;
-        }
-        
         private void TonedBackgroundVGrid_OnPress(object sender, EventArgs e) =>
             HideAllDialogs();
 

@@ -6,6 +6,11 @@ namespace Loyalty.Mobile.Views
 {
     public partial class HomeView : ContentView
     {
+        public HomeView()
+        {
+            InitializeComponent();
+        }
+
         public ICustomerProvider CustomerProvider { get; set; }
 
         public static readonly BindableProperty CustomerProviderProperty = BindableProperty.Create(
@@ -14,6 +19,25 @@ namespace Loyalty.Mobile.Views
             typeof(HomeView),
             defaultBindingMode: BindingMode.TwoWay,
             propertyChanged: CustomerProviderPropertyChangedHandler);
+
+        /// <summary>
+        /// Applies the provider's card and indicator templates; a provider without its own
+        /// template falls back to the template of the same key in this view's resources.
+        /// </summary>
+        private static void CustomerProviderPropertyChangedHandler(BindableObject bindable, object oldValue, object newValue)
+        {
+            if (!(bindable is HomeView view) || !(newValue is ICustomerProvider customerProvider))
+                return;
+
+            view.CardBackgroundContentView.ControlTemplate =
+                customerProvider.CardBackgroundTemplate ?? (ControlTemplate)view.Resources["CardBackgroundTemplate"];
+            view.CardDescriptionContentView.ControlTemplate =
+                customerProvider.CardDescriptionTemplate ?? (ControlTemplate)view.Resources["CardDescriptionTemplate"];
+            view.IndicatorDescriptionContentView.ControlTemplate =
+                customerProvider.IndicatorDescriptionTemplate ?? (ControlTemplate)view.Resources["IndicatorDescriptionTemplate"];
+        }
+
+        private static object CreateIndicatorItemView() => CreateIndicatorDescriptionItemTemplate().CreateContent();
 
         public ICommand IndicatorDescriptionSwipeCommand { get; set; }
 

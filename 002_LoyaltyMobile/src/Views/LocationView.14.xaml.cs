@@ -3,7 +3,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.ViewModels.Stores;
-using Refractored.XamForms.PullToRefresh;
 using Loyalty.Mobile.Models;
 
 namespace Loyalty.Mobile.Views

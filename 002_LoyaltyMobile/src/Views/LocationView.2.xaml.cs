@@ -1,14 +1,13 @@
-using Loyalty.Mobile.Helper;
 using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.Views.Actions;
 using Xamarin.CommunityToolkit.Converters;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LocationView : DisposableView
     {
         /// <summary>
@@ -18,6 +17,8 @@ namespace Loyalty.Mobile.Views
         private void InitializeComponent()
         {
             View = this;
+            NameScope.SetNameScope(this, new NameScope());
+            NameScope.GetNameScope(this).RegisterName("View", this);
 
             var nameAvailableStoreTemplate = new ControlTemplate();
             var nameAvailableStoreLoader = new NameAvailableStoreTemplateLoader { parentValues = new object[] { nameAvailableStoreTemplate, this }, root = this };

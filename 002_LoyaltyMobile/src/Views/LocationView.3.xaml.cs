@@ -4,13 +4,11 @@ using System.Windows.Input;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.Views.CustomViews;
 using Loyalty.Mobile.Views.Effects;
-using Loyalty.Mobile.Views.Utilities;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 
     public partial class LocationView : DisposableView
     {
@@ -80,7 +78,7 @@ namespace Loyalty.Mobile.Views
         {
             // Unsubscribe first so the heavy loading runs only on the first size change, not on
             // every later resize.
-            SizeChanged -= LocationView_SizeChanged;
+            RootGrid.SizeChanged -= LocationView_SizeChanged;
             // Each one-millisecond delay yields the UI thread so the screen can lay out and draw
             // between loading steps. Each await resumes on the UI context, so the later steps may
             // still touch views.

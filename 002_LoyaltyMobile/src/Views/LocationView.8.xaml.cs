@@ -3,13 +3,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LocationView : DisposableView
     {
-        public LocationView()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds a template whose items show a Name caption above its Value; items need Name and

@@ -379,11 +379,6 @@ namespace Loyalty.Mobile.Views
             StoreLocationContentView.InputTransparent = locationInputTransparent;
         }
 
-        private async void LocationView_SizeChanged(object sender, EventArgs e)
-        {
-            
-        }
-
         private async void CollectionStoreListView_ItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
             if (!(sender is ListView listView))
@@ -502,8 +497,8 @@ namespace Loyalty.Mobile.Views
 
             if (_locationPickerView != null)
             {
-                ((_locationPickerView.FindByName<StackLayout>("CloseSignStackLayout"))?.GestureRecognizers
-                    .Clear());
+                (_locationPickerView.FindByName<StackLayout>("CloseSignStackLayout"))?.GestureRecognizers
+                    .Clear();
                 (_locationPickerView.FindByName<ModernPicker>("ModernPicker"))?.Dispose();
                 (_locationPickerView.FindByName<ActionButton>("ActionButton"))?.Dispose();
             }

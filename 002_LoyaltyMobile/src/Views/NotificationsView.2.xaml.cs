@@ -1,8 +1,5 @@
 using System;
-using Loyalty.Mobile.Services.Tasks;
-using Loyalty.Mobile.Services.Tasks.Enums;
 using Loyalty.Mobile.ViewModels;
-using Loyalty.Mobile.ViewModels.Base;
 using Loyalty.Mobile.Views.Actions;
 using Loyalty.Mobile.Views.Behaviors;
 using Loyalty.Mobile.Views.Enums;
@@ -34,22 +31,9 @@ namespace Loyalty.Mobile.Views
 
 		#region -----IDisposable-----
 
-		public override void DisposeBindableProperties()
-		{
-		}
-
-		public override void DisposeNotBindableProperties()
-		{
-		}
-
 		#endregion
 
 		#region -----LifeCycle-----
-
-		public NotificationsView()
-		{
-			InitializeComponent();
-		}
 
 		#endregion
 

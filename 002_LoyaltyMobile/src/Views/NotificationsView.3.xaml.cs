@@ -1,4 +1,3 @@
-using Loyalty.Mobile.Core;
 using Loyalty.Mobile.Services;
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -7,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NotificationsView : DisposableView
     {
         public static readonly BindableProperty DynamicTonnedBackgroundColorProperty = BindableProperty.Create(nameof(DynamicTonnedBackgroundColor), typeof(Color), typeof(NotificationsView), default);

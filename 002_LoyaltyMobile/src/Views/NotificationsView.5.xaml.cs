@@ -1,4 +1,3 @@
-using Loyalty.Mobile.Utils;
 using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.Views.Actions;
 using Loyalty.Mobile.Views.Enums;
@@ -8,13 +7,8 @@ using AndroidWebView = Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WebVi
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NotificationsView : DisposableView
     {
-        public NotificationsView()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the slide-up panel for the chosen notification: the title, the date, a separator,

@@ -5,11 +5,11 @@ using Loyalty.Mobile.Views.Actions;
 using Xamarin.CommunityToolkit.Converters;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PricecheckerView : DisposableView
     {
         /// <summary>
@@ -31,14 +31,11 @@ namespace Loyalty.Mobile.Views
         private StackLayout ScanStackLayout;
         private ActionButton ScanButton;
 
-        public PricecheckerView()
-        {
-            InitializeComponent();
-        }
-
         private void InitializeComponent()
         {
             View = this;
+            NameScope.SetNameScope(this, new NameScope());
+            NameScope.GetNameScope(this).RegisterName("View", this);
 
             Resources.Add("StoreSelectTemplate", new DataTemplate(LoadStoreSelectTemplate));
             Resources.Add("SelectionModeItemTemplate", new DataTemplate(LoadSelectionModeItemTemplate));
@@ -235,54 +232,6 @@ namespace Loyalty.Mobile.Views
             RootGrid.Children.Add(mainStackLayout);
 
             Content = RootGrid;
-        }
-
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-
-            // Subscribed here and removed in OnDisappearing so the handler is attached at most
-            // once per appearance; without the removal, each return to the page would add another
-            // subscription.
-            DescriptionLabel.PropertyChanged += DescriptionLabel_PropertyChanged;
-        }
-
-        protected override void OnDisappearing()
-        {
-            base.OnDisappearing();
-
-            DescriptionLabel.PropertyChanged -= DescriptionLabel_PropertyChanged;
-        }
-
-        private void DescriptionLabel_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            // Only height changes are logged; the spacer in the scroll content binds to this same
-            // Height, so it shows what offset the store section receives.
-            if (e.PropertyName == nameof(DescriptionLabel.Height))
-            {
-                Console.WriteLine($"description label height is {DescriptionLabel.Height}");
-            }
-        }
-
-        async void ScanBarButton_Tapped(object sender, Args.ObjectSelectedEventArgs e)
-        {
-            Haptics.PerformClickFeedback();
-            // Scales down to 0.9 then back to 1, 50 ms each, for a 100 ms press effect.
-            await ScanButton.ScaleTo(0.9, 50, Easing.CubicInOut);
-            await ScanButton.ScaleTo(1, 50, Easing.CubicInOut);
-        }
-
-        async void PointTheStoreLabel_Tapped(object sender, EventArgs e)
-        {
-            Haptics.PerformClickFeedback();
-            // Fades the text colour in to ReferenceColor and then out to transparent, 100 ms each
-            // step.
-            await SelectStoreLabel.ColorTo(Color.Transparent, (Color)Resources["ReferenceColor"], c => SelectStoreLabel.TextColor = c, 100, Easing.Linear);
-            await SelectStoreLabel.ColorTo((Color)Resources["ReferenceColor"], Color.Transparent, c => SelectStoreLabel.TextColor = c, 100, Easing.Linear);
-        }
-
-        void ScrollView_Scrolled(object sender, ScrolledEventArgs e)
-        {
         }
     }
 }

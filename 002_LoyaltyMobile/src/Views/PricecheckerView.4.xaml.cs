@@ -1,33 +1,15 @@
 using System;
 using Autofac;
-using Loyalty.Mobile.ViewModels.Logic;
+using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.Views.Actions;
-using Loyalty.Mobile.Views.Controls;
 using Loyalty.Mobile.Views.Enums;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PricecheckerView : DisposableView
     {
-        public PricecheckerView()
-        {
-            InitializeComponent();
-
-            BindingContext = Container.Default;
-        }
-
-        public void StorePicker_OnSelected(object sender, EventArgs e)
-        {
-            // Ignore events from anything other than a StorePicker whose context is a
-            // StorePickerViewModel, so the command never runs without both.
-            if (!(sender is StorePicker storePicker)) return;
-            if (!(storePicker.BindingContext is StorePickerViewModel storePickerViewModel)) return;
-
-            storePickerViewModel.SelectStorePickerCommand.Execute(storePicker);
-        }
 
         private DataTemplate CreateStorePickerFlyoutTemplate()
         {

@@ -5,7 +5,7 @@ namespace Loyalty.Mobile.Views
 {
     public partial class PricecheckerView
 	{
-		private static object LoadItemTemplate()
+		internal static object LoadItemTemplate()
 		{
 			var label = new Label
 			{

@@ -4,7 +4,6 @@ using Loyalty.Mobile.Views.Enums;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PricecheckerView : DisposableView
     {
         /// <summary>

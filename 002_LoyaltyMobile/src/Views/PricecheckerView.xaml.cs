@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.Views.CustomViews;
 using Loyalty.Mobile.Views.Enums;
 using Loyalty.Mobile.Views.Extensions;
@@ -258,74 +259,28 @@ namespace Loyalty.Mobile.Views
 			InitializeComponent();
 
 			SetBinding(IsPriceCheckSucceededResultVisibleProperty,
-				new Binding($"{nameof(AssociatedViewModel)}.{nameof(IsPriceCheckSucceededResultVisible)}"));
+				new Binding($"{nameof(PricecheckerViewModel.AssociatedViewModel)}.{nameof(IsPriceCheckSucceededResultVisible)}"));
 
 			SetBinding(IsPriceCheckFailedResultVisibleProperty,
-				new Binding($"{nameof(AssociatedViewModel)}.{nameof(IsPriceCheckFailedResultVisible)}"));
+				new Binding($"{nameof(PricecheckerViewModel.AssociatedViewModel)}.{nameof(IsPriceCheckFailedResultVisible)}"));
 
 			SetBinding(IsStorePickerVisibleProperty,
-				new Binding($"{nameof(AssociatedViewModel)}.{nameof(IsStorePickerVisible)}",
+				new Binding($"{nameof(PricecheckerViewModel.AssociatedViewModel)}.{nameof(IsStorePickerVisible)}",
 					BindingMode.OneWayToSource));
 
 			SetBinding(ScanCodeCommandProperty,
-				new Binding($"{nameof(AssociatedViewModel)}.{nameof(ScanCodeCommand)}",
+				new Binding($"{nameof(PricecheckerViewModel.AssociatedViewModel)}.{nameof(ScanCodeCommand)}",
 					BindingMode.OneTime));
 
 			SetBinding(CheckPriceCommandProperty,
-				new Binding($"{nameof(AssociatedViewModel)}.{nameof(CheckPriceCommand)}",
+				new Binding($"{nameof(PricecheckerViewModel.AssociatedViewModel)}.{nameof(CheckPriceCommand)}",
 					BindingMode.OneTime));
 
 			SetBinding(IsCameraPermissionReceivedProperty,
-				new Binding($"{nameof(AssociatedViewModel)}.{nameof(IsCameraPermissionReceived)}",
+				new Binding($"{nameof(PricecheckerViewModel.AssociatedViewModel)}.{nameof(IsCameraPermissionReceived)}",
 					BindingMode.OneWay));
 
 			SizeChanged += View_SizeChanged;
-		}
-
-		private async void View_SizeChanged(object sender, EventArgs e)
-		{
-			// Builds the overlay children on every size change, so the tinted grid and store
-			// picker are added again each time the size changes.
-			base.OnSizeAllocated(Width, Height);
-
-			_tonedBackgroundGrid = new MotionActionGrid()
-				.BindBackgroundColor(DynamicTonnedBackgroundColorProperty);
-			_tonedBackgroundGrid.OnPress += TonedBackgroundVGrid_OnPress;
-
-			RootGrid.AddChildren(_tonedBackgroundGrid);
-
-			// ReSharper disable once IdentifierTypo
-			var selectStoreDraggableView = new DraggableView
-			{
-				Content = new StorePicker(),
-				SnapType = Enums.SnapType.Down,
-				BackgroundColor = Color.White,
-				StartCoordY = 0,
-				HandlerHeight = 1,
-				HandlerWidth = Width
-			};
-
-			RootGrid.AddChildren(selectStoreDraggableView);
-
-			if (selectStoreDraggableView.Content is StorePicker selectStorePicker)
-			{
-				selectStorePicker.OnSelected += StorePicker_OnSelected;
-			}
-
-			_selectStoreDraggableView = selectStoreDraggableView;
-
-			// Measures the description box's offset inside the scroll view, then moves
-			// DescriptionLayout to the back of the main grid at that same offset, so the scrolling
-			// card can slide over it.
-			var (x, y) = GetCoordRelToParent(DescriptionBoxView, MainScrollView);
-			MainContentGrid.Children.Insert(0, DescriptionLayout);
-			DescriptionLayout.Margin = new Thickness(0, y, 0, 0);
-			AbsoluteLayout.SetLayoutBounds(DescriptionLayout,
-				new Rectangle(0, 0, Width, DescriptionBoxView.Height));
-
-			// Unblocks IsCameraPermissionReceivedPropertyChanged. TrySetResult is used because
-			// later size changes would make SetResult throw.
-			_rootGridAddChildrenInitiallyTaskSource.TrySetResult(true);
 		}
 
 		private void TonedBackgroundVGrid_OnPress(object sender, EventArgs e)

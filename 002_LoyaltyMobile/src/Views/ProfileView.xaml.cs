@@ -82,10 +82,12 @@ namespace Loyalty.Mobile.Views
             SetDynamicResource(DynamicTonnedBackgroundColorProperty, "TonnedBackgroundColor");
             // Two-way, so closing a chooser from this view also writes false back to the view
             // model.
-            SetBinding(IsDatePickerVisibleProperty, "AssociatedViewModel.ChooseDateViewModel.IsVisible", BindingMode.TwoWay);
-            SetBinding(IsEnumPickerVisibleProperty, "AssociatedViewModel.ChooseEnumViewModel.IsVisible", BindingMode.TwoWay);
+            this.SetBinding(IsDatePickerVisibleProperty, "AssociatedViewModel.ChooseDateViewModel.IsVisible", BindingMode.TwoWay);
+            this.SetBinding(IsEnumPickerVisibleProperty, "AssociatedViewModel.ChooseEnumViewModel.IsVisible", BindingMode.TwoWay);
 
             InitializeComponent();
+            Resources.Add("EnumChooserDataTemplate", new DataTemplate(LoadDataTemplate));
+            Resources.Add("DateChooserDataTemplate", new DataTemplate(new gr { root = this, parentValues = new object[] { this } }.LoadDataTemplate));
             RootGrid.SizeChanged += RootGrid_SizeChanged;
         }
 

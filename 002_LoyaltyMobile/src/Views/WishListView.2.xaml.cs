@@ -2,8 +2,6 @@ using Loyalty.Mobile.Views.Actions;
 using Loyalty.Mobile.Views.Args;
 using Loyalty.Mobile.Views.CustomViews;
 using Loyalty.Mobile.Views.Selectors;
-using Shiny.Modules.LoyaltySystem.Client.Clients;
-using Shiny.Modules.LoyaltySystem.Client.Models;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -11,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class WishListView : DisposableView
     {
         /// <summary>

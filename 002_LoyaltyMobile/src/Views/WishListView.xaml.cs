@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 namespace Loyalty.Mobile.Views
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views/WishListView.xaml")]
 	public partial class WishListView : DisposableView
     {
         public static readonly BindableProperty GetItemCommandProperty =
