@@ -2,12 +2,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading;
 using System.Windows.Input;
-using Loyalty.Mobile.ExtendedAbstractions.Managers;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Resources;
 using Loyalty.Mobile.Services;
 using Loyalty.Mobile.Services.Abstract;
-using Loyalty.Mobile.Services.DTO;
 using Loyalty.Mobile.Services.DTOs;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.ViewModels.Args;
@@ -26,7 +24,7 @@ using Xamarin.Forms;
 
 namespace Loyalty.Mobile.ViewModels
 {
-    public class FeedbackViewModel : BindableBaseViewModel
+    public class FeedbackViewModel : BindableBaseViewModel, Abstractions.IFeedbackViewModel, Abstractions.ISupportContactPageViewModel
     {
         private readonly IViewNavigation _viewNavigation;
         private readonly IRemoteDataService _remoteDataService;
@@ -249,10 +247,10 @@ namespace Loyalty.Mobile.ViewModels
                                    // shows over the home screen.
                                    _viewNavigation.Navigate<HomeTabbedViewModel>();
 
-                                   await _viewNavigation.DisplayAlertAsync(header: AppResources.FeedbackSentTitle,
-                                                                    content: content,
-                                                                    cancelButtonCaption: null,
-                                                                    dismissButtonCaption: AppResources.Ok)
+                                   await _viewNavigation.DisplayAlertAsync(title: AppResources.FeedbackSentTitle,
+                                                                    message: content,
+                                                                    accept: null,
+                                                                    cancel: AppResources.Ok)
                                                  .ConfigureAwait(continueOnCapturedContext: false);
                                },
                                async x =>
@@ -266,10 +264,10 @@ namespace Loyalty.Mobile.ViewModels
                                    else
                                        content = AppResources.FeedbackFailSentHeaderMessage + ". " + AppResources.FeedbackFailSentDescriptionMessage;
 
-                                   await _viewNavigation.DisplayAlertAsync(header: AppResources.FeedbackSentTitle,
-                                                                    content: content,
-                                                                    cancelButtonCaption: null,
-                                                                    dismissButtonCaption: AppResources.Ok)
+                                   await _viewNavigation.DisplayAlertAsync(title: AppResources.FeedbackSentTitle,
+                                                                    message: content,
+                                                                    accept: null,
+                                                                    cancel: AppResources.Ok)
                                                  .ConfigureAwait(continueOnCapturedContext: false);
                                });
 

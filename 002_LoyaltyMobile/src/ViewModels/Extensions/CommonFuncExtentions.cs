@@ -8,30 +8,30 @@ namespace Loyalty.Mobile.ViewModels.Extensions
     /// </summary>
     public static class CommonFuncExtentions
     {
-        public static async Task<T> WithTryAsync<T>(this Func<Task<T>> func, Action<T> successAction, Action<Exception> alertAction)
+        public static async Task<T> WithTryAsync<T>(this Func<Task<T>> operation, Action<T> successHandler, Action<Exception> exceptionHandler)
         {
             T data = default(T);
             try
             {
-                // A null func makes await throw NullReferenceException, which is caught and passed
-                // to alertAction.
-                data = await func?.Invoke();
-                successAction?.Invoke(data);
+                // A null operation makes await throw NullReferenceException, which is caught and passed
+                // to exceptionHandler.
+                data = await operation?.Invoke();
+                successHandler?.Invoke(data);
             }
             catch (Exception e)
             {
-                alertAction?.Invoke(e);
+                exceptionHandler?.Invoke(e);
             }
             return data;
         }
 
-        public static async Task<T> WithTryAsync<T>(this Func<Task<T>> func, Func<T, Task> succesFunc, Action<Exception> alertAction, System.Threading.CancellationToken token)
+        public static async Task<T> WithTryAsync<T>(this Func<Task<T>> operation, Func<T, Task> successHandler, Action<Exception> exceptionHandler, System.Threading.CancellationToken token)
         {
             T data = default(T);
             try
             {
-                data = await func?.Invoke();
-                await succesFunc?.Invoke(data);
+                data = await operation?.Invoke();
+                await successHandler?.Invoke(data);
             }
             catch (Exception e)
             {
@@ -41,91 +41,91 @@ namespace Loyalty.Mobile.ViewModels.Extensions
                 {
                     return data;
                 }
-                alertAction?.Invoke(e);
+                exceptionHandler?.Invoke(e);
             }
             return data;
         }
 
-        public static async Task<T> WithTryAsync<T>(this Func<Task<T>> func, Func<T, Task> succesFunc, Func<Exception, Task> alertAction)
+        public static async Task<T> WithTryAsync<T>(this Func<Task<T>> operation, Func<T, Task> successHandler, Func<Exception, Task> exceptionHandler)
         {
             T data = default;
             try
             {
-                data = await func?.Invoke();
+                data = await operation?.Invoke();
                 // The success task is not awaited, so exceptions it throws later are not caught
                 // here.
-                succesFunc?.Invoke(data);
+                successHandler?.Invoke(data);
             }
             catch (Exception e)
             {
-                if(alertAction != null)
+                if(exceptionHandler != null)
                 {
-                    await alertAction.Invoke(e);
+                    await exceptionHandler.Invoke(e);
                 }
             }
             return data;
         }
 
         /// <summary>
-        /// Same as the overload above, but defaultValue is returned when the call fails.
+        /// Same as the overload above, but defaultResult is returned when the call fails.
         /// </summary>
-        public static async Task<T> WithTryAsync<T>(this Func<Task<T>> func, Func<T, Task> succesFunc, Func<Exception, Task> alertAction, T defaultValue)
+        public static async Task<T> WithTryAsync<T>(this Func<Task<T>> operation, Func<T, Task> successHandler, Func<Exception, Task> exceptionHandler, T defaultResult)
         {
-            T data = defaultValue;
+            T data = defaultResult;
             try
             {
-                data = await func?.Invoke();
-                succesFunc?.Invoke(data);
+                data = await operation?.Invoke();
+                successHandler?.Invoke(data);
             }
             catch (Exception e)
             {
-                if (alertAction != null)
+                if (exceptionHandler != null)
                 {
-                    await alertAction.Invoke(e);
+                    await exceptionHandler.Invoke(e);
                 }
             }
             return data;
         }
 
-        public static async Task WithTryAsync(this Func<Task> func, Action successAction, Action<Exception> alertAction)
+        public static async Task WithTryAsync(this Func<Task> operation, Action successHandler = null, Action<Exception> exceptionHandler = null)
         {
             try
             {
-                await func?.Invoke();
-                successAction?.Invoke();
+                await operation?.Invoke();
+                successHandler?.Invoke();
             }
             catch (Exception e)
             {
-                alertAction?.Invoke(e);
+                exceptionHandler?.Invoke(e);
             }
         }
 
-        public static async Task WithTryAsync(this Func<Task> func, Func<Task> successAction, Action<Exception> alertAction)
+        public static async Task WithTryAsync(this Func<Task> operation, Func<Task> successHandler, Action<Exception> exceptionHandler)
         {
             try
             {
-                await func?.Invoke();                
-                if (successAction != null)
+                await operation?.Invoke();                
+                if (successHandler != null)
                 {
                     // The success callback runs inside the try, so its failure also reaches
-                    // alertAction.
-                    await successAction?.Invoke();
+                    // exceptionHandler.
+                    await successHandler?.Invoke();
                 }
             }
             catch (Exception e)
             {
-                alertAction?.Invoke(e);
+                exceptionHandler?.Invoke(e);
             }
         }
 
         /// <summary>
-        /// Every exception is swallowed, including a null func.
+        /// Every exception is swallowed, including a null operation.
         /// </summary>
-        public static async Task WithTryAsync(this Func<Task> func)
+        public static async Task WithTryAsync(this Func<Task> operation)
         {
             try
             {
-                await func?.Invoke();
+                await operation?.Invoke();
             }
             catch
             { }
@@ -135,28 +135,28 @@ namespace Loyalty.Mobile.ViewModels.Extensions
         /// Returns default(T) on any exception, so a failure cannot be told apart from a default
         /// result.
         /// </summary>
-        public static T WithTry<T>(this Func<T> func)
+        public static T WithTry<T>(this Func<T> operation)
         {
             T data = default;
             try
             {
-                data = func.Invoke();
+                data = operation.Invoke();
             }
             catch
             { }
             return data;
         }
 
-        public static void WithTry(this Action action, Action successAction, Action<Exception> faultAction)
+        public static void WithTry(this Action action, Action successHandler = null, Action<Exception> exceptionHandler = null)
         {
             try
             {
                 action.Invoke();
-                successAction?.Invoke();
+                successHandler?.Invoke();
             }
             catch (Exception e)
             {
-                faultAction?.Invoke(e);
+                exceptionHandler?.Invoke(e);
             }
         }
     }

@@ -1,0 +1,9 @@
+namespace Loyalty.Mobile.ViewModels.Abstract
+{
+    /// <summary>
+    /// A bonus that came with a return.
+    /// </summary>
+    public interface IReturnBonus
+    {
+    }
+}
