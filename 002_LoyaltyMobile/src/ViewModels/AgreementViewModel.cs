@@ -1,11 +1,7 @@
-using Loyalty.Mobile.Converters;
 using Loyalty.Mobile.Helpers.Serializers;
-using Loyalty.Mobile.Monitors;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Resources;
 using Loyalty.Mobile.Services.Abstract;
-using Loyalty.Mobile.Services.Events;
-using Loyalty.Mobile.Validators;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.ViewModels.Builders;
 using Loyalty.Mobile.ViewModels.Extensions;

@@ -1,4 +1,3 @@
-using Loyalty.Mobile.Themes.CytusOne;
 using Loyalty.Mobile.ViewModels.Extensions;
 using Xamarin.Forms;
 

@@ -1,4 +1,3 @@
-using Loyalty.Mobile.Effects;
 using Loyalty.Mobile.Enums;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Resources;

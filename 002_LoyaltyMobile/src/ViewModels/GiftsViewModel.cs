@@ -5,7 +5,6 @@ namespace Loyalty.Mobile.ViewModels
     using Loyalty.Mobile.Providers;
     using Loyalty.Mobile.Services;
     using Loyalty.Mobile.Services.Abstract;
-    using Loyalty.Mobile.Services.Consrete;
     using Loyalty.Mobile.ViewModels.Abstract;
     using Loyalty.Mobile.ViewModels.Args;
     using Loyalty.Mobile.ViewModels.Extensions;

@@ -129,10 +129,10 @@ namespace Loyalty.Mobile.ViewModels
                     () => chapter.GetContent(pushData.Id),
                     data =>
                     {
-                        Title = data.Header;
+                        Title = data.Title;
                         Source = new HtmlWebViewSource
                         {
-                            Html = data.Content
+                            Html = data.Body
                         };
 
                         SetIsLoading(false);

@@ -1,4 +1,3 @@
-using Loyalty.Mobile.ViewModels.Media;
 
 namespace Loyalty.Mobile.ViewModels
 {

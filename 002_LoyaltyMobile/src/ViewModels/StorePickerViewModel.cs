@@ -237,7 +237,7 @@ namespace Loyalty.Mobile.ViewModels
             {
                 // CoordX is passed as latitude and CoordY as longitude. A store without
                 // coordinates throws here.
-                var distance = Location.CalculateDistance(new Location(x.CoordX.Value, x.CoordY.Value), location, DistanceUnits.Kilometers);
+                var distance = Location.CalculateDistance(new Location((double)x.CoordX.Value, (double)x.CoordY.Value), location, DistanceUnits.Kilometers);
 
                 if (!nearest.Distance.HasValue || distance < nearest.Distance)
                 {

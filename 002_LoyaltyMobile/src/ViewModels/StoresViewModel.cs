@@ -10,13 +10,13 @@ using Loyalty.Mobile.Resources;
 using Loyalty.Mobile.Services.Abstract;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.ViewModels.Args;
-using Loyalty.Mobile.ViewModels.Dependencies;
 using Loyalty.Mobile.ViewModels.Extensions;
 using Loyalty.Mobile.ViewModels.Stores;
 using Plugin.Settings.Abstractions;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using SelectedPositionChangedEventArgs = Loyalty.Mobile.ViewModels.Args.SelectedPositionChangedEventArgs;
 
 namespace Loyalty.Mobile.ViewModels
 {
@@ -606,7 +606,7 @@ namespace Loyalty.Mobile.ViewModels
             
             // Location takes latitude then longitude, so CoordX is used as latitude and CoordY as
             // longitude.
-            var location = new Location(storeViewModel.CoordX.Value, storeViewModel.CoordY.Value);
+            var location = new Location((double)storeViewModel.CoordX.Value, (double)storeViewModel.CoordY.Value);
             var optionsMap = new MapLaunchOptions()
             {
                 Name = storeViewModel.Address, NavigationMode = NavigationMode.Driving

@@ -35,6 +35,8 @@ namespace Loyalty.Mobile.ViewModels.Abstract
 
         public ICommand GoBackCommand { get; }
 
+        public virtual bool IsPullToRefreshEnabled { get; }
+
         private WebViewSource _source;
         public WebViewSource Source
         {

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
-using Loyalty.Mobile.Models.DTO;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Resources;
 using Loyalty.Mobile.ViewModels.Abstract;

@@ -102,7 +102,7 @@ namespace Loyalty.Mobile.ViewModels.CardActivities
 
         private Task GoBackCommandHandlerAsync(object obj)
         {
-            return _viewNavigation.BackwardAsync(explicitTimes: 1);
+            return _viewNavigation.BackwardAsync(backwardStepCount: 1);
         }
 
         protected override Task CommandHandlerAsync(object obj)

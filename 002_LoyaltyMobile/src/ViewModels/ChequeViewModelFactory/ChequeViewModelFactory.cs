@@ -4,7 +4,6 @@ using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Services.Abstract;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.ViewModels.Buys;
-using Loyalty.Mobile.ViewModels.Factories;
 using Loyalty.Mobile.Views.Infrastructure;
 
 namespace Loyalty.Mobile.ViewModels.ChequeViewModelFactory

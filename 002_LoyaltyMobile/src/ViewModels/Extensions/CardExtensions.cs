@@ -1,4 +1,3 @@
-using Loyalty.Mobile.ViewModels.Profile.Cards;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,5 +1,4 @@
 using Loyalty.Mobile.Resources;
-using Loyalty.Mobile.ViewModels.Common;
 using Loyalty.Mobile.Views.Infrastructure;
 using System;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using Loyalty.Mobile.Resources;
 using Loyalty.Mobile.Services.Abstract;
-using Loyalty.Mobile.ViewModels.Common;
 using Loyalty.Mobile.ViewModels.TabbedViewModels;
 using Loyalty.Mobile.Views.Infrastructure;
 using System;

@@ -3,7 +3,6 @@ using Loyalty.Mobile.Enums;
 using Loyalty.Mobile.Services.Abstract;
 using Loyalty.Mobile.Services.DTOs;
 using Newtonsoft.Json;
-using Loyalty.Mobile.ViewModels.StoreListTabbedViewModels;
 using Loyalty.Mobile.Views.Infrastructure;
 using Loyalty.Mobile.Services;
 

@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Loyalty.Mobile.ViewModels.StoreListTabbedViewModels;
 using Loyalty.Mobile.Views.Infrastructure;
 
 namespace Loyalty.Mobile.ViewModels.Profile

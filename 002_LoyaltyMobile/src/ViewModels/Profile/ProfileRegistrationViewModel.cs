@@ -201,13 +201,13 @@ namespace Loyalty.Mobile.ViewModels.Profile
                     }
                     else if (_virtualCardBindingActivityEnabled)
                     {
-                        _viewNavigation
-                            .Navigate<CardActivityRegistrationViewModel>()
+                        ((CardActivityRegistrationViewModel)_viewNavigation
+                            .Navigate<CardActivityRegistrationViewModel>())
                             .InitLoyaltyCredentials(dto.LoyaltyToken);
                     }
                     else
                     {
-                        _viewNavigation
+                        ((PhysicalCardRegistrationViewModel)_viewNavigation
                             .Navigate<PhysicalCardRegistrationViewModel>(obj =>
                             {
                                 if (obj is PhysicalCardRegistrationViewModel viewModel)
@@ -217,7 +217,7 @@ namespace Loyalty.Mobile.ViewModels.Profile
                                     viewModel.BackButtonCanExecute = false;
                                 }
                                 return Task.CompletedTask;
-                            })
+                            }))
                             .InitLoyaltyCredentials(dto.LoyaltyToken);
                     }
                 }, ex =>

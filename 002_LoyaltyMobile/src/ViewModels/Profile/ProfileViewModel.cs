@@ -3,14 +3,12 @@ using Loyalty.Mobile.Enums;
 using Loyalty.Mobile.Exceptions;
 using Loyalty.Mobile.Extensions;
 using Loyalty.Mobile.Infrastructure.Autofac;
-using Loyalty.Mobile.Managers;
 using Loyalty.Mobile.Models;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Resources;
 using Loyalty.Mobile.Services;
 using Loyalty.Mobile.Services.Abstract;
 using Loyalty.Mobile.Services.DTOs;
-using Loyalty.Mobile.Services.Mocking;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.ViewModels.Args;
 using Loyalty.Mobile.ViewModels.Extensions;
@@ -24,7 +22,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using CustomerModel = Loyalty.Mobile.Models.Customer;
 
 namespace Loyalty.Mobile.ViewModels.Profile
 {

@@ -8,6 +8,7 @@ using Plugin.Connectivity.Abstractions;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.ViewModels.Args;
 using Xamarin.Forms;
+using SelectedPositionChangedEventArgs = Loyalty.Mobile.ViewModels.Args.SelectedPositionChangedEventArgs;
 
 namespace Loyalty.Mobile.ViewModels.Stores
 {

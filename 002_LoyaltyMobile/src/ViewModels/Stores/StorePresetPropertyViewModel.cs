@@ -1,4 +1,3 @@
-using Loyalty.Mobile.Converters;
 using Loyalty.Mobile.Enums;
 using Newtonsoft.Json;
 using SQLite;

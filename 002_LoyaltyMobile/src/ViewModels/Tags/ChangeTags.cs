@@ -44,7 +44,7 @@ namespace Loyalty.Mobile.ViewModels.Tags
             return viewSource;
         }
 
-        public static HtmlWebViewSource HtmlWebViewNotificationClearStyleOfDivImg(WebViewSource webViewSource)
+        public static HtmlWebViewSource HtmlWebViewNotificationClearStyleOfDivImg(this WebViewSource webViewSource)
         {
             if (!(webViewSource is HtmlWebViewSource viewSource))
                 return default;
@@ -70,7 +70,7 @@ namespace Loyalty.Mobile.ViewModels.Tags
             return viewSource;
         }
 
-        public static HtmlWebViewSource HtmlWebViewGiftsClearStyleOfDivImg(WebViewSource webViewSource)
+        public static HtmlWebViewSource HtmlWebViewGiftsClearStyleOfDivImg(this WebViewSource webViewSource)
         {
             if (!(webViewSource is HtmlWebViewSource viewSource))
                 return default;
