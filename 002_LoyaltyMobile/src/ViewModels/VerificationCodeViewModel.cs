@@ -129,7 +129,7 @@ namespace Loyalty.Mobile.ViewModels
             }
 
             IsLoading = true;
-            await WithTryAsync(() => ConfirmationCodeInfo.RemoteDataService.CheckPhoneNumber(ConfirmationCodeInfo.PhoneNumber, _buildInfoService.GetVersion(), CustomerProvider.ApplicationId, CancellationToken.None),
+            await Extensions.CommonFuncExtentions.WithTryAsync(() => ConfirmationCodeInfo.RemoteDataService.CheckPhoneNumber(ConfirmationCodeInfo.PhoneNumber, _buildInfoService.GetVersion(), CustomerProvider.ApplicationId, CancellationToken.None),
             dto =>
             {
                 _onConnectedDelayFunc = null;
@@ -181,7 +181,7 @@ namespace Loyalty.Mobile.ViewModels
                 }
                 IsCodeVerificationProcess = true;
 
-                await WithTryAsync(() => ConfirmationCodeInfo.RemoteDataService.CheckVerificationCode(ConfirmationCodeInfo.PhoneNumber, code, _buildInfoService.GetVersion(), CustomerProvider.ApplicationId, CancellationToken.None),
+                await Extensions.CommonFuncExtentions.WithTryAsync(() => ConfirmationCodeInfo.RemoteDataService.CheckVerificationCode(ConfirmationCodeInfo.PhoneNumber, code, _buildInfoService.GetVersion(), CustomerProvider.ApplicationId, CancellationToken.None),
                 async dto =>
                 {
                     if (dto == null)

@@ -131,7 +131,7 @@ namespace Loyalty.Mobile.ViewModels.CardActivities
 
             // The token may be null when the credentials provider is not a loyalty provider.
             var token = await GetTokenAsync();
-            await this.WithTryAsync(
+            await Extensions.CommonFuncExtentions.WithTryAsync(
                 () => _remoteDataService.
                     CheckPhysicalCardVerificationValueAsync(
                         CardNumber,

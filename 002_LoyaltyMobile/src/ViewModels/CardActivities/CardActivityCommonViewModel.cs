@@ -153,7 +153,7 @@ namespace Loyalty.Mobile.ViewModels.CardActivities
 
             SetIsLoading(true);
             bool shouldContinue = false;
-            await this.WithTryAsync(
+            await Extensions.CommonFuncExtentions.WithTryAsync(
                 requestFunc,
                 async verification =>
                 {
