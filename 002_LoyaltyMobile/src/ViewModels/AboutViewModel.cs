@@ -134,7 +134,7 @@ namespace Loyalty.Mobile.ViewModels
 
             // Source is set through the callback. A null or empty result shows the info splash
             // instead of the page.
-            if (string.IsNullOrEmpty(await new Func<Task<string>>(() => _remoteDataService.GetAboutLoyaltyProgramm(_credentialsProvider.Url, token, CustomerProvider.ApplicationId)).WithTryAsync(html => Source = new HtmlWebViewSource() { Html = html })))
+            if (string.IsNullOrEmpty(await new Func<Task<string>>(() => _remoteDataService.GetAboutLoyaltyProgramm(_credentialsProvider.Url, token, CustomerProvider.ApplicationId)).WithTryAsync(html => Source = new HtmlWebViewSource() { Html = html }, null)))
             {
                 SetSplash(AppResources.AboutSplashHeader, AppResources.AboutSplashDescription);
             }

@@ -1,4 +1,4 @@
-using Loyalty.Mobile.Helpers.Serializers;
+using Loyalty.Mobile.Converters;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Resources;
 using Loyalty.Mobile.Services.Abstract;

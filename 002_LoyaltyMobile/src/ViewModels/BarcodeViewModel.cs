@@ -179,7 +179,7 @@ namespace Loyalty.Mobile.ViewModels
             }
 
                 // Raised to maximum, and restored from _normalBrightness on sleep and reset.
-                _brightnessService.SetBrightness(brightness: 1f);
+                _brightnessService.SetBrightness(brightness: 1f, keepScreenOn: false);
 
             _isScreenHighlighted = true;
 
@@ -207,7 +207,7 @@ namespace Loyalty.Mobile.ViewModels
             await Task.Delay(100);
 
             // Brightness is set to maximum again after returning from the background.
-            _brightnessService.SetBrightness(brightness: 1f);
+            _brightnessService.SetBrightness(brightness: 1f, keepScreenOn: false);
 
             _isScreenHighlighted = true;
         }
@@ -216,7 +216,7 @@ namespace Loyalty.Mobile.ViewModels
         {
             // Puts back the brightness captured at construction while the app is in the
             // background.
-            _brightnessService.SetBrightness(brightness: _normalBrightness);
+            _brightnessService.SetBrightness(brightness: _normalBrightness, keepScreenOn: false);
         }
 
         protected void Unsubscribe()
@@ -232,7 +232,7 @@ namespace Loyalty.Mobile.ViewModels
         public virtual Task ResetAsync()
         {
             _orientationService.SetPortrait();
-            _brightnessService.SetBrightness(brightness: _normalBrightness);
+            _brightnessService.SetBrightness(brightness: _normalBrightness, keepScreenOn: false);
 
             Unsubscribe();
 

@@ -11,7 +11,6 @@ using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.ViewModels.Extensions;
 using Loyalty.Mobile.ViewModels.Models;
-using Loyalty.Mobile.Infrastructure.Extensions;
 using Loyalty.Mobile.Services.Abstract;
 using Loyalty.Mobile.Services;
 using Loyalty.Mobile.Views.Infrastructure;
@@ -314,7 +313,7 @@ namespace Loyalty.Mobile.ViewModels
 
             SetIsLoading(true);
 
-            await (() => remote.CheckPhoneNumber(phoneNumber, _buildInfoService.GetVersion(),
+            await new Func<Task<VerificationCodeDTO>>(() => remote.CheckPhoneNumber(phoneNumber, _buildInfoService.GetVersion(),
                     CustomerProvider.ApplicationId))
                 .WithTryAsync(async dto =>
                 {

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Loyalty.Mobile.Exceptions;
 using Loyalty.Mobile.Infrastructure;
 using Loyalty.Mobile.Infrastructure.Autofac;
-using Loyalty.Mobile.Infrastructure.Extensions;
 using Loyalty.Mobile.Models;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Services.Abstract;
@@ -314,7 +313,7 @@ namespace Loyalty.Mobile.ViewModels
         /// Visibility changes on an item re-filter the optional tabs, so the visible set follows
         /// the IsVisible state.
         /// </summary>
-        private void Item_OnVisibilityChanged(object sender, EventArgs e) => this.OptionalItems.Filter();
+        private void Item_OnVisibilityChanged(object sender, EventArgs e) => this.OptionalItems.Filter(null);
 
         private void HomeViewModel_OnNavigation(object sender, EventArgs e)
         {

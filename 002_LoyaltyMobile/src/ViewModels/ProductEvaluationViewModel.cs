@@ -1,5 +1,4 @@
 using Loyalty.Mobile.Services.Abstract;
-using Loyalty.Mobile.Services.DTOs.BuyDTOs;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.ViewModels.Args;
 using Loyalty.Mobile.ViewModels.Buys;

@@ -129,10 +129,10 @@ namespace Loyalty.Mobile.ViewModels
                     () => chapter.GetContent(pushData.Id),
                     data =>
                     {
-                        Title = data.Title;
+                        Title = data.Header;
                         Source = new HtmlWebViewSource
                         {
-                            Html = data.Body
+                            Html = data.Content
                         };
 
                         SetIsLoading(false);

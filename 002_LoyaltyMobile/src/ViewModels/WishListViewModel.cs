@@ -145,7 +145,7 @@ namespace Loyalty.Mobile.ViewModels
             // The Id arrives later and, because of ConfigureAwait(false), may be set off the UI
             // thread. Rows ordered by Id in GetNewIndex rely on it.
             newItem.Id = await saveWish
-                .WithTryAsync()
+                .WithTryAsync((Action<long>)null, null)
                 .ConfigureAwait(false);
         }
 

@@ -9,6 +9,6 @@ namespace Loyalty.Mobile.Services.Abstract
     {
         string Chapter { get; }
 
-        Task<(string Title, string Body)> GetContent(long id);
+        Task<(string, string)> GetContent(long id);
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Loyalty.Mobile.Common.Extensions;
 using System.Threading.Tasks;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.Resources;

@@ -70,12 +70,12 @@ namespace Loyalty.Mobile.ViewModels.CardActivities
             // Only visible activities are shown, kept in source-list order and matched by Title;
             // visibility handlers are attached and detached as items enter and leave.
             CardActivities.Set(
-                source: activities,
-                predicate: x => x.IsVisible,
-                comparer: (one, another) => one.Title.Equals(another.Title),
-                isAfter: (adding, existing) => activities.IndexOf(adding) > activities.IndexOf(existing),
-                onAdding: adding => adding.VisibilityChanged += PropertyVisibilityChanged,
-                onDeleting: deleting => deleting.VisibilityChanged -= PropertyVisibilityChanged);
+                sourceCollection: activities,
+                filterPredicate: x => x.IsVisible,
+                identityPredicate: (one, another) => one.Title.Equals(another.Title),
+                orderingingPredicate: (adding, existing) => activities.IndexOf(adding) > activities.IndexOf(existing),
+                addingItemAction: adding => adding.VisibilityChanged += PropertyVisibilityChanged,
+                deletingItemAction: deleting => deleting.VisibilityChanged -= PropertyVisibilityChanged);
 
             UpdateIsVisible();
         }
@@ -202,7 +202,7 @@ namespace Loyalty.Mobile.ViewModels.CardActivities
 
         private void PropertyVisibilityChanged(object sender, EventArgs e)
         {
-            CardActivities.Filter();
+            CardActivities.Filter(null);
             UpdateIsVisible();
         }
 

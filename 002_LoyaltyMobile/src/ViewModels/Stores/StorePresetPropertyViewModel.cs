@@ -1,3 +1,4 @@
+using Loyalty.Mobile.Converters;
 using Loyalty.Mobile.Enums;
 using Newtonsoft.Json;
 using SQLite;

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using Loyalty.Mobile.Services.DTOs.Stores;
 using Loyalty.Mobile.ViewModels.Abstract;
 
 namespace Loyalty.Mobile.ViewModels.Stores
