@@ -55,11 +55,11 @@ namespace Loyalty.Mobile.ViewModels
                 if (value is null || !SetProperty(ref _selectedChapter, value))
                     return;
                 value.OnSelected();
-                // Months show what the chapter already holds; the rest loads as the list asks.
-                foreach (var month in BuysHistory)
-                    month.SetTransactions(value.GetExisting(month.DateTime), false);
+                // Months already opened show what the new chapter holds for them.
+                foreach (var month in BuysHistory.Where(x => x.IsTouched).ToList())
+                    ShowMonthAsync(month).SuppressWarning();
                 if (FilterType == FilterType.Range)
-                    Command.Execute(null);
+                    LoadRangeAsync(true).SuppressWarning();
             }
         }
 
@@ -131,12 +131,12 @@ namespace Loyalty.Mobile.ViewModels
         }
 
         /// <summary>
-        /// Selects the first chapter, which loads the current month.
+        /// Selects the first chapter and shows the current month.
         /// </summary>
         public async Task InitializeAsync()
         {
             SelectedChapter = Chapters.First();
-            await GetNextGroupAsync(BuysHistory.Last().DateTime).ConfigureAwait(false);
+            await ShowMonthAsync(BuysHistory.Last()).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -151,14 +151,20 @@ namespace Loyalty.Mobile.ViewModels
         {
             await ForcedMonthlyRefreshAsync().ConfigureAwait(false);
             if (FilterType == FilterType.Range)
-                await CommandHandlerAsync(null).ConfigureAwait(false);
+                await LoadRangeAsync(true).ConfigureAwait(false);
         }
 
         /// <summary>
-        /// Applies the chosen range the first time, and then loads its next group each time the
-        /// range list asks for more.
+        /// From the open range panel it applies the range; from the range list it loads the
+        /// range's next group.
         /// </summary>
-        protected override async Task CommandHandlerAsync(object parameter)
+        protected override Task CommandHandlerAsync(object parameter) =>
+            LoadRangeAsync(IsDateRangeVisible || FilterType != FilterType.Range);
+
+        /// <summary>
+        /// A fresh range starts with the period report where the chapter makes reports.
+        /// </summary>
+        private async Task LoadRangeAsync(bool fromStart)
         {
             var chapter = SelectedChapter;
             if (chapter is null || RangeTransactionsLoading)
@@ -168,7 +174,7 @@ namespace Loyalty.Mobile.ViewModels
             RangeTransactionsLoading = true;
             try
             {
-                if (FilterType != FilterType.Range || parameter is null)
+                if (fromStart)
                 {
                     IsDateRangeVisible = false;
                     FilterType = FilterType.Range;
@@ -182,14 +188,14 @@ namespace Loyalty.Mobile.ViewModels
                 _rangeGroupsLoaded++;
                 items.ForEach(RangeTransactions.Add);
                 RangeTransactionsCount += items.Count;
-                IsSplashVisible = RangeTransactionsCount == 0;
             }
             catch (Exception)
             {
-                IsSplashVisible = RangeTransactionsCount == 0;
+                // A failed load keeps what is already shown; an empty range shows its splash.
             }
             finally
             {
+                IsSplashVisible = RangeTransactionsCount == 0;
                 RangeTransactionsLoading = false;
             }
         }
@@ -255,6 +261,29 @@ namespace Loyalty.Mobile.ViewModels
             {
                 await month.TryUnsetIsLoadingAsync().ConfigureAwait(false);
             }
+        }
+
+        /// <summary>
+        /// A month the chapter has loaded is shown from what it holds, after the month's report;
+        /// any other month loads its first group.
+        /// </summary>
+        private async Task ShowMonthAsync(BuysHistoryItemViewModel month)
+        {
+            var chapter = SelectedChapter;
+            month.IsSplashVisible = false;
+            if (!chapter.IsRequested(month.DateTime))
+            {
+                month.SetTransactions(new List<ITransactionItem>(), false);
+                await GetNextGroupAsync(month.DateTime).ConfigureAwait(false);
+                return;
+            }
+            var items = chapter.GetExisting(month.DateTime).ToList();
+            if (items.Any() && chapter.ReportEnabled)
+            {
+                var (from, to) = month.DateTime.GetMonthRange();
+                items.Insert(0, await chapter.GetReportAsync(from, to, true, CancellationToken.None).ConfigureAwait(false));
+            }
+            month.SetTransactions(items, true);
         }
 
         private async Task ForcedMonthlyRefreshAsync()
