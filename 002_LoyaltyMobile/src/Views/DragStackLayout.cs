@@ -4,6 +4,7 @@ namespace Loyalty.Mobile.Views
     using Xamarin.Forms;
     using Loyalty.Mobile.Views.Abstract;
     using Loyalty.Mobile.Views.Args;
+    using DragEventArgs = Loyalty.Mobile.Views.Args.DragEventArgs;
 
     /// <summary>
     /// Reports drags and swipes via the IMotionEventAction callbacks; a swipe is raised when the

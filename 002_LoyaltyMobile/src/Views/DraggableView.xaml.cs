@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Loyalty.Mobile.Views.Args;
+using DragEventArgs = Loyalty.Mobile.Views.Args.DragEventArgs;
 using Loyalty.Mobile.Views.Enums;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;

@@ -29,7 +29,7 @@ namespace Loyalty.Mobile.Views.Infrastructure
         /// <summary>
         /// Goes back by the given number of steps.
         /// </summary>
-        Task<Object> BackwardAsync(int backwardStepCount);
+        Task<Object> BackwardAsync(int backwardStepCount = 1);
 
         void DisplayAlert(String title, String message, String button);
         /// <summary>

@@ -1,0 +1,9 @@
+using System;
+
+namespace Loyalty.Mobile.Views.Args
+{
+    public class ObjectSelectedEventArgs : EventArgs
+    {
+        public object Selected { get; set; }
+    }
+}

@@ -1,0 +1,67 @@
+using Loyalty.Mobile.Providers;
+using Xamarin.Forms;
+
+namespace Loyalty.Mobile.Views
+{
+    /// <summary>
+    /// A busy overlay: a running indicator in the customer's color over the page background (or
+    /// over nothing when IsBackgroundVisible is false). It starts hidden; the page's triggers show it.
+    /// </summary>
+    public class ModerActivityIndicatorView : DisposableView
+    {
+        public static readonly BindableProperty CustomerProviderProperty = BindableProperty.Create(
+            nameof(CustomerProvider), typeof(ICustomerProvider), typeof(ModerActivityIndicatorView), null,
+            propertyChanged: (bindable, oldValue, newValue) =>
+            {
+                if (newValue is ICustomerProvider provider)
+                    ((ModerActivityIndicatorView)bindable)._indicator.Color = provider.ActivityIndicatorColor;
+            });
+        public static readonly BindableProperty IsBackgroundVisibleProperty = BindableProperty.Create(
+            nameof(IsBackgroundVisible), typeof(bool), typeof(ModerActivityIndicatorView), true,
+            propertyChanged: (bindable, oldValue, newValue) => ((ModerActivityIndicatorView)bindable).ApplyBackground());
+
+        private readonly ActivityIndicator _indicator = new ActivityIndicator
+        {
+            IsRunning = true,
+            HorizontalOptions = LayoutOptions.Center,
+            VerticalOptions = LayoutOptions.Center
+        };
+        private readonly Grid _background = new Grid();
+
+        public ICustomerProvider CustomerProvider
+        {
+            get => (ICustomerProvider)GetValue(CustomerProviderProperty);
+            set => SetValue(CustomerProviderProperty, value);
+        }
+
+        public bool IsBackgroundVisible
+        {
+            get => (bool)GetValue(IsBackgroundVisibleProperty);
+            set => SetValue(IsBackgroundVisibleProperty, value);
+        }
+
+        public ModerActivityIndicatorView()
+        {
+            IsVisible = false;
+            Opacity = 0.0;
+            _background.Children.Add(_indicator);
+            Content = _background;
+            ApplyBackground();
+        }
+
+        private void ApplyBackground()
+        {
+            if (IsBackgroundVisible)
+                _background.SetDynamicResource(BackgroundColorProperty, "BackgroundColor");
+            else
+                _background.BackgroundColor = Color.Transparent;
+        }
+
+        public override void Dispose()
+        {
+            RemoveBinding(CustomerProviderProperty);
+            RemoveBinding(IsBackgroundVisibleProperty);
+            base.Dispose();
+        }
+    }
+}
