@@ -100,7 +100,7 @@ namespace Loyalty.Mobile.Views
         {
             var viewModel = e.ViewModel ?? ServiceProvider.Instance.Resolve(e.ViewModelType);
             e.ViewModel = viewModel;
-            e.PrepareViewTask = Device.InvokeOnMainThreadAsync(async () =>
+            e.PrepareViewTask = OnMainThread(async () =>
             {
                 await WaitUiAsync();
                 HandleNavigationCommand?.Execute(viewModel);
@@ -119,7 +119,7 @@ namespace Loyalty.Mobile.Views
         {
             var viewModel = e.View != null ? e.ViewModel : e.ViewModel ?? ServiceProvider.Instance.Resolve(e.ViewModelType);
             e.ViewModel = viewModel;
-            e.PrepareViewTask = Device.InvokeOnMainThreadAsync(async () =>
+            e.PrepareViewTask = OnMainThread(async () =>
             {
                 await WaitUiAsync();
                 var view = e.View ?? CreateView(viewModel);
@@ -142,8 +142,12 @@ namespace Loyalty.Mobile.Views
         /// </summary>
         private void Navigation_OnBackward(object sender, ViewNavigationBackwardEventArgs e)
         {
-            RemoveLayers(Math.Min(e.BackwardStepCount, _layers.Children.Count - 1));
-            e.ViewModel = TopViewModel;
+            e.PrepareViewTask = OnMainThread(() =>
+            {
+                RemoveLayers(Math.Min(e.BackwardStepCount, _layers.Children.Count - 1));
+                e.ViewModel = TopViewModel;
+                return Task.CompletedTask;
+            });
         }
 
         private async void Navigation_OnDisplayAlert(object sender, ViewNavigationAlertEventArgs e)
@@ -161,6 +165,12 @@ namespace Loyalty.Mobile.Views
                 e.ResultTaskCompletion.TrySetResult(await MainPage.DisplayAlert(e.Title, e.Message, e.Accept, e.Cancel));
             }
         }
+
+        /// <summary>
+        /// Navigation may be asked for from any thread; the views change on the main one.
+        /// </summary>
+        private static Task OnMainThread(Func<Task> action)
+            => Device.IsInvokeRequired ? Device.InvokeOnMainThreadAsync(action) : action();
 
         private object TopViewModel => _layers.Children.LastOrDefault()?.BindingContext ?? CurrentContent;
 
