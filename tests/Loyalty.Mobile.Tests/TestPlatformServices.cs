@@ -15,11 +15,13 @@ namespace Loyalty.Mobile.Tests
     /// </summary>
     internal class TestPlatformServices : IPlatformServices
     {
-        public static void Install()
+        private static readonly Lazy<bool> Installed = new Lazy<bool>(() =>
         {
-            if (Device.PlatformServices == null)
-                Device.PlatformServices = new TestPlatformServices();
-        }
+            Device.PlatformServices = new TestPlatformServices();
+            return true;
+        });
+
+        public static void Install() => _ = Installed.Value;
 
         public bool IsInvokeRequired => false;
         public string RuntimePlatform => Device.Android;

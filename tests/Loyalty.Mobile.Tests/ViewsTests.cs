@@ -159,7 +159,6 @@ namespace Loyalty.Mobile.Tests
         [Fact]
         public async Task VisibilityActionShowsTheSourceStateThenTheTargetAfterTheDelay()
         {
-            TestPlatformServices.Install();
             var label = new Label { IsVisible = false };
             Fire(label, new VisibilityAction { SourceVisibility = true, TargetVisibility = false, Delay = 100 });
 
