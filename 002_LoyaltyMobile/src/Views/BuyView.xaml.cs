@@ -147,7 +147,7 @@ namespace Loyalty.Mobile.Views
                 thisView._tonedBackgroundGrid.IsVisible = true;
                 // Fade the background in from 0 to 0.5 opacity over 250 ms. It is made visible
                 // first so the fade can be seen.
-                thisView._tonedBackgroundGrid.ShiftOpacityTo(0, .5, 1, finished: x => thisView._tonedBackgroundGrid.Opacity = x, duration: 250, finishedPart: () =>
+                thisView._tonedBackgroundGrid.ShiftOpacityTo(0, .5, 1, setter: x => thisView._tonedBackgroundGrid.Opacity = x, length: 250, finished: () =>
                 {
                     // Move the activity indicator to the end of RootGrid's children so it draws
                     // above the dimmed background. If it is already last, nothing is moved.
@@ -164,7 +164,7 @@ namespace Loyalty.Mobile.Views
 
             // Fade out from 0.5 to 0, and hide the grid only once the fade has finished so taps
             // don't reach it afterwards.
-            thisView._tonedBackgroundGrid.ShiftOpacityTo(.5, 0, 1, finished: x => thisView._tonedBackgroundGrid.Opacity = x, duration: 250, finishedPart: () =>
+            thisView._tonedBackgroundGrid.ShiftOpacityTo(.5, 0, 1, setter: x => thisView._tonedBackgroundGrid.Opacity = x, length: 250, finished: () =>
             {
                 thisView._tonedBackgroundGrid.IsVisible = false;
             });
@@ -218,8 +218,8 @@ namespace Loyalty.Mobile.Views
                 // Slide the evaluator down by its own height minus the picker's measured height,
                 // then hide it. For example, a 600 evaluator and a 200 picker with SnapType.Down
                 // move to TranslationY 400.
-                thisView._productEvaluator.ShiftTranslationTo(thisView._productEvaluator.TranslationY, reqY * (thisView._productEvaluator.Height - measure.Request.Height), x => thisView._productEvaluator.TranslationY = x, duration: 250,
-                    finishedPart: (d, b) =>
+                thisView._productEvaluator.ShiftTranslationTo(thisView._productEvaluator.TranslationY, reqY * (thisView._productEvaluator.Height - measure.Request.Height), x => thisView._productEvaluator.TranslationY = x, length: 250,
+                    finished: (d, b) =>
                     {
                         thisView._productEvaluator.IsVisible = false;
                     });
@@ -235,7 +235,7 @@ namespace Loyalty.Mobile.Views
                 // picker 200 high at TranslationY 0 in a 600 evaluator starts the slide at 400 and
                 // ends at reqY * 2.
                 var translationY = thisView._reasonPicker.Height - (reqY * thisView._reasonPicker.TranslationY);
-                thisView._productEvaluator.ShiftTranslationTo(reqY * (thisView._productEvaluator.Height - translationY), reqY * 2, x => thisView._productEvaluator.TranslationY = x, duration: 250);
+                thisView._productEvaluator.ShiftTranslationTo(reqY * (thisView._productEvaluator.Height - translationY), reqY * 2, x => thisView._productEvaluator.TranslationY = x, length: 250);
             }
         }
 
@@ -293,9 +293,9 @@ namespace Loyalty.Mobile.Views
                 // 100 ms.
                 reasonStackLayout.IsVisible = true;
 
-                reasonStackLayout.ShiftHeightTo(sourceHeight, targetHeight, x => reasonStackLayout.HeightRequest = x, duration: firstAnimationDuration, finishedPart: (d, b) =>
+                reasonStackLayout.ShiftHeightTo(sourceHeight, targetHeight, x => reasonStackLayout.HeightRequest = x, length: firstAnimationDuration, finished: (d, b) =>
                 {
-                    reasonStackLayout.ShiftOpacityTo(sourceOpacity, targetOpacity, 1, x => reasonStackLayout.Opacity = x, duration: secondAnimationDuration);
+                    reasonStackLayout.ShiftOpacityTo(sourceOpacity, targetOpacity, 1, x => reasonStackLayout.Opacity = x, length: secondAnimationDuration);
                 });
 
                 return;
@@ -308,8 +308,8 @@ namespace Loyalty.Mobile.Views
 
             // Collapsing runs in the reverse order. It fades out over 300 ms, shrinks from the
             // current height to 0 over 100 ms, and then hides the layout.
-            reasonStackLayout.ShiftOpacityTo(sourceOpacityX, targetOpacityX, 1, x => reasonStackLayout.Opacity = x, duration: firstAnimationDuration, finishedPart: () => 
-                reasonStackLayout.ShiftHeightTo(sourceHeightX, targetHeightX, x => reasonStackLayout.HeightRequest = x, duration: secondAnimationDuration, finishedPart: (d, b) =>
+            reasonStackLayout.ShiftOpacityTo(sourceOpacityX, targetOpacityX, 1, x => reasonStackLayout.Opacity = x, length: firstAnimationDuration, finished: () => 
+                reasonStackLayout.ShiftHeightTo(sourceHeightX, targetHeightX, x => reasonStackLayout.HeightRequest = x, length: secondAnimationDuration, finished: (d, b) =>
                 {
                     reasonStackLayout.IsVisible = false;
                 }));

@@ -132,8 +132,8 @@ namespace Loyalty.Mobile.Views
                 instance.PermissionsStackLayout.ShiftOpacityTo(
                     1.0,
                     0,
-                    opacity: opacity => instance.PermissionsStackLayout.Opacity = opacity,
-                    complete: () =>
+                    factor: 1, setter: opacity => instance.PermissionsStackLayout.Opacity = opacity,
+                    finished: () =>
                     {
                         instance.PermissionsStackLayout.IsVisible = false;
                         instance.Map.IsShowingUser = false;
@@ -151,8 +151,8 @@ namespace Loyalty.Mobile.Views
                 instance.PermissionsStackLayout.ShiftOpacityTo(
                     0,
                     1.0,
-                    opacity: opacity => instance.PermissionsStackLayout.Opacity = opacity,
-                    complete: () => instance.Map.IsShowingUser = boolNewValue);
+                    factor: 1, setter: opacity => instance.PermissionsStackLayout.Opacity = opacity,
+                    finished: () => instance.Map.IsShowingUser = boolNewValue);
             }
             else
             {
@@ -172,8 +172,8 @@ namespace Loyalty.Mobile.Views
                 instance.PermissionsStackLayout.ShiftOpacityTo(
                     startOpacity,
                     endOpacity,
-                    opacity: opacity => instance.PermissionsStackLayout.Opacity = opacity,
-                    complete: () =>
+                    factor: 1, setter: opacity => instance.PermissionsStackLayout.Opacity = opacity,
+                    finished: () =>
                     {
                         // Visibility and the map's user display are set only in the completion
                         // callback, so they change after the fade ends.

@@ -10,7 +10,7 @@ namespace Loyalty.Mobile.Views
     /// digits in groups, reports the country code and digits as StringValue, and IsValid once as
     /// many digits as area code and number need are typed.
     /// </summary>
-    public class PhoneEntry : Entry
+    public class PhoneEntry : Entry, IDisposable
     {
         public static readonly BindableProperty StringValueProperty = BindableProperty.Create(
             nameof(StringValue), typeof(string), typeof(PhoneEntry), null, BindingMode.OneWayToSource);
@@ -26,8 +26,10 @@ namespace Loyalty.Mobile.Views
 
         public PhoneEntry()
         {
-            TextChanged += (sender, e) => Format();
+            TextChanged += PhoneEntry_TextChanged;
         }
+
+        private void PhoneEntry_TextChanged(object sender, TextChangedEventArgs e) => Format();
 
         private void Format()
         {
@@ -51,6 +53,14 @@ namespace Loyalty.Mobile.Views
             IsValid = digits.Length == length;
             if (Text != text)
                 Text = text;
+        }
+
+        public void Dispose()
+        {
+            TextChanged -= PhoneEntry_TextChanged;
+            RemoveBinding(StringValueProperty);
+            RemoveBinding(IsValidProperty);
+            RemoveBinding(CustomerProviderProperty);
         }
     }
 }

@@ -53,13 +53,13 @@ namespace Loyalty.Mobile.Views
 					// would not be seen.
 					view.CollectionStoreListView.IsVisible = true;
 
-					view.CollectionStoreListView.AnimateDoubleTo(from: 0, to: 1, multi: 1, callback: (x) => view.CollectionStoreListView.Opacity = x);
+					view.CollectionStoreListView.AnimateDoubleTo(source: 0, target: 1, factor: 1, setter: (x) => view.CollectionStoreListView.Opacity = x);
 				}
 				else
 				{
 					// Hiding waits for the fade-out to finish so the list stays drawn while it
 					// fades.
-					view.CollectionStoreListView.AnimateDoubleTo(from: 1, to: 0, multi: 1, callback: (x) => view.CollectionStoreListView.Opacity = x, finished: () =>
+					view.CollectionStoreListView.AnimateDoubleTo(source: 1, target: 0, factor: 1, setter: (x) => view.CollectionStoreListView.Opacity = x, finished: () =>
 					{
 						view.CollectionStoreListView.IsVisible = false;
 					});
