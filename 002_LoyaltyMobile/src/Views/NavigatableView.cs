@@ -72,6 +72,9 @@ namespace Loyalty.Mobile.Views
         public NavigatableView()
         {
             Content = _layers;
+            // Touches pass to what lies beneath while the top view lets them (the home screen).
+            _layers.ChildAdded += (sender, e) => InputTransparent = _layers.Children.Last().InputTransparent;
+            _layers.ChildRemoved += (sender, e) => InputTransparent = _layers.Children.LastOrDefault()?.InputTransparent ?? true;
 
             var navigation = (ViewNavigation)ViewNavigation.Instance;
             navigation.OnNavigate += Navigation_OnNavigate;
@@ -150,20 +153,23 @@ namespace Loyalty.Mobile.Views
             });
         }
 
-        private async void Navigation_OnDisplayAlert(object sender, ViewNavigationAlertEventArgs e)
+        private void Navigation_OnDisplayAlert(object sender, ViewNavigationAlertEventArgs e)
         {
             if (MainPage == null)
                 return;
 
-            if (e.Accept == null)
+            OnMainThread(async () =>
             {
-                await MainPage.DisplayAlert(e.Title, e.Message, e.Cancel);
-                e.ResultTaskCompletion.TrySetResult(false);
-            }
-            else
-            {
-                e.ResultTaskCompletion.TrySetResult(await MainPage.DisplayAlert(e.Title, e.Message, e.Accept, e.Cancel));
-            }
+                if (e.Accept == null)
+                {
+                    await MainPage.DisplayAlert(e.Title, e.Message, e.Cancel);
+                    e.ResultTaskCompletion.TrySetResult(false);
+                }
+                else
+                {
+                    e.ResultTaskCompletion.TrySetResult(await MainPage.DisplayAlert(e.Title, e.Message, e.Accept, e.Cancel));
+                }
+            });
         }
 
         /// <summary>

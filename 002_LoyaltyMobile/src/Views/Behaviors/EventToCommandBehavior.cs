@@ -57,7 +57,7 @@ namespace Loyalty.Mobile.Views.Behaviors
 
             _eventInfo = bindable.GetType().GetRuntimeEvent(EventName)
                 ?? throw new ArgumentException($"{bindable.GetType().Name} has no event {EventName}");
-            _handler = GetType().GetTypeInfo().GetDeclaredMethod(nameof(OnEvent)).CreateDelegate(_eventInfo.EventHandlerType, this);
+            _handler = typeof(EventToCommandBehavior).GetTypeInfo().GetDeclaredMethod(nameof(OnEvent)).CreateDelegate(_eventInfo.EventHandlerType, this);
             _eventInfo.AddEventHandler(bindable, _handler);
         }
 
