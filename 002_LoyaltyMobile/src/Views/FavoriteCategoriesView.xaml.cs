@@ -1,14 +1,8 @@
 using System;
 using System.Windows.Input;
-using Loyalty.Mobile.Services.Interfaces;
-using Loyalty.Mobile.Stores;
 using Loyalty.Mobile.ViewModels;
-using Loyalty.Mobile.Constraints;
-using Loyalty.Mobile.Stores.Interfaces;
-using Loyalty.Mobile.Views.Common;
 using Loyalty.Mobile.Extensions;
 using Xamarin.CommunityToolkit.Extensions;
-using Loyalty.Mobile.Views.Popups;
 using Xamarin.Forms;
 using static Xamarin.Forms.PancakeView.PancakeView;
 
@@ -27,7 +21,7 @@ namespace Loyalty.Mobile.Views
         public FavoriteCategoriesView()
         {
             InitializeComponent();
-            SetBinding(DraggableOnHidedCommandProperty, new Binding($"{nameof(AssociatedViewModel)}.DraggableOnHidedCommand", BindingMode.OneTime));
+            SetBinding(DraggableOnHidedCommandProperty, new Binding("AssociatedViewModel.DraggableOnHidedCommand", BindingMode.OneTime));
         }
         
         

@@ -123,11 +123,11 @@ namespace Loyalty.Mobile.Views
             // model property breaks them without a compile error.
             SetBinding(CustomerProviderProperty, new Binding
             {
-                Path = nameof(AssociatedViewModel) + "." + nameof(CustomerProvider)
+                Path = "AssociatedViewModel." + nameof(CustomerProvider)
             });
             SetBinding(IsRotationDescriptionShouldBeVisibleProperty, new Binding
             {
-                Path = nameof(AssociatedViewModel) + ".IsRotationDescriptionVisible"
+                Path = "AssociatedViewModel.IsRotationDescriptionVisible"
             });
         }
 

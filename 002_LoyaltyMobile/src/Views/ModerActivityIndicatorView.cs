@@ -19,6 +19,14 @@ namespace Loyalty.Mobile.Views
         public static readonly BindableProperty IsBackgroundVisibleProperty = BindableProperty.Create(
             nameof(IsBackgroundVisible), typeof(bool), typeof(ModerActivityIndicatorView), true,
             propertyChanged: (bindable, oldValue, newValue) => ((ModerActivityIndicatorView)bindable).ApplyBackground());
+        public static readonly BindableProperty IndicatorVerticalOptionsProperty = BindableProperty.Create(
+            "IndicatorVerticalOptions", typeof(LayoutOptions), typeof(ModerActivityIndicatorView), LayoutOptions.Center,
+            propertyChanged: (bindable, oldValue, newValue) => ((ModerActivityIndicatorView)bindable)._indicator.VerticalOptions = (LayoutOptions)newValue);
+        /// <summary>
+        /// The indicator has no title of its own; pages set this to say whether one would show.
+        /// </summary>
+        public static readonly BindableProperty IsIndicatorTitleVisibleProperty = BindableProperty.Create(
+            "IsIndicatorTitleVisible", typeof(bool), typeof(ModerActivityIndicatorView), false);
 
         private readonly ActivityIndicator _indicator = new ActivityIndicator
         {

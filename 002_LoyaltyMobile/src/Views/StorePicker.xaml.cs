@@ -1,4 +1,3 @@
-using Loyalty.Mobile.Models.StoreLocator;
 using Loyalty.Mobile.Resources;
 using Loyalty.Mobile.ViewModels.Stores;
 using Loyalty.Mobile.Views.Args;
@@ -84,8 +83,8 @@ namespace Loyalty.Mobile.Views
 
 			// OneTime reads the command from the binding context once; a command replaced later on
 			// the view model is not picked up.
-			SetBinding(property: SelectStoreCommandProperty, binding: new Binding("SelectStoreCommand", BindingMode.OneTime));
-			SetBinding(property: SelectedModeProperty, binding: new Binding("SelectedMode", BindingMode.OneWay));
+			SetBinding(targetProperty: SelectStoreCommandProperty, binding: new Binding("SelectStoreCommand", BindingMode.OneTime));
+			SetBinding(targetProperty: SelectedModeProperty, binding: new Binding("SelectedMode", BindingMode.OneWay));
 		}
 
 		private void StorePickerMapBehavior_Selected(object sender, StoreOnMapSelectedArgs e)

@@ -69,7 +69,7 @@ namespace Loyalty.Mobile.ViewModels.Extensions
         /// <summary>
         /// Same as the overload above, but defaultResult is returned when the call fails.
         /// </summary>
-        public static async Task<T> WithTryAsync<T>(this Func<Task<T>> operation, Func<T, Task> successHandler, Func<Exception, Task> exceptionHandler, T defaultResult)
+        public static async Task<T> WithTryAsync<T>(this Func<Task<T>> operation, Func<T, Task> successHandler = null, Func<Exception, Task> exceptionHandler = null, T defaultResult = default)
         {
             T data = defaultResult;
             try

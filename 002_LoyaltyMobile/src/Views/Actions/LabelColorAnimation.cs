@@ -8,7 +8,7 @@ namespace Loyalty.Mobile.Views.Actions
     /// </summary>
     public class LabelColorAnimation : TriggerAction<Label>
     {
-        public uint Duration { get; set; } = 250;
+        public double Duration { get; set; } = 250;
 
         public BindableContainer BindableContainer { get; set; }
 
@@ -17,7 +17,7 @@ namespace Loyalty.Mobile.Views.Actions
             if (BindableContainer == null)
                 return;
 
-            sender.ShiftColorTo(sender.TextColor, BindableContainer.Color, x => sender.TextColor = x, Duration);
+            sender.ShiftColorTo(sender.TextColor, BindableContainer.Color, x => sender.TextColor = x, (uint)Duration);
         }
     }
 }

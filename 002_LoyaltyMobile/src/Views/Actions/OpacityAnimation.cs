@@ -11,12 +11,12 @@ namespace Loyalty.Mobile.Views.Actions
 
         public double TargetOpacity { get; set; }
 
-        public uint Duration { get; set; } = 250;
+        public double Duration { get; set; } = 250;
 
         protected override void Invoke(VisualElement sender)
         {
             sender.Opacity = SourceOpacity;
-            sender.FadeTo(TargetOpacity, Duration);
+            sender.FadeTo(TargetOpacity, (uint)Duration);
         }
     }
 }

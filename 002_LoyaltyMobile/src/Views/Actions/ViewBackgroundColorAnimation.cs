@@ -10,11 +10,11 @@ namespace Loyalty.Mobile.Views.Actions
     {
         public Color TargetColor { get; set; }
 
-        public uint Duration { get; set; } = 250;
+        public double Duration { get; set; } = 250;
 
         protected override void Invoke(VisualElement sender)
         {
-            sender.ShiftColorTo(sender.BackgroundColor, TargetColor, x => sender.BackgroundColor = x, Duration);
+            sender.ShiftColorTo(sender.BackgroundColor, TargetColor, x => sender.BackgroundColor = x, (uint)Duration);
         }
     }
 }

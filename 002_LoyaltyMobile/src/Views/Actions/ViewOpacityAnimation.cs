@@ -13,9 +13,9 @@ namespace Loyalty.Mobile.Views.Actions
 
         public double TargetOpacity { get; set; }
 
-        public uint Duration { get; set; } = 250;
+        public double Duration { get; set; } = 250;
 
-        public int Delay { get; set; }
+        public double Delay { get; set; }
 
         public TargetViewBindableContainer TargetContainer { get; set; }
 
@@ -23,9 +23,9 @@ namespace Loyalty.Mobile.Views.Actions
         {
             var view = TargetContainer?.TargetView ?? sender;
             if (Delay > 0)
-                await Task.Delay(Delay);
+                await Task.Delay((int)Delay);
             view.Opacity = SourceOpacity;
-            await view.FadeTo(TargetOpacity, Duration);
+            await view.FadeTo(TargetOpacity, (uint)Duration);
         }
     }
 }

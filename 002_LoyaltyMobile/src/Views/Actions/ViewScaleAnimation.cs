@@ -11,7 +11,7 @@ namespace Loyalty.Mobile.Views.Actions
 
         public double DesiredScale { get; set; }
 
-        public uint Duration { get; set; } = 250;
+        public double Duration { get; set; } = 250;
 
         public TargetViewBindableContainer TargetContainer { get; set; }
 
@@ -19,7 +19,7 @@ namespace Loyalty.Mobile.Views.Actions
         {
             var view = TargetContainer?.TargetView ?? sender;
             view.Scale = SourceScale;
-            view.ScaleTo(DesiredScale, Duration);
+            view.ScaleTo(DesiredScale, (uint)Duration);
         }
     }
 }

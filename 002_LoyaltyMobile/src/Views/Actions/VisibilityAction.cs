@@ -13,13 +13,13 @@ namespace Loyalty.Mobile.Views.Actions
 
         public bool TargetVisibility { get; set; }
 
-        public int Delay { get; set; }
+        public double Delay { get; set; }
 
         protected override async void Invoke(VisualElement sender)
         {
             sender.IsVisible = SourceVisibility;
             if (Delay > 0)
-                await Task.Delay(Delay);
+                await Task.Delay((int)Delay);
             sender.IsVisible = TargetVisibility;
         }
     }
