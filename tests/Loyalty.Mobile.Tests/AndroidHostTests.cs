@@ -9,7 +9,7 @@ namespace Loyalty.Mobile.Tests
         /// The device creates MainApplication, starts SplashActivity, which starts MainActivity;
         /// its OnCreate loads the App, whose first screen shows.
         /// </summary>
-        [Fact(Skip = "Until 002's App compiles: MainActivity is on the head's NotCompilingYet list.")]
+        [Fact]
         public void StartsTheAppThroughMainApplicationAndMainActivity()
         {
             var device = new Android.Device.Device(Assembly.Load("Loyalty.Mobile.JALLEVIO.Droid"));

@@ -22,6 +22,9 @@ namespace Loyalty.Mobile.Infrastructure.Autofac
             {
                 var config = new MapperConfiguration(cfg =>
                 {
+                    // Only public methods map: newer runtimes' LINQ has private generic extension
+                    // methods whose constraints AutoMapper 9 cannot meet when it scans them.
+                    cfg.ShouldMapMethod = m => m.IsPublic;
                     // These profiles are resolved from the container, so they can receive injected
                     // dependencies; each one must be registered below or resolving IMapper throws.
                     cfg.AddProfile(c.Resolve<UserPropertiesProfile>());
