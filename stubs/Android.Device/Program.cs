@@ -11,11 +11,12 @@ namespace Android.Device
         static void Main(string[] args)
         {
             var device = new Device(Assembly.Load(args.Length > 0 ? args[0] : "Loyalty.Mobile.JALLEVIO.Droid"));
-            Console.WriteLine(device.Start());
+            // Each screen ends with an empty line.
+            Console.WriteLine(device.Start() + Environment.NewLine);
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
                 if (line.Trim().Length > 0)
-                    Console.WriteLine(device.Run(line.Trim()));
+                    Console.WriteLine(device.Run(line.Trim()) + Environment.NewLine);
         }
     }
 }
