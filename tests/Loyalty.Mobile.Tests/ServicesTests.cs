@@ -1,10 +1,20 @@
+using AutoMapper;
+using Loyalty.Mobile.DAL;
+using Loyalty.Mobile.DAL.Repositories;
 using Loyalty.Mobile.Exceptions;
+using Loyalty.Mobile.Infrastructure.Mapper;
+using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Services;
+using Loyalty.Mobile.Services.Abstract;
 using Loyalty.Mobile.Services.DTOs;
 using Loyalty.Mobile.Services.Transactions;
 using Loyalty.Mobile.ViewModels.Abstract;
+using Loyalty.Mobile.ViewModels.Args;
+using Loyalty.Mobile.ViewModels.Stores;
+using SQLite;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -170,6 +180,113 @@ namespace Loyalty.Mobile.Tests
             service.ResetTransactionsForMonth(month);
             Assert.False(service.IsRequested(month));
             Assert.Empty(service.GetExisting(month));
+        }
+
+        private static Task<IEnumerable<StoreDTO>> Stores(params long[] ids) =>
+            Task.FromResult(ids.Select(id => new StoreDTO { ID = id, Name = $"Store {id}" }));
+
+        /// <summary>
+        /// The store service over the real repositories on a fresh SQLite file; the remote answers
+        /// each call with what <paramref name="remote"/> holds under the method name at that time.
+        /// </summary>
+        private static (StoreUpdateService Service, List<StoreUpdatedEventArg> Updates) StoreService(
+            Dictionary<string, object> remote, IBuildInfoService buildInfo = null)
+        {
+            TestPlatformServices.Install();
+            var db = Fake<IDbService>.With(new Dictionary<string, object>
+            {
+                ["Connection"] = new SQLiteConnection(Path.Combine(Path.GetTempPath(), $"stores-{Guid.NewGuid():N}.db"))
+            });
+            var repository = new StoreRepository(db, new StoreModelUpdater(), new StorePropertyRepository(db), new PresetStorePropertyRepository(db));
+            var service = new StoreUpdateService(Fake<IRemoteDataService>.With(remote), Fake<ICustomerProvider>.With(),
+                Fake<ILoyaltyCredentialsProvider>.With(new Dictionary<string, object> { ["GetTokenAsync"] = Task.FromResult("tok") }),
+                repository, buildInfo, new RemoteProvider());
+            service.Mapper = new MapperConfiguration(cfg =>
+            {
+                cfg.ShouldMapMethod = m => m.IsPublic;
+                cfg.AddProfile(new StoreProfile(null, Fake<ISettingsUpdateService>.With()));
+            }).CreateMapper();
+            var updates = new List<StoreUpdatedEventArg>();
+            service.StoresUpdated += (s, e) => updates.Add(e);
+            return (service, updates);
+        }
+
+        private static IEnumerable<long?> Ids(IEnumerable<StoreViewModel> stores) => stores.Select(x => x.Id).OrderBy(x => x);
+
+        [Fact]
+        public async Task StoresOfAnAreaOrLocalitySyncOnlyThatSliceAndKeepFavourites()
+        {
+            var remote = new Dictionary<string, object>
+            {
+                ["GetStoresByAreaAsync"] = Stores(1, 2),
+                ["GetStoresByLocalityAsync"] = Stores(3)
+            };
+            var (service, updates) = StoreService(remote);
+            var favouriteChanges = 0;
+            service.StoreFavoriteStatusChanged += (s, e) => favouriteChanges++;
+
+            await service.GetByAreaAsync(10, false);
+            await service.GetByLocalityAsync(20, false);
+            service.SetStoreFavoriteStatus(1, true);
+            Assert.Equal(1, favouriteChanges);
+
+            remote["GetStoresByAreaAsync"] = Stores(1);
+            var area = await service.GetByAreaAsync(10, true);
+
+            Assert.Equal(new long?[] { 1 }, Ids(area));
+            Assert.True(area.Single().IsFavorite);
+            Assert.Equal(new long?[] { 1 }, Ids(updates.Last().Stores));
+            Assert.True(updates.Last().SameLocationUpdate);
+            Assert.Equal(new long?[] { 1, 3 }, Ids(await service.GetAllStoresLocallyAsync()));
+
+            remote["GetStoresByLocalityAsync"] = Stores();
+            Assert.Empty(await service.GetByLocalityAsync(20, false));
+            Assert.Equal(new long?[] { 1 }, Ids(await service.GetAllStoresLocallyAsync()));
+        }
+
+        [Fact]
+        public async Task StoresByUserLocationSyncTheirAreaAndAllStoresRemotelyReplaceAllWithoutAnEvent()
+        {
+            var remote = new Dictionary<string, object>
+            {
+                ["GetStoresByAreaAsync"] = Stores(1),
+                ["GetStoresByUserLocationAsync"] = Stores(2),
+                ["GetAllStoresAsync"] = Stores(3, 4)
+            };
+            var (service, updates) = StoreService(remote);
+
+            await service.GetByAreaAsync(10, false);
+            Assert.Equal(new long?[] { 2 }, Ids(await service.GetByUserLocationAsync(areaId: 11)));
+            Assert.Equal(new long?[] { 1, 2 }, Ids(await service.GetAllStoresLocallyAsync()));
+            Assert.Equal(2, updates.Count);
+
+            Assert.Equal(new long?[] { 3, 4 }, Ids(await service.GetAllStoresRemotelyAsync()));
+            Assert.Equal(2, updates.Count);
+            Assert.Equal(new long?[] { 3, 4 }, Ids(await service.GetAllStoresLocallyAsync()));
+        }
+
+        [Fact]
+        public async Task FavouriteAndStaticStoresRaiseStoresUpdated()
+        {
+            var json = "[{\"ID\":7,\"Name\":\"Центр\",\"Address\":\"ул. Мира, 1\"}]";
+            var buildInfo = Fake<IBuildInfoService>.With(new Dictionary<string, object>
+            {
+                ["IsResourceExist"] = true,
+                ["GetResourceStream"] = new MemoryStream(Encoding.UTF8.GetBytes(json))
+            });
+            var (service, updates) = StoreService(new Dictionary<string, object> { ["GetAllStoresAsync"] = Stores(1, 2) }, buildInfo);
+
+            await service.GetAllAsync(false);
+            service.SetStoreFavoriteStatus(2, true);
+            Assert.Equal(new long?[] { 2 }, Ids(await service.GetFavoriteStoresAsync(false)));
+            Assert.Single(updates);
+            await service.GetFavoriteStoresAsync(true);
+            Assert.Equal(new long?[] { 2 }, Ids(updates.Last().Stores));
+
+            await service.GetNonAccountBasedStoresAsync();
+            var store = updates.Last().Stores.Single();
+            Assert.Equal(7, store.Id);
+            Assert.Equal("ул. Мира, 1", store.Address);
         }
     }
 }
