@@ -1,4 +1,3 @@
-using System.Reflection;
 using Xunit;
 
 namespace Loyalty.Mobile.Tests
@@ -7,17 +6,15 @@ namespace Loyalty.Mobile.Tests
     {
         /// <summary>
         /// The device creates MainApplication, starts SplashActivity, which starts MainActivity;
-        /// its OnCreate loads the App, whose first screen shows.
+        /// its OnCreate loads the App, whose first screen shows with the bottom tabs.
         /// </summary>
         [Fact]
         public void StartsTheAppThroughMainApplicationAndMainActivity()
         {
-            var device = new Android.Device.Device(Assembly.Load("Loyalty.Mobile.JALLEVIO.Droid"));
+            using var app = new AppSession();
 
-            string screen = device.Start();
-
-            Assert.DoesNotContain("(no page)", screen);
-            Assert.NotEmpty(screen);
+            Assert.Contains("Главная", app.Screen);
+            Assert.Contains("Ещё", app.Tap("Магазины"));
         }
     }
 }
