@@ -1,14 +1,18 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.App;
 using Android.Content;
 using Android.OS;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Application = Xamarin.Forms.Application;
 
 namespace Android.Device
@@ -23,6 +27,7 @@ namespace Android.Device
         readonly List<object> mNumbered = new List<object>();
         readonly ConditionalWeakTable<object, View> mItemViews = new ConditionalWeakTable<object, View>();
         Page mShown;
+        AlertArguments mAlert;
         bool mInBackground;
 
         public Device(Assembly app)
@@ -33,6 +38,8 @@ namespace Android.Device
         /// <summary>Creates the application, starts the launcher activity and returns the first screen.</summary>
         public string Start()
         {
+            // As the platform does, an alert a page asks for is shown as a dialog in front of everything.
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (page, alert) => mAlert = alert);
             ActivityStack.Launch(mApp);
             return Settle();
         }
@@ -98,6 +105,9 @@ namespace Android.Device
                 return false;
             mShown?.SendDisappearing();
             mShown = page;
+            // The platform shows the page, and then what the page asked of it before (its alerts).
+            if (page != null)
+                page.IsPlatformEnabled = true;
             page?.Layout(new Rectangle(0, 0, Xamarin.Forms.Device.Info.ScaledScreenSize.Width, Xamarin.Forms.Device.Info.ScaledScreenSize.Height));
             page?.SendAppearing();
             return true;
@@ -111,6 +121,15 @@ namespace Android.Device
                 return "(the app is in the background)";
             if (mShown == null)
                 return "(no page)";
+            if (mAlert != null)
+            {
+                Line(screen, mAlert, "[alert] " + mAlert.Title);
+                Line(screen, mAlert, mAlert.Message);
+                foreach (var (caption, result) in new[] { (mAlert.Accept, true), (mAlert.Cancel, false) })
+                    if (caption != null)
+                        Line(screen, result, "[button] " + caption);
+                return screen.ToString().TrimEnd();
+            }
             RenderPage(mShown, screen);
             return screen.ToString().TrimEnd();
         }
@@ -153,6 +172,8 @@ namespace Android.Device
                 Entry entry => "[entry] " + (string.IsNullOrEmpty(entry.Text) ? "(" + entry.Placeholder + ")" : entry.IsPassword ? "****" : entry.Text),
                 Editor editor => "[editor] " + (string.IsNullOrEmpty(editor.Text) ? "(" + editor.Placeholder + ")" : editor.Text),
                 Switch toggle => toggle.IsToggled ? "[switch on]" : "[switch off]",
+                WebView web when web.Source is HtmlWebViewSource html => WebPage(web, html.Html, screen),
+                WebView web when web.Source is UrlWebViewSource url => "[web] " + url.Url,
                 CheckBox check => check.IsChecked ? "[x]" : "[ ]",
                 View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() => "[tap]",
                 _ => null
@@ -191,6 +212,25 @@ namespace Android.Device
             return view;
         }
 
+        /// <summary>
+        /// Shows a web page as its text, one line per piece of text; an element with onclick is a
+        /// [tap] line (an image with its file name) whose tap runs the script's call with its argument.
+        /// </summary>
+        string WebPage(WebView web, string html, StringBuilder screen)
+        {
+            html = Regex.Replace(html ?? "", @"<(script|style|head)\b.*?</\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            foreach (Match part in Regex.Matches(html, @"<[^>]*>|[^<]+"))
+            {
+                var click = Regex.Match(part.Value, @"^<[^>]*onclick=""[^""]*?'([^']*)'");
+                var text = WebUtility.HtmlDecode(part.Value).Trim();
+                if (click.Success)
+                    Line(screen, (web, Regex.Unescape(click.Groups[1].Value)), ("[tap] " + Path.GetFileName(Regex.Match(part.Value, @"src=""([^""]*)""").Groups[1].Value)).TrimEnd());
+                else if (!part.Value.StartsWith("<") && text.Length > 0)
+                    Line(screen, web, text);
+            }
+            return null;
+        }
+
         void Line(StringBuilder screen, object target, string text)
         {
             mNumbered.Add(target);
@@ -202,6 +242,11 @@ namespace Android.Device
         {
             switch (target)
             {
+                case bool result when mAlert != null:
+                    var alert = mAlert;
+                    mAlert = null;
+                    alert.SetResult(result);
+                    return;
                 case Page tab when tab.Parent is TabbedPage tabbed:
                     tabbed.CurrentPage = tab;
                     return;
@@ -213,6 +258,10 @@ namespace Android.Device
                     return;
                 case ValueTuple<ItemsView, object> item when item.Item1 is SelectableItemsView selectable:
                     selectable.SelectedItem = item.Item2;
+                    return;
+                case ValueTuple<WebView, string> click:
+                    // The page's script hands the argument to the app's JS bridge, which passes it to the view.
+                    click.Item1.GetType().GetMethod("ExecuteCommand", new[] { typeof(string) })?.Invoke(click.Item1, new object[] { click.Item2 });
                     return;
             }
             for (var element = target as Element; element != null; element = element.Parent)
