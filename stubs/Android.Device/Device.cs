@@ -69,6 +69,9 @@ namespace Android.Device
                     ActivityStack.Resume();
                     break;
                 case "push" when words.Length > 2:
+                    // The push arrives first, then its notification is tapped.
+                    ((Plugin.FirebasePushNotification.PushNotificationReceiver)Plugin.FirebasePushNotification.CrossFirebasePushNotification.Current)
+                        .Receive(new Dictionary<string, object> { ["chapter"] = words[1], ["objectId"] = words[2] });
                     // A tapped notification opens the app's launch activity with the push's extras.
                     var launcher = mApp.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
                     mInBackground = false;
