@@ -87,7 +87,9 @@ namespace Loyalty.Mobile.Tests
         private int Find(string text, int occurrence, bool tappable = false, bool entry = false)
         {
             var lines = Lines();
-            var matches = lines.Where(l => l.Text == text || l.Text.Contains(text)).Skip(occurrence).ToList();
+            var matches = lines.Where(l => l.Text.Contains(text))
+                .OrderBy(l => l.Text == text ? tappable && lines.Any(k => k.Number == l.Number - 1 && k.Text == "[tap]") ? 0 : 1 : 2)
+                .Skip(occurrence).ToList();
             if (matches.Count == 0)
                 throw new InvalidOperationException($"'{text}' is not on the screen:\n{Screen}");
             var found = matches[0];

@@ -1,0 +1,86 @@
+using System.Threading;
+using Xunit;
+
+namespace Loyalty.Mobile.Tests
+{
+    /// <summary>
+    /// Jobs of issue 13 through the app from its start, signed in as the seeded member: a push,
+    /// gifts, coupons, favourite categories and the program's description.
+    /// </summary>
+    public class JobsMessagesTests
+    {
+        private static AppSession SignIn()
+        {
+            var app = new AppSession();
+            app.Tap("Моя карта");
+            app.Tap("Я согласен");
+            app.Type("Введите номер мобильного телефона", "901234567");
+            app.Tap("Получить код");
+            app.WaitFor("Введите код из СМС");
+            Thread.Sleep(2000);
+            app.EnterCode("+998901234567");
+            for (var i = 0; i < 20 && app.Screen.Contains("Получить код"); i++)
+            {
+                Thread.Sleep(1000);
+                app.Run("screen");
+            }
+            return app;
+        }
+
+        [Fact]
+        public void PushArrivesAsLocalNotificationAndItsTapOpensTheAnnouncement()
+        {
+            using var app = SignIn();
+            app.Run("push notification 2");
+            Assert.Contains("[notification 2]", app.Screen);
+            app.WaitFor("В субботу и воскресенье скидка 10%");
+        }
+
+        [Fact]
+        public void GiftsShowTheOffersOfTheMembersRegion()
+        {
+            using var app = SignIn();
+            app.Tap("Подарки");
+            app.WaitFor("Двойные бонусы на выпечку");
+            Assert.DoesNotContain("В Самарканде", app.Screen);
+        }
+
+        [Fact]
+        public void TappedCouponShowsItsCode()
+        {
+            using var app = SignIn();
+            app.Tap("Ещё");
+            app.Tap("Купоны");
+            app.WaitFor("Скидка 15% на молотый кофе");
+            app.Tap("Скидка 15% на молотый кофе");
+            app.WaitFor("Покажите экран кассиру");
+        }
+
+        [Fact]
+        public void FavouriteCategoriesKeepTheLimitAndSave()
+        {
+            using var app = SignIn();
+            app.Tap("Ещё");
+            app.Tap("Любимые категории");
+            app.WaitFor("Можно выбрать ещё: 2");
+            app.Tap("heart_unselected.png");
+            app.WaitFor("Выбрать");
+            app.Tap("heart_unselected.png", 1);
+            app.WaitFor("максимальное число категорий");
+            app.WaitFor("Выбрать", 10);
+            app.Tap("Выбрать");
+            app.WaitFor("[alert]");
+            app.Tap("ОК");
+            app.WaitFor("можно через 30 дней");
+        }
+
+        [Fact]
+        public void AboutShowsTheProgramText()
+        {
+            using var app = SignIn();
+            app.Tap("Ещё");
+            app.Tap("О программе");
+            app.WaitFor("Один бонус равен одному суму");
+        }
+    }
+}
