@@ -125,12 +125,12 @@ namespace Loyalty.Mobile.Views
             e.PrepareViewTask = OnMainThread(async () =>
             {
                 await WaitUiAsync();
+                if (e.PrepareAction != null)
+                    await e.PrepareAction(viewModel);
+
                 var view = e.View ?? CreateView(viewModel);
                 if (view != null)
                     _layers.Children.Add(view);
-
-                if (e.PrepareAction != null)
-                    await e.PrepareAction(viewModel);
             });
         }
 
