@@ -29,9 +29,11 @@ namespace Loyalty.Mobile.Services
 
         #region ctor
 
-        public FcmService(IRemoteDataService remoteDataService, ISettings settings, ICustomerProvider customerProvider, IMironorCredentialsProvider mironorCredentialsProvider)
+        public FcmService(IRemoteDataService remoteDataService, ISettings settings, ICustomerProvider customerProvider, IMironorCredentialsProvider mironorCredentialsProvider, RemoteProvider remoteProvider)
         {
             _remoteDataService = remoteDataService;
+            // Built before sign-in, so it takes the demo service when RemoteProvider switches to it.
+            remoteProvider.OnRemoteChanged += (sender, e) => _remoteDataService = e.Remote;
             _settings = settings;
             _customerProvider = customerProvider;
             _mironorCredentialsProvider = mironorCredentialsProvider;

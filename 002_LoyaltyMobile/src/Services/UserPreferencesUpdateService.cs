@@ -23,12 +23,15 @@ namespace Loyalty.Mobile.Services
         public UserPreferencesUpdateService(ICustomerProvider customerProvider,
             IRemoteDataService remoteDataService,
             ILoyaltyCredentialsProvider connectionProvider,
-            ISettings settings)
+            ISettings settings,
+            RemoteProvider remoteProvider)
         {
             _customerProvider = customerProvider;
             _remoteDataService = remoteDataService;
             _loyaltyCredentialsProvider = connectionProvider;
             _settings = settings;
+            // Built before sign-in, so it takes the demo service when RemoteProvider switches to it.
+            remoteProvider.OnRemoteChanged += (sender, e) => _remoteDataService = e.Remote;
 
             // Until the first remote refresh, both flags come from local settings and default to
             // enabled when no value has been stored yet.
