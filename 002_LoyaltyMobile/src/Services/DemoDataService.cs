@@ -547,9 +547,9 @@ namespace Loyalty.Mobile.Services
             {
                 new PropertyDTO
                 {
-                    // The IDs are strings. "AdministrativeArea" is a named key rather than a
-                    // number, and its entry is the only Enum-type property, with its choices in
-                    // Values.
+                    // The IDs are strings. "LastName", "SecondName" and "AdministrativeArea" are
+                    // the named keys the profile looks for, and the last is the only Enum-type
+                    // property, with its choices in Values.
                     Id = "1",
                     Name = "Имя",
                     Value = "Иван",
@@ -557,14 +557,14 @@ namespace Loyalty.Mobile.Services
                 },
                 new PropertyDTO
                 {
-                    Id = "2",
+                    Id = "LastName",
                     Name = "Фамилия",
                     Value = "Петров",
                     Type = PropertyTypes.String
                 },
                 new PropertyDTO
                 {
-                    Id = "3",
+                    Id = "SecondName",
                     Name = "Отчество",
                     Value = "Сергеевич",
                     Type = PropertyTypes.String,
