@@ -87,7 +87,9 @@ namespace Loyalty.Mobile.Tests
         private int Find(string text, int occurrence, bool tappable = false, bool entry = false)
         {
             var lines = Lines();
-            var matches = lines.Where(l => l.Text == text || l.Text.Contains(text)).Skip(occurrence).ToList();
+            // An element showing exactly the text comes first, a tappable one first when tapping (a code key, not the digit typed).
+            var matches = lines.Where(l => l.Text == text || l.Text.Contains(text))
+                .OrderBy(l => l.Text != text).ThenBy(l => tappable && !lines.Contains((l.Number - 1, "[tap]"))).Skip(occurrence).ToList();
             if (matches.Count == 0)
                 throw new InvalidOperationException($"'{text}' is not on the screen:\n{Screen}");
             var found = matches[0];
@@ -121,8 +123,9 @@ namespace Loyalty.Mobile.Tests
                 if (!_device.WaitForExit(10000))
                     _device.Kill(true);
             }
-            catch (InvalidOperationException)
+            catch (Exception e) when (e is InvalidOperationException || e is IOException)
             {
+                // The app has left (back twice) or was never started.
             }
         }
 
