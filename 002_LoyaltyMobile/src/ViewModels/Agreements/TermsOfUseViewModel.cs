@@ -206,8 +206,10 @@ namespace Loyalty.Mobile.ViewModels.Agreements
             }
 
             // Проверка доступности сервиса
-            var match = Regex.Match("https://mironor.example/mobile", Constants.cHostNamePattern);
-            IsReachable = match.Success ? await _connectivity.IsRemoteReachable(match.Value) : false;
+            // The proxy the terms come from; a port it names is probed instead of the default one.
+            var match = Regex.Match(Constants.cMobileAppServerUrl, Constants.cHostNamePattern);
+            var proxy = new Uri(Constants.cMobileAppServerUrl);
+            IsReachable = match.Success ? await _connectivity.IsRemoteReachable(match.Value, proxy.IsDefaultPort ? 80 : proxy.Port) : false;
             IsUpdating = false;
             return IsReachable ? string.Empty : AppResources.RegistrationServiceIsUnavailable;
         }
