@@ -24,10 +24,13 @@ namespace Android.Device
         readonly ConditionalWeakTable<object, View> mItemViews = new ConditionalWeakTable<object, View>();
         Page mShown;
         bool mInBackground;
+        Xamarin.Forms.Internals.AlertArguments mAlert;
 
         public Device(Assembly app)
         {
             mApp = app;
+            // Page.DisplayAlert asks the platform for a dialog; it stays in front until one of its buttons is tapped.
+            MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName, (page, alert) => mAlert = alert);
         }
 
         /// <summary>Creates the application, starts the launcher activity and returns the first screen.</summary>
@@ -98,6 +101,9 @@ namespace Android.Device
                 return false;
             mShown?.SendDisappearing();
             mShown = page;
+            // A page shown by the platform sends its alerts (Forms holds them until then).
+            if (page != null)
+                page.IsPlatformEnabled = true;
             page?.Layout(new Rectangle(0, 0, Xamarin.Forms.Device.Info.ScaledScreenSize.Width, Xamarin.Forms.Device.Info.ScaledScreenSize.Height));
             page?.SendAppearing();
             return true;
@@ -111,6 +117,14 @@ namespace Android.Device
                 return "(the app is in the background)";
             if (mShown == null)
                 return "(no page)";
+            if (mAlert != null)
+            {
+                screen.AppendLine("== " + mAlert.Title + " ==").AppendLine(mAlert.Message);
+                if (mAlert.Accept != null)
+                    Line(screen, true, "[button] " + mAlert.Accept);
+                Line(screen, false, "[button] " + mAlert.Cancel);
+                return screen.ToString().TrimEnd();
+            }
             RenderPage(mShown, screen);
             return screen.ToString().TrimEnd();
         }
@@ -202,6 +216,11 @@ namespace Android.Device
         {
             switch (target)
             {
+                case bool accepted when mAlert != null:
+                    var alert = mAlert;
+                    mAlert = null;
+                    alert.SetResult(accepted);
+                    return;
                 case Page tab when tab.Parent is TabbedPage tabbed:
                     tabbed.CurrentPage = tab;
                     return;
@@ -239,6 +258,11 @@ namespace Android.Device
         /// <summary>Back goes to the page in front; unhandled on the last page, it sends the app to the background.</summary>
         void Back()
         {
+            if (mAlert != null)
+            {
+                Tap(false);
+                return;
+            }
             var page = Front();
             if (page == null || page.SendBackButtonPressed())
                 return;
