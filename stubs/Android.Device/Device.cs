@@ -291,6 +291,11 @@ namespace Android.Device
         /// <summary>Back goes to the page in front; unhandled on the last page, it sends the app to the background.</summary>
         void Back()
         {
+            if (mAlert != null)
+            {
+                Tap(false);
+                return;
+            }
             var page = Front();
             if (page == null || page.SendBackButtonPressed())
                 return;

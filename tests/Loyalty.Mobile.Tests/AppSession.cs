@@ -123,8 +123,9 @@ namespace Loyalty.Mobile.Tests
                 if (!_device.WaitForExit(10000))
                     _device.Kill(true);
             }
-            catch (InvalidOperationException)
+            catch (Exception e) when (e is InvalidOperationException || e is IOException)
             {
+                // The app has left (back twice) or was never started.
             }
         }
 
