@@ -5,9 +5,11 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.App;
 using Android.Content;
 using Android.OS;
+using Refractored.XamForms.PullToRefresh;
 using Xamarin.Forms;
 using Application = Xamarin.Forms.Application;
 
@@ -50,6 +52,9 @@ namespace Android.Device
                 case "type" when n > 0 && n <= mNumbered.Count && mNumbered[n - 1] is InputView input:
                     Looper.MainLooper.Post(() => input.Text = words.Length > 2 ? words[2] : "");
                     break;
+                case "pull":
+                    Looper.MainLooper.Post(Pull);
+                    break;
                 case "back":
                     Looper.MainLooper.Post(Back);
                     break;
@@ -70,7 +75,7 @@ namespace Android.Device
                 case "screen":
                     break;
                 default:
-                    return "commands: tap N, type N TEXT, back, sleep, resume, push CHAPTER OBJECTID, screen, quit";
+                    return "commands: tap N, type N TEXT, pull, back, sleep, resume, push CHAPTER OBJECTID, screen, quit";
             }
             return Settle();
         }
@@ -82,6 +87,11 @@ namespace Android.Device
             Looper.MainLooper.WaitIdle(quiet, TimeSpan.FromSeconds(15));
             if (Looper.MainLooper.Invoke(Show))
                 Looper.MainLooper.WaitIdle(quiet, TimeSpan.FromSeconds(15));
+            if (Looper.MainLooper.Invoke(() => mShown != null && Realize(mShown)))
+            {
+                Looper.MainLooper.Invoke(() => { mShown.ForceLayout(); return true; });
+                Looper.MainLooper.WaitIdle(quiet, TimeSpan.FromSeconds(15));
+            }
             return Looper.MainLooper.Invoke(Render);
         }
 
@@ -101,6 +111,20 @@ namespace Android.Device
             page?.Layout(new Rectangle(0, 0, Xamarin.Forms.Device.Info.ScaledScreenSize.Width, Xamarin.Forms.Device.Info.ScaledScreenSize.Height));
             page?.SendAppearing();
             return true;
+        }
+
+        /// <summary>Marks each element as having its native view, as a renderer does, so Forms lays it out; true when one was new.</summary>
+        static bool Realize(Element element)
+        {
+            var realized = false;
+            if (element is VisualElement { IsPlatformEnabled: false } visual)
+            {
+                visual.IsPlatformEnabled = true;
+                realized = true;
+            }
+            foreach (var child in element.LogicalChildren)
+                realized |= Realize(child);
+            return realized;
         }
 
         string Render()
@@ -150,10 +174,12 @@ namespace Android.Device
                 Label label => label.FormattedText?.ToString() ?? label.Text,
                 Button button => "[button] " + button.Text,
                 ImageButton _ => "[button]",
+                Image { Source: StreamImageSource } => "[image]",
                 Entry entry => "[entry] " + (string.IsNullOrEmpty(entry.Text) ? "(" + entry.Placeholder + ")" : entry.IsPassword ? "****" : entry.Text),
                 Editor editor => "[editor] " + (string.IsNullOrEmpty(editor.Text) ? "(" + editor.Placeholder + ")" : editor.Text),
                 Switch toggle => toggle.IsToggled ? "[switch on]" : "[switch off]",
                 CheckBox check => check.IsChecked ? "[x]" : "[ ]",
+                WebView { Source: HtmlWebViewSource html } when Regex.Replace(html.Html ?? "", "<(head|script|style)[^>]*>.*?</\\1>|<[^>]+>|&nbsp;", " ", RegexOptions.Singleline).Trim() is { Length: > 0 } page => "[web] " + Regex.Replace(page, "\\s+", " "),
                 View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() => "[tap]",
                 _ => null
             };
@@ -234,6 +260,24 @@ namespace Android.Device
                         items.SelectedItem = item.BindingContext;
                         return;
                 }
+        }
+
+        /// <summary>A pull on the front-most refreshable layout shows its spinner and runs its refresh, as its renderer does.</summary>
+        void Pull()
+        {
+            var pull = Pullable(mShown).LastOrDefault();
+            if (pull == null || !pull.RefreshCommand.CanExecute(null))
+                return;
+            pull.IsRefreshing = true;
+            pull.RefreshCommand.Execute(null);
+        }
+
+        static IEnumerable<PullToRefreshLayout> Pullable(Element element)
+        {
+            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0))
+                return Enumerable.Empty<PullToRefreshLayout>();
+            var inner = element.LogicalChildren.SelectMany(Pullable);
+            return element is PullToRefreshLayout { IsPullToRefreshEnabled: true, RefreshCommand: not null } pull ? inner.Prepend(pull) : inner;
         }
 
         /// <summary>Back goes to the page in front; unhandled on the last page, it sends the app to the background.</summary>

@@ -22,7 +22,8 @@ namespace Loyalty.Mobile.Views
 
         /// <summary>
         /// Applies the provider's card and indicator templates; a provider without its own
-        /// template falls back to the template of the same key in this view's resources.
+        /// template falls back to the template of the same key in this view's resources, and for
+        /// the indicator to the frame of indicator items.
         /// </summary>
         private static void CustomerProviderPropertyChangedHandler(BindableObject bindable, object oldValue, object newValue)
         {
@@ -34,7 +35,7 @@ namespace Loyalty.Mobile.Views
             view.CardDescriptionContentView.ControlTemplate =
                 customerProvider.CardDescriptionTemplate ?? (ControlTemplate)view.Resources["CardDescriptionTemplate"];
             view.IndicatorDescriptionContentView.ControlTemplate =
-                customerProvider.IndicatorDescriptionTemplate ?? (ControlTemplate)view.Resources["IndicatorDescriptionTemplate"];
+                customerProvider.IndicatorDescriptionTemplate ?? new ControlTemplate(view.CreateIndicatorItemsFrame);
         }
 
         private static object CreateIndicatorItemView() => CreateIndicatorDescriptionItemTemplate().CreateContent();

@@ -23,9 +23,10 @@ namespace Loyalty.Mobile.Infrastructure.Autofac
             builder.Register(c => DependencyService.Get<IPdfCodeService>()).As<IPdfCodeService>().SingleInstance();
             builder.Register(c => DependencyService.Get<IQrCodeService>()).As<IQrCodeService>().SingleInstance();
             builder.Register(c => DependencyService.Get<IDbService>()).As<IDbService>().SingleInstance();
-            // Three registrations share IBarcodeService; a single resolve returns the last one
-            // (QR), and IEnumerable of IBarcodeService returns all three.
+            // Four registrations share IBarcodeService; a single resolve returns the last one
+            // (QR), and IEnumerable of IBarcodeService returns all four.
             builder.Register(c => DependencyService.Get<IEan13CodeService>()).As<IBarcodeService>().SingleInstance();
+            builder.Register(c => DependencyService.Get<ICode128CodeService>()).As<IBarcodeService>().SingleInstance();
             builder.Register(c => DependencyService.Get<IPdfCodeService>()).As<IBarcodeService>().SingleInstance();
             builder.Register(c => DependencyService.Get<IQrCodeService>()).As<IBarcodeService>().SingleInstance();
             builder.Register(c => DependencyService.Get<IFcmTokenService>()).As<IFcmTokenService>().SingleInstance();

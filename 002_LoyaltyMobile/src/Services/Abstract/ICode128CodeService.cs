@@ -1,0 +1,6 @@
+namespace Loyalty.Mobile.Services.Abstract
+{
+    public interface ICode128CodeService : IBarcodeService
+    {
+    }
+}
