@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Windows.Input;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -26,10 +27,13 @@ namespace Android.Device
         readonly ConditionalWeakTable<object, View> mItemViews = new ConditionalWeakTable<object, View>();
         Page mShown;
         bool mInBackground;
+        Xamarin.Forms.Internals.AlertArguments mAlert;
 
         public Device(Assembly app)
         {
             mApp = app;
+            // The platform shows a page's alert in a dialog over it.
+            MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName, (page, alert) => mAlert = alert);
         }
 
         /// <summary>Creates the application, starts the launcher activity and returns the first screen.</summary>
@@ -136,6 +140,16 @@ namespace Android.Device
             if (mShown == null)
                 return "(no page)";
             RenderPage(mShown, screen);
+            // Pictures a web view above takes the touches of, at the end so the numbers above stay.
+            foreach (var (picture, _) in Pictures())
+                Line(screen, picture, "[picture] " + ((FileImageSource)picture.Source).File);
+            if (mAlert != null)
+            {
+                screen.AppendLine("== " + mAlert.Title + " ==").AppendLine(mAlert.Message);
+                if (mAlert.Accept != null)
+                    Line(screen, (mAlert, true), "[button] " + mAlert.Accept);
+                Line(screen, (mAlert, false), "[button] " + mAlert.Cancel);
+            }
             return screen.ToString().TrimEnd();
         }
 
@@ -237,6 +251,10 @@ namespace Android.Device
                 case Cell cell when cell.Parent is ListView list:
                     list.NotifyRowTapped(((ITemplatedItemsView<Cell>)list).TemplatedItems.GetGlobalIndexOfItem(cell.BindingContext), cell);
                     return;
+                case ValueTuple<Xamarin.Forms.Internals.AlertArguments, bool> answer:
+                    mAlert = null;
+                    answer.Item1.SetResult(answer.Item2);
+                    return;
                 case ValueTuple<ItemsView, object> item when item.Item1 is SelectableItemsView selectable:
                     selectable.SelectedItem = item.Item2;
                     return;
@@ -260,24 +278,50 @@ namespace Android.Device
                         items.SelectedItem = item.BindingContext;
                         return;
                 }
+            // A finger on a picture lands on the web view above it, whose renderer passes the point on.
+            if (target is Image picture && Pictures().FirstOrDefault(p => p.Item1 == picture).Item2 is WebView web)
+                ((ICommand)web.GetType().GetProperty("AccessAreaPressedCommand").GetValue(web)).Execute(Area(picture).Center.Offset(-Area(web).X, -Area(web).Y));
         }
 
         /// <summary>A pull on the front-most refreshable layout shows its spinner and runs its refresh, as its renderer does.</summary>
         void Pull()
         {
-            var pull = Pullable(mShown).LastOrDefault();
+            var pull = Shown(mShown).OfType<PullToRefreshLayout>().LastOrDefault(p => p.IsPullToRefreshEnabled && p.RefreshCommand != null);
             if (pull == null || !pull.RefreshCommand.CanExecute(null))
                 return;
             pull.IsRefreshing = true;
             pull.RefreshCommand.Execute(null);
         }
 
-        static IEnumerable<PullToRefreshLayout> Pullable(Element element)
+        /// <summary>The visible elements, in the order they are drawn.</summary>
+        static IEnumerable<Element> Shown(Element element)
         {
             if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0))
-                return Enumerable.Empty<PullToRefreshLayout>();
-            var inner = element.LogicalChildren.SelectMany(Pullable);
-            return element is PullToRefreshLayout { IsPullToRefreshEnabled: true, RefreshCommand: not null } pull ? inner.Prepend(pull) : inner;
+                return Enumerable.Empty<Element>();
+            return element.LogicalChildren.SelectMany(Shown).Prepend(element);
+        }
+
+        /// <summary>
+        /// Images with no text of their own under a web view drawn above them whose renderer takes
+        /// touches (AccessAreaPressedCommand, with the point in the web view), and that web view.
+        /// </summary>
+        List<(Image, WebView)> Pictures()
+        {
+            var shown = Shown(mShown).ToList();
+            return shown.OfType<Image>().Where(i => i.Source is FileImageSource)
+                .Select(i => (i, shown.Skip(shown.IndexOf(i)).OfType<WebView>().LastOrDefault(w => Area(w).Contains(Area(i).Center))))
+                .Where(p => p.Item2?.GetType().GetProperty("AccessAreaPressedCommand")?.GetValue(p.Item2) is ICommand)
+                // not covered by a view with a background drawn after the web view
+                .Where(p => !shown.Skip(shown.IndexOf(p.Item2)).OfType<VisualElement>().Any(v => v.BackgroundColor.A > 0 && Area(v).Contains(Area(p.Item1).Center)))
+                .ToList();
+        }
+
+        static Rectangle Area(VisualElement element)
+        {
+            var area = element.Bounds;
+            for (var parent = element.Parent as VisualElement; parent is not (null or Page); parent = parent.Parent as VisualElement)
+                area = area.Offset(parent.X, parent.Y);
+            return area;
         }
 
         /// <summary>Back goes to the page in front; unhandled on the last page, it sends the app to the background.</summary>
