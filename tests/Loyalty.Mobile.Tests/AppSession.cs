@@ -87,7 +87,10 @@ namespace Loyalty.Mobile.Tests
         private int Find(string text, int occurrence, bool tappable = false, bool entry = false)
         {
             var lines = Lines();
-            var matches = lines.Where(l => l.Text == text || l.Text.Contains(text)).Skip(occurrence).ToList();
+            // Lines showing exactly the text come first, tappable ones before others, so a key "1"
+            // is not taken for a text holding 1 or for an entered digit.
+            var matches = lines.Where(l => l.Text == text).OrderBy(l => tappable && lines.Any(b => b.Number == l.Number - 1 && b.Text == "[tap]") ? 0 : 1)
+                .Concat(lines.Where(l => l.Text != text && l.Text.Contains(text))).Skip(occurrence).ToList();
             if (matches.Count == 0)
                 throw new InvalidOperationException($"'{text}' is not on the screen:\n{Screen}");
             var found = matches[0];

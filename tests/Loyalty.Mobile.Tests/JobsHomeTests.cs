@@ -1,0 +1,82 @@
+using Loyalty.Mobile.JALLEVIO.Droid.DependencyServices;
+using Loyalty.Mobile.ViewModels;
+using Loyalty.Mobile.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Loyalty.Mobile.Tests
+{
+    /// <summary>
+    /// The jobs of home, my card, cards, history, receipts and the app update, through the app
+    /// from its start, signed in as the seeded member.
+    /// </summary>
+    public class JobsHomeTests
+    {
+        private static AppSession SignIn()
+        {
+            var app = new AppSession();
+            app.Tap("Моя карта");
+            app.Tap("Я согласен");
+            app.Type("Введите номер мобильного телефона", "901234567");
+            app.Tap("Получить код");
+            // The server has printed the code once the code screen shows.
+            app.WaitFor("Введите код из СМС");
+            app.EnterCode("+998901234567");
+            app.WaitFor("4760");
+            return app;
+        }
+
+        [Fact]
+        public void HomeShowsBalanceOffersAndUnreadCountAndRefreshes()
+        {
+            using var app = SignIn();
+            app.WaitFor("Двойные бонусы на выпечку");
+            Assert.Contains("Бонусные баллы", app.Screen);
+            Assert.Matches(@"(?m)^\s*\d+  2$", app.Screen);
+            app.Run("pull");
+            app.WaitFor("4760");
+        }
+
+        [Fact]
+        public void MyCardShowsTheDrawnCodeWithItsCountdown()
+        {
+            using var app = SignIn();
+            app.Tap("Моя карта");
+            app.WaitFor("[image]");
+            app.WaitFor("Код обновится через");
+        }
+
+        [Fact]
+        public void CardsShowTheCardAndTheBonusSummary()
+        {
+            using var app = SignIn();
+            app.Tap("Ещё");
+            app.Tap("Карты");
+            app.WaitFor("2000000000015");
+            Assert.Contains("Доступно", app.Screen);
+            Assert.Contains("Сгорело", app.Screen);
+        }
+
+        [Fact]
+        public void HistoryShowsTheMonthReportAndAReceiptWhoseProductCanBeRated()
+        {
+            using var app = SignIn();
+            app.Tap("chart.png");
+            app.WaitFor("К оплате 36,000.00 сум +360");
+            app.Tap("К оплате 36,000.00 сум +360");
+            app.WaitFor("ЧАЙ ЗЕЛЁНЫЙ 100 Г");
+            app.Tap("ЧАЙ ЗЕЛЁНЫЙ 100 Г");
+            app.WaitFor("Отправить оценку");
+            Assert.Contains("Комментарий", app.Screen);
+        }
+
+        [Fact]
+        public void UpdateViewOpensWithTheBrandTemplate()
+        {
+            TestPlatformServices.Install();
+            var provider = new CustomerProvider();
+            var view = new ApplicationUpdateView { BindingContext = new ApplicationUpdateViewModel(null, null, provider) };
+            Assert.Same(provider.AppUpdateTemplate, ((ContentView)view.FindByName("MainContentView")).ControlTemplate);
+        }
+    }
+}
