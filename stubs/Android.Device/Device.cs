@@ -8,9 +8,11 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Windows.Input;
 using Android.App;
 using Android.Content;
 using Android.OS;
+using Refractored.XamForms.PullToRefresh;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Application = Xamarin.Forms.Application;
@@ -57,6 +59,9 @@ namespace Android.Device
                 case "type" when n > 0 && n <= mNumbered.Count && mNumbered[n - 1] is InputView input:
                     Looper.MainLooper.Post(() => input.Text = words.Length > 2 ? words[2] : "");
                     break;
+                case "pull":
+                    Looper.MainLooper.Post(Pull);
+                    break;
                 case "back":
                     Looper.MainLooper.Post(Back);
                     break;
@@ -80,7 +85,7 @@ namespace Android.Device
                 case "screen":
                     break;
                 default:
-                    return "commands: tap N, type N TEXT, back, sleep, resume, push CHAPTER OBJECTID, screen, quit";
+                    return "commands: tap N, type N TEXT, pull, back, sleep, resume, push CHAPTER OBJECTID, screen, quit";
             }
             return Settle();
         }
@@ -92,6 +97,11 @@ namespace Android.Device
             Looper.MainLooper.WaitIdle(quiet, TimeSpan.FromSeconds(15));
             if (Looper.MainLooper.Invoke(Show))
                 Looper.MainLooper.WaitIdle(quiet, TimeSpan.FromSeconds(15));
+            if (Looper.MainLooper.Invoke(() => mShown != null && Realize(mShown)))
+            {
+                Looper.MainLooper.Invoke(() => { mShown.ForceLayout(); return true; });
+                Looper.MainLooper.WaitIdle(quiet, TimeSpan.FromSeconds(15));
+            }
             return Looper.MainLooper.Invoke(Render);
         }
 
@@ -116,6 +126,20 @@ namespace Android.Device
             return true;
         }
 
+        /// <summary>Marks each element as having its native view, as a renderer does, so Forms lays it out; true when one was new.</summary>
+        static bool Realize(Element element)
+        {
+            var realized = false;
+            if (element is VisualElement { IsPlatformEnabled: false } visual)
+            {
+                visual.IsPlatformEnabled = true;
+                realized = true;
+            }
+            foreach (var child in element.LogicalChildren)
+                realized |= Realize(child);
+            return realized;
+        }
+
         string Render()
         {
             mNumbered.Clear();
@@ -134,6 +158,9 @@ namespace Android.Device
                 return screen.ToString().TrimEnd();
             }
             RenderPage(mShown, screen);
+            // Pictures a web view above takes the touches of, at the end so the numbers above stay.
+            foreach (var (picture, _) in Pictures())
+                Line(screen, picture, "[picture] " + ((FileImageSource)picture.Source).File);
             return screen.ToString().TrimEnd();
         }
 
@@ -172,6 +199,7 @@ namespace Android.Device
                 Label label => label.FormattedText?.ToString() ?? label.Text,
                 Button button => "[button] " + button.Text,
                 ImageButton _ => "[button]",
+                Image { Source: StreamImageSource } => "[image]",
                 Entry entry => "[entry] " + (string.IsNullOrEmpty(entry.Text) ? "(" + entry.Placeholder + ")" : entry.IsPassword ? "****" : entry.Text),
                 Editor editor => "[editor] " + (string.IsNullOrEmpty(editor.Text) ? "(" + editor.Placeholder + ")" : editor.Text),
                 Switch toggle => toggle.IsToggled ? "[switch on]" : "[switch off]",
@@ -286,6 +314,50 @@ namespace Android.Device
                         items.SelectedItem = item.BindingContext;
                         return;
                 }
+            // A finger on a picture lands on the web view above it, whose renderer passes the point on.
+            if (target is Image picture && Pictures().FirstOrDefault(p => p.Item1 == picture).Item2 is WebView web)
+                ((ICommand)web.GetType().GetProperty("AccessAreaPressedCommand").GetValue(web)).Execute(Area(picture).Center.Offset(-Area(web).X, -Area(web).Y));
+        }
+
+        /// <summary>A pull on the front-most refreshable layout shows its spinner and runs its refresh, as its renderer does.</summary>
+        void Pull()
+        {
+            var pull = Shown(mShown).OfType<PullToRefreshLayout>().LastOrDefault(p => p.IsPullToRefreshEnabled && p.RefreshCommand != null);
+            if (pull == null || !pull.RefreshCommand.CanExecute(null))
+                return;
+            pull.IsRefreshing = true;
+            pull.RefreshCommand.Execute(null);
+        }
+
+        /// <summary>The visible elements, in the order they are drawn.</summary>
+        static IEnumerable<Element> Shown(Element element)
+        {
+            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0))
+                return Enumerable.Empty<Element>();
+            return Enumerable.Prepend(element.LogicalChildren.SelectMany(Shown), element);
+        }
+
+        /// <summary>
+        /// Images with no text of their own under a web view drawn above them whose renderer takes
+        /// touches (AccessAreaPressedCommand, with the point in the web view), and that web view.
+        /// </summary>
+        List<(Image, WebView)> Pictures()
+        {
+            var shown = Shown(mShown).ToList();
+            return shown.OfType<Image>().Where(i => i.Source is FileImageSource)
+                .Select(i => (i, shown.Skip(shown.IndexOf(i)).OfType<WebView>().LastOrDefault(w => Area(w).Contains(Area(i).Center))))
+                .Where(p => p.Item2?.GetType().GetProperty("AccessAreaPressedCommand")?.GetValue(p.Item2) is ICommand)
+                // not covered by a view with a background drawn after the web view
+                .Where(p => !shown.Skip(shown.IndexOf(p.Item2)).OfType<VisualElement>().Any(v => v.BackgroundColor.A > 0 && Area(v).Contains(Area(p.Item1).Center)))
+                .ToList();
+        }
+
+        static Rectangle Area(VisualElement element)
+        {
+            var area = element.Bounds;
+            for (var parent = element.Parent as VisualElement; parent is not (null or Page); parent = parent.Parent as VisualElement)
+                area = area.Offset(parent.X, parent.Y);
+            return area;
         }
 
         /// <summary>Back goes to the page in front; unhandled on the last page, it sends the app to the background.</summary>

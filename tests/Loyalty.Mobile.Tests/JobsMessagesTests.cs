@@ -61,7 +61,7 @@ namespace Loyalty.Mobile.Tests
         {
             using var app = SignIn();
             app.Tap("Ещё");
-            app.Tap("Любимые категории");
+            app.Tap("Любимые");
             app.WaitFor("Можно выбрать ещё: 2");
             app.Tap("heart_unselected.png");
             app.WaitFor("Выбрать");
