@@ -23,6 +23,7 @@ namespace Loyalty.Mobile.Tests
             for (var i = 0; i < 20 && app.Screen.Contains("Получить код"); i++, Thread.Sleep(1000))
                 app.Run("screen");
             Assert.DoesNotContain("Получить код", app.Screen);
+            app.WaitFor("Бонусные баллы");
             app.Tap("Ещё");
             app.Tap("Карты");
             // The card only the demo service has: the card sync was resolved before the switch.
