@@ -80,7 +80,7 @@ namespace Android.Device
         {
             var quiet = TimeSpan.FromMilliseconds(300);
             Looper.MainLooper.WaitIdle(quiet, TimeSpan.FromSeconds(15));
-            if (Looper.MainLooper.Invoke(Show))
+            if (Looper.MainLooper.Invoke(Show) | Looper.MainLooper.Invoke(LayOut))
                 Looper.MainLooper.WaitIdle(quiet, TimeSpan.FromSeconds(15));
             return Looper.MainLooper.Invoke(Render);
         }
@@ -102,6 +102,30 @@ namespace Android.Device
             page?.SendAppearing();
             return true;
         }
+
+        /// <summary>Lays the page out as its renderers would: each element, once it has one, takes part in layout.</summary>
+        bool LayOut()
+        {
+            var laidOut = mShown != null && Enable(mShown);
+            if (laidOut)
+                mShown.ForceLayout();
+            return laidOut;
+        }
+
+        static bool Enable(Element element)
+        {
+            var enabled = false;
+            if (element is VisualElement visual && !(bool)PlatformEnabled.GetValue(visual))
+            {
+                PlatformEnabled.SetValue(visual, true);
+                enabled = true;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+                enabled |= Enable(child);
+            return enabled;
+        }
+
+        static readonly PropertyInfo PlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
         string Render()
         {
@@ -160,12 +184,17 @@ namespace Android.Device
             if (!string.IsNullOrWhiteSpace(text))
                 Line(screen, element, text);
             if (element is ListView list)
-                foreach (Cell cell in ((ITemplatedItemsView<Cell>)list).TemplatedItems)
+            {
+                var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+                var group = 0;
+                foreach (Cell cell in cells)
                 {
-                    Line(screen, cell, "[item] " + (cell as TextCell)?.Text);
-                    if (cell is ViewCell viewCell)
-                        Walk(viewCell.View, screen);
+                    WalkCell(cell, screen);
+                    if (list.IsGroupingEnabled)
+                        foreach (Cell item in cells.GetGroup(group++))
+                            WalkCell(item, screen);
                 }
+            }
             else if (element is ItemsView items && items.ItemsSource != null)
                 foreach (var item in items.ItemsSource)
                 {
@@ -178,6 +207,13 @@ namespace Android.Device
             else
                 foreach (var child in element.LogicalChildren)
                     Walk(child, screen);
+        }
+
+        void WalkCell(Cell cell, StringBuilder screen)
+        {
+            Line(screen, cell, "[item] " + (cell as TextCell)?.Text);
+            if (cell is ViewCell viewCell)
+                Walk(viewCell.View, screen);
         }
 
         /// <summary>The item's view from the item template, as a renderer makes it.</summary>
