@@ -67,10 +67,14 @@ namespace Android.Device
                     mInBackground = false;
                     ActivityStack.Start(new Intent(Android.App.Application.Context, launcher).PutExtra("chapter", words[1]).PutExtra("objectId", words[2]));
                     break;
+                case "scan" when words.Length > 1:
+                    // The camera decodes a code in front of it: the scanner view on the screen reports it.
+                    Looper.MainLooper.Post(() => Scanner(mShown)?.RaiseScanResult(new ZXing.Result(words[1], null, null, ZXing.BarcodeFormat.EAN_13)));
+                    break;
                 case "screen":
                     break;
                 default:
-                    return "commands: tap N, type N TEXT, back, sleep, resume, push CHAPTER OBJECTID, screen, quit";
+                    return "commands: tap N, type N TEXT, back, sleep, resume, push CHAPTER OBJECTID, scan CODE, screen, quit";
             }
             return Settle();
         }
@@ -80,7 +84,7 @@ namespace Android.Device
         {
             var quiet = TimeSpan.FromMilliseconds(300);
             Looper.MainLooper.WaitIdle(quiet, TimeSpan.FromSeconds(15));
-            if (Looper.MainLooper.Invoke(Show) | Looper.MainLooper.Invoke(LayOut))
+            for (var i = 0; i < 10 && (Looper.MainLooper.Invoke(Show) | Looper.MainLooper.Invoke(LayOut)); i++)
                 Looper.MainLooper.WaitIdle(quiet, TimeSpan.FromSeconds(15));
             return Looper.MainLooper.Invoke(Render);
         }
@@ -124,6 +128,11 @@ namespace Android.Device
                 enabled |= Enable(child);
             return enabled;
         }
+
+        static ZXing.Net.Mobile.Forms.ZXingScannerView Scanner(Element element) =>
+            element is VisualElement { IsVisible: false } ? null
+            : element as ZXing.Net.Mobile.Forms.ZXingScannerView
+              ?? ((IElementController)element).LogicalChildren.Select(Scanner).FirstOrDefault(s => s != null);
 
         static readonly PropertyInfo PlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 

@@ -1,7 +1,7 @@
 // Stand-in for the Xamarin.Essentials package (its netstandard build throws; on a phone its
 // Android build does this work): permissions, location, launching other apps and the platform,
-// as the app calls them. Distances are really computed; the device parts are plain: no
-// permission is granted, no location is known, and what other apps would open is printed.
+// as the app calls them. Distances are really computed; the device parts are plain: a
+// permission is granted when asked for, no location is known, and what other apps would open is printed.
 using System;
 using System.Threading.Tasks;
 
@@ -30,13 +30,18 @@ namespace Xamarin.Essentials
         {
         }
 
-        /// <summary>Nothing is granted on this device: Denied.</summary>
-        public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new() =>
-            Task.FromResult(PermissionStatus.Denied);
+        static readonly System.Collections.Concurrent.ConcurrentDictionary<Type, bool> Granted = new System.Collections.Concurrent.ConcurrentDictionary<Type, bool>();
 
-        /// <summary>The user does not grant it: Denied.</summary>
-        public static Task<PermissionStatus> RequestAsync<TPermission>() where TPermission : BasePermission, new() =>
-            Task.FromResult(PermissionStatus.Denied);
+        /// <summary>Granted once the user was asked for it (in this run); Denied before.</summary>
+        public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new() =>
+            Task.FromResult(Granted.ContainsKey(typeof(TPermission)) ? PermissionStatus.Granted : PermissionStatus.Denied);
+
+        /// <summary>The user grants what is asked for: Granted.</summary>
+        public static Task<PermissionStatus> RequestAsync<TPermission>() where TPermission : BasePermission, new()
+        {
+            Granted[typeof(TPermission)] = true;
+            return Task.FromResult(PermissionStatus.Granted);
+        }
     }
 
     public enum DistanceUnits

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -131,8 +132,9 @@ namespace Xamarin.Essentials
     }
 
     /// <summary>
-    /// The camera and the gallery. This device has no camera, and the user picks nothing: each
-    /// call ends with null, as when the user cancels.
+    /// The camera and the gallery. This device has no camera: a capture ends with null, as when
+    /// the user cancels. The gallery is the Pictures folder of HOME: the user picks its newest
+    /// file, or cancels (null) when it is empty.
     /// </summary>
     public static class MediaPicker
     {
@@ -142,7 +144,12 @@ namespace Xamarin.Essentials
 
         public static Task<FileResult> CaptureVideoAsync(MediaPickerOptions options = null) => Task.FromResult<FileResult>(null);
 
-        public static Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) => Task.FromResult<FileResult>(null);
+        public static Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null)
+        {
+            var gallery = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Pictures"));
+            var newest = gallery.Exists ? gallery.GetFiles().OrderByDescending(f => f.LastWriteTimeUtc).FirstOrDefault() : null;
+            return Task.FromResult(newest == null ? null : new FileResult(newest.FullName));
+        }
 
         public static Task<FileResult> PickVideoAsync(MediaPickerOptions options = null) => Task.FromResult<FileResult>(null);
     }

@@ -2,6 +2,7 @@ using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.Views.Enums;
 using Xamarin.CommunityToolkit.Converters;
 using Xamarin.Forms;
+using ZXing.Net.Mobile.Forms;
 
 namespace Loyalty.Mobile.Views
 {
@@ -85,7 +86,19 @@ namespace Loyalty.Mobile.Views
             contentLayout.SetBinding(BindingContextProperty, new Binding(nameof(PricecheckerViewModel.PricecheckerResultViewModel)));
             contentLayout.SetBinding(IsVisibleProperty, new Binding(nameof(PricecheckerViewModel.PricecheckerResultViewModel), source: pricecheckerViewModel, converter: notEmpty));
 
-            var succeededResultView = new DraggableView { IsDragEnabled = true, SnapType = SnapType.Down, Content = contentLayout };
+            // The scan area over the result: the camera preview with its description.
+            var scanDescriptionLabel = new Label { VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Center, HorizontalTextAlignment = TextAlignment.Center };
+            scanDescriptionLabel.SetDynamicResource(StyleProperty, "20SpecificColorRegularLabelStyle");
+            scanDescriptionLabel.SetBinding(Label.TextProperty, new Binding("ScanDescription", BindingMode.OneTime, source: pricecheckerViewModel));
+            var scannerView = new ZXingScannerView { AutomationId = "ZXingScannerView", IsScanning = true, HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.Fill };
+            scannerView.OnScanResult += ZXingScannerView_OnScanResult;
+            scannerView.SizeChanged += ZXingScannerView_SizeChanged;
+            var scanLayout = new StackLayout { VerticalOptions = LayoutOptions.FillAndExpand, Children = { scanDescriptionLabel, new Grid { VerticalOptions = LayoutOptions.FillAndExpand, Children = { scannerView } } } };
+            scanLayout.SetDynamicResource(BackgroundColorProperty, "BackgroundColor");
+            scanLayout.LayoutChanged += ScanView_LayoutChanged;
+
+            var succeededResultView = new DraggableView { IsDragEnabled = true, SnapType = SnapType.Down, Content = new Grid { Children = { contentLayout, scanLayout } } };
+            succeededResultView.SetBinding(DraggableView.DesiredHeightProperty, new Binding(nameof(ScanAreaHeight), source: this));
             succeededResultView.SetBinding(FlyoutView.ShouldBeVisibleProperty, new Binding(nameof(IsPriceCheckSucceededResultVisible), BindingMode.TwoWay, source: this));
             return succeededResultView;
         }
