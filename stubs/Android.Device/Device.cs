@@ -67,6 +67,20 @@ namespace Android.Device
                     mInBackground = false;
                     ActivityStack.Start(new Intent(Android.App.Application.Context, launcher).PutExtra("chapter", words[1]).PutExtra("objectId", words[2]));
                     break;
+                case "scroll" when n > 0 && n <= mNumbered.Count && mNumbered[n - 1] is VisualElement item:
+                    // A swipe that brings the element to the middle of the scroll view holding it.
+                    Looper.MainLooper.Post(() =>
+                    {
+                        var scroll = item.Parent;
+                        while (scroll != null && scroll is not ScrollView)
+                            scroll = scroll.Parent;
+                        if (scroll is ScrollView view)
+                        {
+                            var to = view.GetScrollPositionForElement(item, ScrollToPosition.Center);
+                            ((IScrollViewController)view).SetScrolledPosition(to.X, to.Y);
+                        }
+                    });
+                    break;
                 case "scan" when words.Length > 1:
                     // The camera decodes a code in front of it: the scanner view on the screen reports it.
                     Looper.MainLooper.Post(() => Scanner(mShown)?.RaiseScanResult(new ZXing.Result(words[1], null, null, ZXing.BarcodeFormat.EAN_13)));
@@ -74,7 +88,7 @@ namespace Android.Device
                 case "screen":
                     break;
                 default:
-                    return "commands: tap N, type N TEXT, back, sleep, resume, push CHAPTER OBJECTID, scan CODE, screen, quit";
+                    return "commands: tap N, type N TEXT, back, sleep, resume, push CHAPTER OBJECTID, scroll N, scan CODE, screen, quit";
             }
             return Settle();
         }
