@@ -10,6 +10,7 @@ using Android.Content;
 using Android.OS;
 using Xamarin.Forms;
 using Application = Xamarin.Forms.Application;
+using Loyalty.Mobile.Views.Abstract;
 
 namespace Android.Device
 {
@@ -48,7 +49,13 @@ namespace Android.Device
                     Looper.MainLooper.Post(() => Tap(mNumbered[n - 1]));
                     break;
                 case "type" when n > 0 && n <= mNumbered.Count && mNumbered[n - 1] is InputView input:
-                    Looper.MainLooper.Post(() => input.Text = words.Length > 2 ? words[2] : "");
+                    // The finger focuses the entry, the keys type, and the keyboard closes: the entry loses focus.
+                    Looper.MainLooper.Post(() =>
+                    {
+                        ((IVisualElementController)input).SetValueFromRenderer(IsFocusedKey, true);
+                        input.Text = words.Length > 2 ? words[2] : "";
+                        ((IVisualElementController)input).SetValueFromRenderer(IsFocusedKey, false);
+                    });
                     break;
                 case "back":
                     Looper.MainLooper.Post(Back);
@@ -148,6 +155,8 @@ namespace Android.Device
             : element as ZXing.Net.Mobile.Forms.ZXingScannerView
               ?? ((IElementController)element).LogicalChildren.Select(Scanner).FirstOrDefault(s => s != null);
 
+        static readonly BindablePropertyKey IsFocusedKey = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+
         static readonly PropertyInfo PlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
         string Render()
@@ -201,7 +210,7 @@ namespace Android.Device
                 Editor editor => "[editor] " + (string.IsNullOrEmpty(editor.Text) ? "(" + editor.Placeholder + ")" : editor.Text),
                 Switch toggle => toggle.IsToggled ? "[switch on]" : "[switch off]",
                 CheckBox check => check.IsChecked ? "[x]" : "[ ]",
-                View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() => "[tap]",
+                View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || view is IMotionEventAction => "[tap]",
                 _ => null
             };
             if (!string.IsNullOrWhiteSpace(text))
@@ -230,6 +239,12 @@ namespace Android.Device
             else
                 foreach (var child in element.LogicalChildren)
                     Walk(child, screen);
+            if (element is SwipeView swipe)
+                foreach (var item in swipe.LeftItems.Concat(swipe.RightItems).OfType<SwipeItemView>())
+                {
+                    Line(screen, (swipe, item), "[swipe]");
+                    Walk(item.Content, screen);
+                }
         }
 
         void WalkCell(Cell cell, StringBuilder screen)
@@ -273,10 +288,23 @@ namespace Android.Device
                 case ValueTuple<ItemsView, object> item when item.Item1 is SelectableItemsView selectable:
                     selectable.SelectedItem = item.Item2;
                     return;
+                case ValueTuple<SwipeView, SwipeItemView>(var swipe, var swipeItem):
+                    // A full swipe that reveals the item, then a tap on it.
+                    var direction = swipe.LeftItems.Contains(swipeItem) ? SwipeDirection.Right : SwipeDirection.Left;
+                    var controller = (ISwipeViewController)swipe;
+                    controller.SendSwipeStarted(new SwipeStartedEventArgs(direction));
+                    controller.SendSwipeChanging(new SwipeChangingEventArgs(direction, direction == SwipeDirection.Right ? swipe.Width : -swipe.Width));
+                    controller.SendSwipeEnded(new SwipeEndedEventArgs(direction, true));
+                    swipeItem.OnInvoked();
+                    return;
             }
             for (var element = target as Element; element != null; element = element.Parent)
                 switch (element)
                 {
+                    case IMotionEventAction press:
+                        press.OnDown();
+                        press.OnUp();
+                        return;
                     case IButtonController button when element is VisualElement { IsEnabled: true }:
                         button.SendClicked();
                         return;
