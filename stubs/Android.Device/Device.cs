@@ -301,10 +301,6 @@ namespace Android.Device
             for (var element = target as Element; element != null; element = element.Parent)
                 switch (element)
                 {
-                    case IMotionEventAction press:
-                        press.OnDown();
-                        press.OnUp();
-                        return;
                     case IButtonController button when element is VisualElement { IsEnabled: true }:
                         button.SendClicked();
                         return;
@@ -316,6 +312,10 @@ namespace Android.Device
                         return;
                     case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap:
                         tap.SendTapped(view);
+                        return;
+                    case IMotionEventAction press:
+                        press.OnDown();
+                        press.OnUp();
                         return;
                     case View item when item.Parent is SelectableItemsView { SelectionMode: not SelectionMode.None } items:
                         items.SelectedItem = item.BindingContext;

@@ -87,7 +87,10 @@ namespace Loyalty.Mobile.Tests
         private int Find(string text, int occurrence, bool tappable = false, bool entry = false)
         {
             var lines = Lines();
-            var matches = lines.Where(l => l.Text == text || l.Text.Contains(text)).Skip(occurrence).ToList();
+            // An exact text first, and for a tap one that takes taps ([tap] before it) first.
+            var matches = lines.Where(l => l.Text.Contains(text))
+                .OrderBy(l => (l.Text == text ? 0 : 2) + (tappable && lines.Any(b => b.Number == l.Number - 1 && b.Text == "[tap]") ? 0 : 1))
+                .Skip(occurrence).ToList();
             if (matches.Count == 0)
                 throw new InvalidOperationException($"'{text}' is not on the screen:\n{Screen}");
             var found = matches[0];

@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace Loyalty.Mobile.Tests
+{
+    /// <summary>Find stores, price checker, feedback and wish list, through the app from its start.</summary>
+    public class JobsStoresTests
+    {
+        /// <summary>The member signs in once; each test starts the app again over that data folder.</summary>
+        private static readonly Lazy<string> SignedInHome = new Lazy<string>(() =>
+        {
+            using var app = new AppSession();
+            app.Tap("Моя карта");
+            app.Run($"tap {Number(app, "Я согласен", -2)}");
+            app.Type("Введите номер мобильного телефона", "901234567");
+            app.Tap("Получить код");
+            app.WaitFor("Введите код из СМС");
+            Thread.Sleep(1000);
+            app.EnterCode("+998901234567");
+            for (var i = 0; i < 20 && Number(app, "Вход") > 0; i++, Thread.Sleep(1000))
+                app.Run("screen");
+            Assert.Equal(0, Number(app, "Вход"));
+            Thread.Sleep(3000);
+            return app.Home;
+        });
+
+        private static AppSession SignIn() => new AppSession(SignedInHome.Value);
+
+        /// <summary>The number of the first line showing exactly the text, moved by offset lines.</summary>
+        private static int Number(AppSession app, string text, int offset = 0) =>
+            app.Screen.Split('\n').Select(l => Regex.Match(l, @"^\s*(\d+)\s+(.*)$"))
+                .FirstOrDefault(m => m.Success && m.Groups[2].Value.TrimEnd() == text) is Match m ? int.Parse(m.Groups[1].Value) + offset : 0;
+
+        private static string Line(AppSession app, int number) =>
+            app.Screen.Split('\n').Select(l => Regex.Match(l, @"^\s*(\d+)\s+(.*)$"))
+                .First(m => m.Success && int.Parse(m.Groups[1].Value) == number).Groups[2].Value.TrimEnd();
+
+        [Fact]
+        public void FindStores_ListMapFilterFavouriteDetailsRoute()
+        {
+            using var app = SignIn();
+            app.Tap("Магазины");
+            app.Tap("Список");
+            app.WaitFor("Адрес: Ташкент, Юнусабад");
+            app.Tap("Карта");
+            Assert.DoesNotContain("Адрес: Ташкент, Юнусабад", app.Screen);
+            app.Tap("Список");
+
+            app.Run($"tap {Number(app, "Магазины", 1)}");
+            app.Tap("Регион");
+            app.Tap("Выбрать");
+            Assert.Contains("Населённый пункт", app.Screen);
+            app.Run($"tap {Number(app, "Магазины", 1)}");
+
+            app.Tap("Brightleaf Чиланзар");
+            app.WaitFor("08:00–22:00");
+            app.Run($"tap {Number(app, "Режим работы", -1)}");
+            app.WaitFor("Избранные магазины");
+            app.Tap("Маршрут");
+            Assert.Contains("[maps] 41.2856,69.2041", app.Screen);
+        }
+
+        [Fact]
+        public void PriceChecker_ScannedCodeShowsItsPriceInTheStore()
+        {
+            using var app = SignIn();
+            app.Tap("Ещё");
+            app.Tap("Проверка цены");
+            app.Tap("Укажите магазин");
+            app.Tap("Список");
+            app.Tap("Brightleaf Чиланзар");
+            app.Tap("Дать доступ");
+            app.Tap("Сканировать код");
+            app.Run("scan 4780000000014");
+            app.WaitFor("Молоко 3,2% 1 л");
+            Assert.Contains("11000 сум", app.Screen);
+        }
+
+        [Fact]
+        public void Feedback_EmptyTextRefused_SentWithStorePhotoAndCallBack()
+        {
+            using var app = SignIn();
+            app.Tap("Ещё");
+            app.Tap("Обратная-связь");
+            app.Tap("Отправить");
+            Assert.Contains("Текст обращения", app.Screen);
+
+            var gallery = Directory.CreateDirectory(Path.Combine(app.Home, "Pictures")).FullName;
+            File.WriteAllBytes(Path.Combine(gallery, "photo.png"), Convert.FromBase64String(
+                "iVBORw0KGgoAAAANSUhEUgAAAEAAAABACAIAAAAlC+aJAAAAT0lEQVR42u3PQQkAAAgEsItjHGMbywi+hcEKLNP1WgQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQELgt3+gEt40cuyQAAAABJRU5ErkJggg=="));
+            app.Run($"type {Number(app, "Текст обращения", 1)} Молоко было просрочено");
+            app.Tap("Укажите магазин");
+            app.Tap("Список");
+            app.Tap("Brightleaf Юнусабад");
+            app.Tap("Добавить фото");
+            Assert.True(File.Exists(Path.Combine(app.Home, "Documents", "cache", "photo.png")));
+            app.Run($"tap {Number(app, "Перезвоните мне", 1)}");
+            Assert.Contains("[switch on]", app.Screen);
+            app.Tap("Отправить");
+            app.WaitFor("Главная");
+            Assert.DoesNotContain("Текст обращения", app.Screen);
+        }
+
+        [Fact]
+        public void WishList_AddEditGetRemove()
+        {
+            using var app = SignIn();
+            app.Tap("Ещё");
+            app.Tap("Список-желаний");
+            app.Tap("Добавить желание");
+            app.Type("Список желаний", "Кофе");
+            app.WaitFor("Кофе");
+            app.Run($"tap {Number(app, "Кофе", 3)}");
+            Assert.Equal("2", Line(app, Number(app, "Кофе", 2)));
+            app.Run($"tap {Number(app, "[swipe]")}");
+            app.WaitFor("Исполненные желания");
+            app.Run($"tap {Number(app, "[swipe]", 1)}");
+            app.WaitFor("Список желаний пуст");
+        }
+    }
+}
