@@ -16,6 +16,7 @@ using Refractored.XamForms.PullToRefresh;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Application = Xamarin.Forms.Application;
+using Loyalty.Mobile.Views.Abstract;
 
 namespace Android.Device
 {
@@ -57,7 +58,13 @@ namespace Android.Device
                     Looper.MainLooper.Post(() => Tap(mNumbered[n - 1]));
                     break;
                 case "type" when n > 0 && n <= mNumbered.Count && mNumbered[n - 1] is InputView input:
-                    Looper.MainLooper.Post(() => input.Text = words.Length > 2 ? words[2] : "");
+                    // The finger focuses the entry, the keys type, and the keyboard closes: the entry loses focus.
+                    Looper.MainLooper.Post(() =>
+                    {
+                        ((IVisualElementController)input).SetValueFromRenderer(IsFocusedKey, true);
+                        input.Text = words.Length > 2 ? words[2] : "";
+                        ((IVisualElementController)input).SetValueFromRenderer(IsFocusedKey, false);
+                    });
                     break;
                 case "pull":
                     Looper.MainLooper.Post(Pull);
@@ -82,10 +89,28 @@ namespace Android.Device
                     mInBackground = false;
                     ActivityStack.Start(new Intent(Android.App.Application.Context, launcher).PutExtra("chapter", words[1]).PutExtra("objectId", words[2]));
                     break;
+                case "scroll" when n > 0 && n <= mNumbered.Count && mNumbered[n - 1] is VisualElement item:
+                    // A swipe that brings the element to the middle of the scroll view holding it.
+                    Looper.MainLooper.Post(() =>
+                    {
+                        var scroll = item.Parent;
+                        while (scroll != null && scroll is not ScrollView)
+                            scroll = scroll.Parent;
+                        if (scroll is ScrollView view)
+                        {
+                            var to = view.GetScrollPositionForElement(item, ScrollToPosition.Center);
+                            ((IScrollViewController)view).SetScrolledPosition(to.X, to.Y);
+                        }
+                    });
+                    break;
+                case "scan" when words.Length > 1:
+                    // The camera decodes a code in front of it: the scanner view on the screen reports it.
+                    Looper.MainLooper.Post(() => Scanner(mShown)?.RaiseScanResult(new ZXing.Result(words[1], null, null, ZXing.BarcodeFormat.EAN_13)));
+                    break;
                 case "screen":
                     break;
                 default:
-                    return "commands: tap N, type N TEXT, pull, back, sleep, resume, push CHAPTER OBJECTID, screen, quit";
+                    return "commands: tap N, type N TEXT, pull, back, sleep, resume, push CHAPTER OBJECTID, scroll N, scan CODE, screen, quit";
             }
             return Settle();
         }
@@ -95,13 +120,8 @@ namespace Android.Device
         {
             var quiet = TimeSpan.FromMilliseconds(300);
             Looper.MainLooper.WaitIdle(quiet, TimeSpan.FromSeconds(15));
-            if (Looper.MainLooper.Invoke(Show))
+            for (var i = 0; i < 10 && (Looper.MainLooper.Invoke(Show) | Looper.MainLooper.Invoke(LayOut)); i++)
                 Looper.MainLooper.WaitIdle(quiet, TimeSpan.FromSeconds(15));
-            if (Looper.MainLooper.Invoke(() => mShown != null && Realize(mShown)))
-            {
-                Looper.MainLooper.Invoke(() => { mShown.ForceLayout(); return true; });
-                Looper.MainLooper.WaitIdle(quiet, TimeSpan.FromSeconds(15));
-            }
             return Looper.MainLooper.Invoke(Render);
         }
 
@@ -126,19 +146,36 @@ namespace Android.Device
             return true;
         }
 
-        /// <summary>Marks each element as having its native view, as a renderer does, so Forms lays it out; true when one was new.</summary>
-        static bool Realize(Element element)
+        /// <summary>Lays the page out as its renderers would: each element, once it has one, takes part in layout.</summary>
+        bool LayOut()
         {
-            var realized = false;
-            if (element is VisualElement { IsPlatformEnabled: false } visual)
-            {
-                visual.IsPlatformEnabled = true;
-                realized = true;
-            }
-            foreach (var child in element.LogicalChildren)
-                realized |= Realize(child);
-            return realized;
+            var laidOut = mShown != null && Enable(mShown);
+            if (laidOut)
+                mShown.ForceLayout();
+            return laidOut;
         }
+
+        static bool Enable(Element element)
+        {
+            var enabled = false;
+            if (element is VisualElement visual && !(bool)PlatformEnabled.GetValue(visual))
+            {
+                PlatformEnabled.SetValue(visual, true);
+                enabled = true;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+                enabled |= Enable(child);
+            return enabled;
+        }
+
+        static ZXing.Net.Mobile.Forms.ZXingScannerView Scanner(Element element) =>
+            element is VisualElement { IsVisible: false } ? null
+            : element as ZXing.Net.Mobile.Forms.ZXingScannerView
+              ?? ((IElementController)element).LogicalChildren.Select(Scanner).FirstOrDefault(s => s != null);
+
+        static readonly BindablePropertyKey IsFocusedKey = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+
+        static readonly PropertyInfo PlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
         string Render()
         {
@@ -206,18 +243,23 @@ namespace Android.Device
                 WebView web when web.Source is HtmlWebViewSource html => WebPage(web, html.Html, screen),
                 WebView web when web.Source is UrlWebViewSource url => "[web] " + url.Url,
                 CheckBox check => check.IsChecked ? "[x]" : "[ ]",
-                View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() => "[tap]",
+                View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || view is IMotionEventAction => "[tap]",
                 _ => null
             };
             if (!string.IsNullOrWhiteSpace(text))
                 Line(screen, element, text);
             if (element is ListView list)
-                foreach (Cell cell in ((ITemplatedItemsView<Cell>)list).TemplatedItems)
+            {
+                var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+                var group = 0;
+                foreach (Cell cell in cells)
                 {
-                    Line(screen, cell, "[item] " + (cell as TextCell)?.Text);
-                    if (cell is ViewCell viewCell)
-                        Walk(viewCell.View, screen);
+                    WalkCell(cell, screen);
+                    if (list.IsGroupingEnabled)
+                        foreach (Cell item in cells.GetGroup(group++))
+                            WalkCell(item, screen);
                 }
+            }
             else if (element is ItemsView items && items.ItemsSource != null)
                 foreach (var item in items.ItemsSource)
                 {
@@ -230,6 +272,19 @@ namespace Android.Device
             else
                 foreach (var child in element.LogicalChildren)
                     Walk(child, screen);
+            if (element is SwipeView swipe)
+                foreach (var item in swipe.LeftItems.Concat(swipe.RightItems).OfType<SwipeItemView>())
+                {
+                    Line(screen, (swipe, item), "[swipe]");
+                    Walk(item.Content, screen);
+                }
+        }
+
+        void WalkCell(Cell cell, StringBuilder screen)
+        {
+            Line(screen, cell, "[item] " + (cell as TextCell)?.Text);
+            if (cell is ViewCell viewCell)
+                Walk(viewCell.View, screen);
         }
 
         /// <summary>The item's view from the item template, as a renderer makes it.</summary>
@@ -294,6 +349,15 @@ namespace Android.Device
                     // The page's script hands the argument to the app's JS bridge, which passes it to the view.
                     click.Item1.GetType().GetMethod("ExecuteCommand", new[] { typeof(string) })?.Invoke(click.Item1, new object[] { click.Item2 });
                     return;
+                case ValueTuple<SwipeView, SwipeItemView>(var swipe, var swipeItem):
+                    // A full swipe that reveals the item, then a tap on it.
+                    var direction = swipe.LeftItems.Contains(swipeItem) ? SwipeDirection.Right : SwipeDirection.Left;
+                    var controller = (ISwipeViewController)swipe;
+                    controller.SendSwipeStarted(new SwipeStartedEventArgs(direction));
+                    controller.SendSwipeChanging(new SwipeChangingEventArgs(direction, direction == SwipeDirection.Right ? swipe.Width : -swipe.Width));
+                    controller.SendSwipeEnded(new SwipeEndedEventArgs(direction, true));
+                    swipeItem.OnInvoked();
+                    return;
             }
             for (var element = target as Element; element != null; element = element.Parent)
                 switch (element)
@@ -309,6 +373,10 @@ namespace Android.Device
                         return;
                     case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap:
                         tap.SendTapped(view);
+                        return;
+                    case IMotionEventAction press:
+                        press.OnDown();
+                        press.OnUp();
                         return;
                     case View item when item.Parent is SelectableItemsView { SelectionMode: not SelectionMode.None } items:
                         items.SelectedItem = item.BindingContext;
