@@ -1,10 +1,11 @@
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
 namespace Loyalty.Mobile.Tests
 {
     /// <summary>
-    /// Jobs of issue 13 through the app from its start, signed in as the seeded member: a push,
+    /// Jobs of issue 13 through the app from its start, signed in as the seeded member: messages, a push,
     /// gifts, coupons, favourite categories and the program's description.
     /// </summary>
     public class JobsMessagesTests
@@ -25,6 +26,30 @@ namespace Loyalty.Mobile.Tests
                 app.Run("screen");
             }
             return app;
+        }
+
+        [Fact]
+        public void OpenedMessageIsMarkedReadAndItsDeleteCanBeUndone()
+        {
+            using var app = SignIn();
+            app.Tap("envelop.png");
+            // Mailing 2, which the push test reads too; its deletion is undone so it stays.
+            app.WaitFor("Скидки выходного дня");
+            app.Tap("Скидки выходного дня");
+            app.WaitFor("В субботу и воскресенье скидка 10%");
+            // The dimmed background under the open message closes it.
+            app.Run("tap " + Regex.Match(app.Screen, @"(\d+)\s+\[tap\]\s+\d+\s+\[tap\]\s+\d+\s+Скидки выходного дня").Groups[1].Value);
+            // Read, the message keeps only its delete swipe.
+            var delete = Regex.Match(app.Screen, @"Скидки выходного дня\s+(\d+)\s+\[swipe\]\s+\d+\s+Удалить");
+            Assert.True(delete.Success, app.Screen);
+            app.Run("tap " + delete.Groups[1].Value);
+            Assert.Contains("Уведомление удалено", app.Screen);
+            Assert.DoesNotContain("Скидки выходного дня", app.Screen);
+            app.Tap("ОТМЕНА");
+            Thread.Sleep(4000);
+            app.Run("screen");
+            Assert.Contains("Скидки выходного дня", app.Screen);
+            Assert.DoesNotContain("Уведомление удалено", app.Screen);
         }
 
         [Fact]
