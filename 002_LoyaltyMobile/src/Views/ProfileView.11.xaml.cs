@@ -7,18 +7,8 @@ using Loyalty.Mobile.Views.Behaviors;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfileView : DisposableView
     {
-        #region Constructor region
-
-        public ProfileView()
-        {
-            InitializeComponent();
-        }
-
-        #endregion
-
         #region Templates region
 
         private static DataTemplate CreateBoolTemplate()

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfileView : DisposableView
     {
         private sealed partial class EnumDataTemplate

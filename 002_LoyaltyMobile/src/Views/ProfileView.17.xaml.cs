@@ -3,16 +3,10 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using Shiny.Notifications;
 using Loyalty.Mobile.Enums;
-using Loyalty.Mobile.Services.App;
-using Loyalty.Mobile.Services.Base;
-using Loyalty.Mobile.Services.Storage;
-using Loyalty.Mobile.Views.Onboarding;
-using Loyalty.Mobile.Services.Firebase;
 using Loyalty.Mobile.ViewModels.Profile;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfileView : DisposableView
     {
         private static DataTemplate CreateDeleteAccountTemplate()

@@ -6,8 +6,6 @@ using Loyalty.Mobile.Views.Converters;
 
 namespace Loyalty.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views/ProfileView.xaml")]
     public partial class ProfileView : DisposableView
     {
         private sealed partial class IntegerTemplateFactory
@@ -40,7 +38,7 @@ namespace Loyalty.Mobile.Views
                 }
 
                 ifst.SetValue(Element.AutomationIdProperty, "IntegerTemplateStackLayout1");
-                ifst.SetValue(View.MarginProperty, new Thickness(20.0, 10.0, 20.0, 10.0));
+                ifst.SetValue(Xamarin.Forms.View.MarginProperty, new Thickness(20.0, 10.0, 20.0, 10.0));
 
                 Label.SetValue(Element.AutomationIdProperty, "IntegerTemplateProfileLabel1");
                 Label.SetBinding(ProfileLabel.TextProperty, new Binding("Name"));
@@ -74,7 +72,7 @@ namespace Loyalty.Mobile.Views
 
                 ientr.SetValue(Element.AutomationIdProperty, "IntegerTemplateEntry1");
                 ientr.SetValue(InputView.KeyboardProperty, Keyboard.Numeric);
-                ientr.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+                ientr.SetValue(Xamarin.Forms.View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
                 // The two-way converter lets the entry text and the nullable whole-number value
                 // update each other.
                 ientr.SetBinding(Entry.TextProperty, new Binding("IntValue", BindingMode.TwoWay, new StringToNullableIntConverter()));

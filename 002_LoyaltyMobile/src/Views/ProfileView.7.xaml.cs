@@ -1,6 +1,4 @@
 using System.Windows.Input;
-using Loyalty.Mobile.Controls;
-using Loyalty.Mobile.ViewModels.Navigation;
 using Loyalty.Mobile.ViewModels.Profile;
 using Loyalty.Mobile.Views.Behaviors;
 using Loyalty.Mobile.Views.Selectors;
@@ -14,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Loyalty.Mobile.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ProfileView : DisposableView
 	{
 		/// <summary>
@@ -67,7 +64,7 @@ namespace Loyalty.Mobile.Views
 				label.Behaviors.Add(behavior);
 				layout.Children.Add(label);
 
-				var entry = new CustomEntry
+				var entry = new NonBorderedEntry
 				{
 					AutomationId = "StringTemplateCustomEntry1",
 					HorizontalOptions = LayoutOptions.FillAndExpand,

@@ -88,6 +88,14 @@ namespace Loyalty.Mobile.Views
             InitializeComponent();
             Resources.Add("EnumChooserDataTemplate", new DataTemplate(LoadDataTemplate));
             Resources.Add("DateChooserDataTemplate", new DataTemplate(new gr { root = this, parentValues = new object[] { this } }.LoadDataTemplate));
+            var selector = (Selectors.ProfilePropertyTemplateSelector) Resources["ProfilePropertyTemplateSelector"];
+            selector.LabelTemplate = new DataTemplate(new LabelTemplateLoader().LoadDataTemplate);
+            selector.IntegerTemplate = new DataTemplate(new IntegerTemplateFactory().LoadDataTemplate);
+            selector.StringTemplate = CreateStringTemplate();
+            selector.BoolTemplate = CreateBoolTemplate();
+            selector.DateTemplate = new DataTemplate(new DateTemplateLoader().LoadDataTemplate);
+            selector.EnumTemplate = new DataTemplate(new EnumDataTemplate().LoadDataTemplate);
+            selector.DeleteAccountTemplate = CreateDeleteAccountTemplate();
             RootGrid.SizeChanged += RootGrid_SizeChanged;
         }
 
