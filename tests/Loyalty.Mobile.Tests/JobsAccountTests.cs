@@ -3,7 +3,7 @@ using Xunit;
 namespace Loyalty.Mobile.Tests
 {
     /// <summary>
-    /// The account jobs through the app from its start: signing in, the legal documents, leaving and coming back.
+    /// The account jobs through the app from its start: signing in, the profile, the legal documents, leaving and coming back.
     /// </summary>
     public class JobsAccountTests
     {
@@ -32,6 +32,17 @@ namespace Loyalty.Mobile.Tests
             app.Tap("Карты");
 
             app.WaitFor("4760");
+        }
+
+        [Fact]
+        public void TheProfileShowsTheMembersSeededFields()
+        {
+            using var app = SignIn(new AppSession());
+            app.WaitFor("Главная");
+            app.Tap("Ещё");
+            app.Tap("Профиль");
+
+            app.WaitFor("aziz@example.uz");
         }
 
         [Fact]
