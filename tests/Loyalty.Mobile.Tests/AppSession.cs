@@ -64,6 +64,21 @@ namespace Loyalty.Mobile.Tests
         /// <summary>Types into the entry that follows the label with the text.</summary>
         public string Type(string label, string value) => Run($"type {Find(label, 0, entry: true)} {value}");
 
+        /// <summary>A new install signed in as the seeded member, on Home with the member's balance.</summary>
+        public static AppSession SignedInMember()
+        {
+            var app = new AppSession();
+            app.Tap("Моя карта");
+            app.Tap("Я согласен");
+            app.Type("Введите номер мобильного телефона", "901234567");
+            app.Tap("Получить код");
+            // The server has printed the code once the code screen shows.
+            app.WaitFor("Введите код из СМС");
+            app.EnterCode("+998901234567");
+            app.WaitFor("4760");
+            return app;
+        }
+
         /// <summary>Types the sign-in code the server printed for the phone on the on-screen keys.</summary>
         public string EnterCode(string phone)
         {

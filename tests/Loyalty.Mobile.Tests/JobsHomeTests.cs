@@ -12,24 +12,10 @@ namespace Loyalty.Mobile.Tests
     /// </summary>
     public class JobsHomeTests
     {
-        private static AppSession SignIn()
-        {
-            var app = new AppSession();
-            app.Tap("Моя карта");
-            app.Tap("Я согласен");
-            app.Type("Введите номер мобильного телефона", "901234567");
-            app.Tap("Получить код");
-            // The server has printed the code once the code screen shows.
-            app.WaitFor("Введите код из СМС");
-            app.EnterCode("+998901234567");
-            app.WaitFor("4760");
-            return app;
-        }
-
         [Fact]
         public void HomeShowsBalanceOffersAndUnreadCountAndRefreshes()
         {
-            using var app = SignIn();
+            using var app = AppSession.SignedInMember();
             app.WaitFor("Двойные бонусы на выпечку");
             Assert.Contains("Бонусные баллы", app.Screen);
             // The unread badge under the title (a push test may have read one of the seeded two).
@@ -41,7 +27,7 @@ namespace Loyalty.Mobile.Tests
         [Fact]
         public void MyCardShowsTheDrawnCodeWithItsCountdown()
         {
-            using var app = SignIn();
+            using var app = AppSession.SignedInMember();
             app.Tap("Моя карта");
             app.WaitFor("[image]");
             app.WaitFor("Код обновится через");
@@ -50,7 +36,7 @@ namespace Loyalty.Mobile.Tests
         [Fact]
         public void CardsShowTheCardAndTheBonusSummary()
         {
-            using var app = SignIn();
+            using var app = AppSession.SignedInMember();
             app.Tap("Ещё");
             app.Tap("Карты");
             app.WaitFor("2000000000015");
@@ -61,7 +47,7 @@ namespace Loyalty.Mobile.Tests
         [Fact]
         public void HistoryShowsTheMonthReportAndAReceiptWhoseProductCanBeRated()
         {
-            using var app = SignIn();
+            using var app = AppSession.SignedInMember();
             app.Tap("chart.png");
             app.WaitFor("К оплате 36,000.00 сум +360");
             app.Tap("К оплате 36,000.00 сум +360");

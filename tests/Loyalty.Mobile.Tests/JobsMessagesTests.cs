@@ -10,28 +10,10 @@ namespace Loyalty.Mobile.Tests
     /// </summary>
     public class JobsMessagesTests
     {
-        private static AppSession SignIn()
-        {
-            var app = new AppSession();
-            app.Tap("Моя карта");
-            app.Tap("Я согласен");
-            app.Type("Введите номер мобильного телефона", "901234567");
-            app.Tap("Получить код");
-            app.WaitFor("Введите код из СМС");
-            Thread.Sleep(2000);
-            app.EnterCode("+998901234567");
-            for (var i = 0; i < 20 && app.Screen.Contains("Получить код"); i++)
-            {
-                Thread.Sleep(1000);
-                app.Run("screen");
-            }
-            return app;
-        }
-
         [Fact]
         public void OpenedMessageIsMarkedReadAndItsDeleteCanBeUndone()
         {
-            using var app = SignIn();
+            using var app = AppSession.SignedInMember();
             app.Tap("envelop.png");
             // Mailing 2, which the push test reads too; its deletion is undone so it stays.
             app.WaitFor("Скидки выходного дня");
@@ -55,7 +37,7 @@ namespace Loyalty.Mobile.Tests
         [Fact]
         public void PushArrivesAsLocalNotificationAndItsTapOpensTheAnnouncement()
         {
-            using var app = SignIn();
+            using var app = AppSession.SignedInMember();
             app.Run("push notification 2");
             Assert.Contains("[notification 2]", app.Screen);
             app.WaitFor("В субботу и воскресенье скидка 10%");
@@ -64,7 +46,7 @@ namespace Loyalty.Mobile.Tests
         [Fact]
         public void GiftsShowTheOffersOfTheMembersRegion()
         {
-            using var app = SignIn();
+            using var app = AppSession.SignedInMember();
             app.Tap("Подарки");
             app.WaitFor("Двойные бонусы на выпечку");
             Assert.DoesNotContain("В Самарканде", app.Screen);
@@ -73,7 +55,7 @@ namespace Loyalty.Mobile.Tests
         [Fact]
         public void TappedCouponShowsItsCode()
         {
-            using var app = SignIn();
+            using var app = AppSession.SignedInMember();
             app.Tap("Ещё");
             app.Tap("Купоны");
             app.WaitFor("Скидка 15% на молотый кофе");
@@ -84,7 +66,7 @@ namespace Loyalty.Mobile.Tests
         [Fact]
         public void FavouriteCategoriesKeepTheLimitAndSave()
         {
-            using var app = SignIn();
+            using var app = AppSession.SignedInMember();
             app.Tap("Ещё");
             app.Tap("Любимые");
             app.WaitFor("Можно выбрать ещё: 2");
@@ -102,7 +84,7 @@ namespace Loyalty.Mobile.Tests
         [Fact]
         public void AboutShowsTheProgramText()
         {
-            using var app = SignIn();
+            using var app = AppSession.SignedInMember();
             app.Tap("Ещё");
             app.Tap("О программе");
             app.WaitFor("Один бонус равен одному суму");
