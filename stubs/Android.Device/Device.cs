@@ -29,6 +29,7 @@ namespace Android.Device
         readonly Assembly mApp;
         readonly List<object> mNumbered = new List<object>();
         readonly ConditionalWeakTable<object, View> mItemViews = new ConditionalWeakTable<object, View>();
+        readonly ConditionalWeakTable<ScrollView, object> mScrollViews = new ConditionalWeakTable<ScrollView, object>();
         Page mShown;
         AlertArguments mAlert;
         bool mInBackground;
@@ -248,6 +249,12 @@ namespace Android.Device
             };
             if (!string.IsNullOrWhiteSpace(text))
                 Line(screen, element, text);
+            if (element is ScrollView scroll && !mScrollViews.TryGetValue(scroll, out _))
+            {
+                // As the platform's scroll view does, a scroll the app asks for moves it and reports it.
+                mScrollViews.Add(scroll, null);
+                ((IScrollViewController)scroll).ScrollToRequested += ScrollTo;
+            }
             if (element is ListView list)
             {
                 var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
@@ -278,6 +285,14 @@ namespace Android.Device
                     Line(screen, (swipe, item), "[swipe]");
                     Walk(item.Content, screen);
                 }
+        }
+
+        static void ScrollTo(object sender, ScrollToRequestedEventArgs e)
+        {
+            var scroll = (ScrollView)sender;
+            var to = e.Mode == ScrollToMode.Element ? scroll.GetScrollPositionForElement((VisualElement)e.Element, e.Position) : new Point(e.ScrollX, e.ScrollY);
+            ((IScrollViewController)scroll).SetScrolledPosition(Math.Max(0, to.X), Math.Max(0, to.Y));
+            scroll.SendScrollFinished();
         }
 
         void WalkCell(Cell cell, StringBuilder screen)

@@ -50,18 +50,28 @@ namespace Loyalty.Mobile.Tests
             Assert.DoesNotContain("Адрес: Ташкент, Юнусабад", app.Screen);
             app.Tap("Список");
 
+            // The wheel takes the region brought to its middle; a locality without stores empties the
+            // list. The filter holds while its panel is open.
             app.Run($"tap {Number(app, "Магазины", 1)}");
             app.Tap("Регион");
+            app.Run($"scroll {Number(app, "Самаркандская область")}");
             app.Tap("Выбрать");
-            Assert.Contains("Населённый пункт", app.Screen);
-            app.Run($"tap {Number(app, "Магазины", 1)}");
+            app.WaitFor("Brightleaf Регистан");
+            Assert.DoesNotContain("Brightleaf Чиланзар", app.Screen);
+            app.Tap("Населённый пункт");
+            app.Run($"scroll {Number(app, "Каттакурган")}");
+            app.Tap("Выбрать");
+            app.WaitFor("Нет данных");
+            app.Tap("Населённый пункт");
+            app.Tap("Выбрать");
+            app.WaitFor("Brightleaf Регистан");
 
-            app.Tap("Brightleaf Чиланзар");
-            app.WaitFor("08:00–22:00");
+            app.Tap("Brightleaf Регистан");
+            app.WaitFor("09:00–21:00");
             app.Run($"tap {Number(app, "Режим работы", -1)}");
             app.WaitFor("Избранные магазины");
             app.Tap("Маршрут");
-            Assert.Contains("[maps] 41.2856,69.2041", app.Screen);
+            Assert.Contains("[maps] 39.6548,66.9757", app.Screen);
         }
 
         [Fact]

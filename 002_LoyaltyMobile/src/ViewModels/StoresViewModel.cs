@@ -374,7 +374,8 @@ namespace Loyalty.Mobile.ViewModels
 
             _settings = settings;
             _storeUpdateService = storeUpdateService;
-            _storeUpdateService.StoresUpdated += StoreUpdateService_OnStoresUpdated;
+            // The service raises this off the main thread; the store groups are bound to the list.
+            _storeUpdateService.StoresUpdated += (s, e) => Device.BeginInvokeOnMainThread(() => StoreUpdateService_OnStoresUpdated(s, e));
 
             _settingsUpdateService = settingsUpdateService;
             _settingsUpdateService.UpdateAsync();

@@ -173,7 +173,7 @@ namespace Loyalty.Mobile.Views {
         private async Task ScrollToAsync(ScrollView scrollView, StackLayout stackLayout, int index, uint length)
         {
             var scrollanimationEndTaskSource = new TaskCompletionSource<bool>();
-            var destinationPoint = scrollView.GetScrollPositionForElement(stackLayout.Children.ElementAt(index), ScrollToPosition.Center);
+            var destinationPoint = scrollView.GetScrollPositionForElement(stackLayout.Children.ElementAt(index), ScrollToPosition.Start);
             new Animation(d => scrollView.ScrollToAsync(destinationPoint.X, d, false), scrollView.ScrollY, destinationPoint.Y - scrollView.Height / 3).Commit(scrollView, "scrollAnimation", 16, length, Easing.CubicInOut, (d, b) => scrollanimationEndTaskSource.TrySetResult(true));
             await scrollanimationEndTaskSource.Task.ConfigureAwait(false);
         }
@@ -188,7 +188,7 @@ namespace Loyalty.Mobile.Views {
             for(int i = 1; i < stackLayout.Children.Count; i++) 
             {
                var visibleChild = stackLayout.Children.ElementAt(i);
-               var point = scrollView.GetScrollPositionForElement(visibleChild, ScrollToPosition.Center);
+               var point = scrollView.GetScrollPositionForElement(visibleChild, ScrollToPosition.Start);
                var childRectangle = new Rectangle(0, point.Y, 1, visibleChild.Height); 
                var intersect = centerArea.Intersect(childRectangle); 
 
