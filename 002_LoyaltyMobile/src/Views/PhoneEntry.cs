@@ -7,13 +7,15 @@ namespace Loyalty.Mobile.Views
 {
     /// <summary>
     /// A phone entry: shows the prefix and country code of the customer followed by the typed
-    /// digits in groups, reports the country code and digits as StringValue, and IsValid once as
+    /// digits in groups, reports the country code and digits as StringValue (and shows a StringValue
+    /// bound in), and IsValid once as
     /// many digits as area code and number need are typed.
     /// </summary>
     public class PhoneEntry : Entry, IDisposable
     {
         public static readonly BindableProperty StringValueProperty = BindableProperty.Create(
-            nameof(StringValue), typeof(string), typeof(PhoneEntry), null, BindingMode.OneWayToSource);
+            nameof(StringValue), typeof(string), typeof(PhoneEntry), null, BindingMode.OneWayToSource,
+            propertyChanged: (bindable, oldValue, newValue) => ((PhoneEntry)bindable).Show((string)newValue));
         public static readonly BindableProperty IsValidProperty = BindableProperty.Create(
             nameof(IsValid), typeof(bool), typeof(PhoneEntry), false, BindingMode.OneWayToSource);
         public static readonly BindableProperty CustomerProviderProperty = BindableProperty.Create(
@@ -30,6 +32,13 @@ namespace Loyalty.Mobile.Views
         }
 
         private void PhoneEntry_TextChanged(object sender, TextChangedEventArgs e) => Format();
+
+        /// <summary>A number bound in (the profile's phone) is shown as if typed.</summary>
+        private void Show(string value)
+        {
+            if (value != null && value != new string((Text ?? string.Empty).Where(char.IsDigit).ToArray()))
+                Text = value;
+        }
 
         private void Format()
         {
