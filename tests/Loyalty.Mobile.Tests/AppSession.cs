@@ -64,6 +64,10 @@ namespace Loyalty.Mobile.Tests
         /// <summary>Types into the entry that follows the label with the text.</summary>
         public string Type(string label, string value) => Run($"type {Find(label, 0, entry: true)} {value}");
 
+        /// <summary>The number of the first line showing exactly the text, moved by offset lines.</summary>
+        public int Number(string text, int offset = 0) =>
+            Lines().FirstOrDefault(l => l.Text == text) is { Number: > 0 } line ? line.Number + offset : 0;
+
         /// <summary>A new install signed in as the seeded member, on Home with the member's balance.</summary>
         public static AppSession SignedInMember()
         {
@@ -96,6 +100,18 @@ namespace Loyalty.Mobile.Tests
                 Run("screen");
             }
             Assert.Contains(text, Screen);
+            return Screen;
+        }
+
+        /// <summary>Waits until the screen no longer shows the text.</summary>
+        public string WaitGone(string text, int seconds = 20)
+        {
+            for (var i = 0; i < seconds && Screen.Contains(text); i++)
+            {
+                Thread.Sleep(1000);
+                Run("screen");
+            }
+            Assert.DoesNotContain(text, Screen);
             return Screen;
         }
 

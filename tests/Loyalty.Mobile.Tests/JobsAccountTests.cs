@@ -1,3 +1,4 @@
+using System.Threading;
 using Xunit;
 
 namespace Loyalty.Mobile.Tests
@@ -65,6 +66,83 @@ namespace Loyalty.Mobile.Tests
             using var again = new AppSession(home);
 
             again.WaitFor("Покажите экран кассиру");
+        }
+
+        [Fact]
+        public void ANewPhoneRegistersOnceTheRequiredFieldsAreFilledAndBindsAPlasticCardWithItsCode()
+        {
+            using var app = new AppSession();
+            app.Tap("Моя карта");
+            app.Tap("Я согласен");
+            app.Type("Введите номер мобильного телефона", "935550011");
+            app.Tap("Получить код");
+            app.WaitFor("Введите код из СМС");
+            app.EnterCode("+998935550011");
+            app.WaitFor("Заполните анкету");
+            app.Type("Имя", "Дилноза");
+            app.Tap("Продолжить");
+            Assert.Contains("Заполните анкету", app.Screen);
+
+            app.Type("Фамилия", "Юсупова");
+            app.Run($"tap {app.Number("Дата рождения", 1)}");
+            app.Tap("Выбрать");
+            app.Run($"tap {app.Number("Регион", 1)}");
+            app.Tap("Выбрать");
+            app.Tap("Продолжить");
+            app.WaitFor("Получение карты");
+            app.Tap("Добавить карту");
+            app.Type("Введите номер карты", "2000000000022");
+            app.Tap("Активировать");
+            app.WaitFor("Введите проверочный код с оборота карты");
+            app.Type("Введите проверочный код с оборота карты", "4321");
+            app.Tap("Активировать", 1);
+
+            app.WaitFor("Оцените товар из чека");
+            Assert.DoesNotContain("Получение карты", app.Screen);
+        }
+
+        [Fact]
+        public void AnEditedProfileIsSavedAndShownAfterARestart()
+        {
+            string home;
+            using (var app = SignIn(new AppSession()))
+            {
+                app.WaitFor("Главная");
+                app.Tap("Ещё");
+                app.Tap("Профиль");
+                app.WaitFor("aziz@example.uz");
+                app.Type("Электронная почта", "aziz.k@example.uz");
+                app.Run($"tap {app.Number("Профиль", 1)}");
+                app.WaitFor("Главная");
+                home = app.Home;
+            }
+            using var again = new AppSession(home);
+            again.Tap("Ещё");
+            again.Tap("Профиль");
+
+            again.WaitFor("aziz.k@example.uz");
+        }
+
+        [Fact]
+        public void ThePasswordChangesAfterTheSmsCode()
+        {
+            using var app = SignIn(new AppSession());
+            app.WaitFor("Главная");
+            app.Tap("Ещё");
+            app.Tap("Профиль");
+            app.Tap("Сменить пароль");
+            // The resend timer of the sign-in code still runs, so the code is sent once asked for again.
+            app.WaitFor("Отправить СМС ещё раз", 70);
+            app.Tap("Отправить СМС ещё раз");
+            app.WaitFor("Введите код из СМС");
+            Thread.Sleep(2000);
+            app.EnterCode(Phone);
+            app.WaitGone("Введите код из СМС");
+            app.Type("Новый пароль", "secret12");
+            app.Type("Ещё раз", "secret12");
+            app.Tap("Подтвердить");
+
+            app.WaitFor("Пароль изменён");
         }
 
         [Fact]

@@ -45,6 +45,34 @@ namespace Loyalty.Mobile.Tests
         }
 
         [Fact]
+        public void CardManagementKeepsAMainCardBlocksACardAndOffersTheSupportCallToUnblockIt()
+        {
+            using var app = new AppSession();
+            app.Tap("Моя карта");
+            app.Tap("Я согласен");
+            app.Type("Введите номер мобильного телефона", "935550022");
+            app.Tap("Получить код");
+            app.WaitFor("Введите код из СМС");
+            app.EnterCode("+998935550022");
+            app.WaitFor("Оцените товар из чека");
+            app.Tap("Ещё");
+            app.Tap("Профиль");
+            app.Tap("Управление картой");
+            app.WaitFor("** ** ** ** *0 039");
+
+            app.Run($"tap {app.Number("основная карта", 1)}");
+            Assert.Contains("Нужно выбрать основную карту", app.Screen);
+            app.Tap("ОК");
+            app.Run($"tap {app.Number("** ** ** ** *0 039", 1)}");
+            app.Tap("ОК");
+            app.WaitFor("карта заблокирована");
+            app.Run($"tap {app.Number("** ** ** ** *0 039", 1)}");
+            Assert.Contains("+998712000000", app.Screen);
+
+            Assert.Contains("[launcher] tel:+998712000000", app.Tap("ОК"));
+        }
+
+        [Fact]
         public void HistoryShowsTheMonthReportAndAReceiptWhoseProductCanBeRated()
         {
             using var app = AppSession.SignedInMember();

@@ -15,25 +15,18 @@ namespace Loyalty.Mobile.Tests
         {
             using var app = new AppSession();
             app.Tap("Моя карта");
-            app.Run($"tap {Number(app, "Я согласен", -2)}");
+            app.Run($"tap {app.Number("Я согласен", -2)}");
             app.Type("Введите номер мобильного телефона", "901234567");
             app.Tap("Получить код");
             app.WaitFor("Введите код из СМС");
             Thread.Sleep(1000);
             app.EnterCode("+998901234567");
-            for (var i = 0; i < 20 && Number(app, "Вход") > 0; i++, Thread.Sleep(1000))
-                app.Run("screen");
-            Assert.Equal(0, Number(app, "Вход"));
+            app.WaitGone("Вход");
             Thread.Sleep(3000);
             return app.Home;
         });
 
         private static AppSession SignIn() => new AppSession(SignedInHome.Value);
-
-        /// <summary>The number of the first line showing exactly the text, moved by offset lines.</summary>
-        private static int Number(AppSession app, string text, int offset = 0) =>
-            app.Screen.Split('\n').Select(l => Regex.Match(l, @"^\s*(\d+)\s+(.*)$"))
-                .FirstOrDefault(m => m.Success && m.Groups[2].Value.TrimEnd() == text) is Match m ? int.Parse(m.Groups[1].Value) + offset : 0;
 
         private static string Line(AppSession app, int number) =>
             app.Screen.Split('\n').Select(l => Regex.Match(l, @"^\s*(\d+)\s+(.*)$"))
@@ -52,14 +45,14 @@ namespace Loyalty.Mobile.Tests
 
             // The wheel takes the region brought to its middle; a locality without stores empties the
             // list. The filter holds while its panel is open.
-            app.Run($"tap {Number(app, "Магазины", 1)}");
+            app.Run($"tap {app.Number("Магазины", 1)}");
             app.Tap("Регион");
-            app.Run($"scroll {Number(app, "Самаркандская область")}");
+            app.Run($"scroll {app.Number("Самаркандская область")}");
             app.Tap("Выбрать");
             app.WaitFor("Brightleaf Регистан");
             Assert.DoesNotContain("Brightleaf Чиланзар", app.Screen);
             app.Tap("Населённый пункт");
-            app.Run($"scroll {Number(app, "Каттакурган")}");
+            app.Run($"scroll {app.Number("Каттакурган")}");
             app.Tap("Выбрать");
             app.WaitFor("Нет данных");
             app.Tap("Населённый пункт");
@@ -68,7 +61,7 @@ namespace Loyalty.Mobile.Tests
 
             app.Tap("Brightleaf Регистан");
             app.WaitFor("09:00–21:00");
-            app.Run($"tap {Number(app, "Режим работы", -1)}");
+            app.Run($"tap {app.Number("Режим работы", -1)}");
             app.WaitFor("Избранные магазины");
             app.Tap("Маршрут");
             Assert.Contains("[maps] 39.6548,66.9757", app.Screen);
@@ -102,13 +95,13 @@ namespace Loyalty.Mobile.Tests
             var gallery = Directory.CreateDirectory(Path.Combine(app.Home, "Pictures")).FullName;
             File.WriteAllBytes(Path.Combine(gallery, "photo.png"), Convert.FromBase64String(
                 "iVBORw0KGgoAAAANSUhEUgAAAEAAAABACAIAAAAlC+aJAAAAT0lEQVR42u3PQQkAAAgEsItjHGMbywi+hcEKLNP1WgQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQELgt3+gEt40cuyQAAAABJRU5ErkJggg=="));
-            app.Run($"type {Number(app, "Текст обращения", 1)} Молоко было просрочено");
+            app.Run($"type {app.Number("Текст обращения", 1)} Молоко было просрочено");
             app.Tap("Укажите магазин");
             app.Tap("Список");
             app.Tap("Brightleaf Юнусабад");
             app.Tap("Добавить фото");
             Assert.True(File.Exists(Path.Combine(app.Home, "Documents", "cache", "photo.png")));
-            app.Run($"tap {Number(app, "Перезвоните мне", 1)}");
+            app.Run($"tap {app.Number("Перезвоните мне", 1)}");
             Assert.Contains("[switch on]", app.Screen);
             app.Tap("Отправить");
             app.WaitFor("Обращение отправлено");
@@ -126,11 +119,11 @@ namespace Loyalty.Mobile.Tests
             app.Tap("Добавить желание");
             app.Type("Список желаний", "Кофе");
             app.WaitFor("Кофе");
-            app.Run($"tap {Number(app, "Кофе", 3)}");
-            Assert.Equal("2", Line(app, Number(app, "Кофе", 2)));
-            app.Run($"tap {Number(app, "[swipe]")}");
+            app.Run($"tap {app.Number("Кофе", 3)}");
+            Assert.Equal("2", Line(app, app.Number("Кофе", 2)));
+            app.Run($"tap {app.Number("[swipe]")}");
             app.WaitFor("Исполненные желания");
-            app.Run($"tap {Number(app, "[swipe]", 1)}");
+            app.Run($"tap {app.Number("[swipe]", 1)}");
             app.WaitFor("Список желаний пуст");
         }
     }
