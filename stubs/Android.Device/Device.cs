@@ -39,12 +39,15 @@ namespace Android.Device
             mApp = app;
         }
 
-        /// <summary>Creates the application, starts the launcher activity and returns the first screen.</summary>
-        public string Start()
+        /// <summary>
+        /// Creates the application, starts the launcher activity (with a tapped push's extras, if
+        /// any) and returns the first screen.
+        /// </summary>
+        public string Start((string Chapter, string ObjectId) push = default)
         {
             // As the platform does, an alert a page asks for is shown as a dialog in front of everything.
             MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (page, alert) => mAlert = alert);
-            ActivityStack.Launch(mApp);
+            ActivityStack.Launch(mApp, push.Chapter == null ? null : intent => intent.PutExtra("chapter", push.Chapter).PutExtra("objectId", push.ObjectId));
             return Settle();
         }
 

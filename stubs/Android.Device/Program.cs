@@ -10,9 +10,12 @@ namespace Android.Device
     {
         static void Main(string[] args)
         {
-            var device = new Device(Assembly.Load(args.Length > 0 ? args[0] : "Loyalty.Mobile.JALLEVIO.Droid"));
+            // "--push CHAPTER OBJECTID": the app is not running and its notification is tapped, so it
+            // starts with the push's extras.
+            var push = Array.IndexOf(args, "--push");
+            var device = new Device(Assembly.Load(args.Length > 0 && push != 0 ? args[0] : "Loyalty.Mobile.JALLEVIO.Droid"));
             // Each screen ends with an empty line.
-            Console.WriteLine(device.Start() + Environment.NewLine);
+            Console.WriteLine(device.Start(push >= 0 ? (args[push + 1], args[push + 2]) : default) + Environment.NewLine);
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
                 if (line.Trim().Length > 0)

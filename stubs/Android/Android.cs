@@ -737,8 +737,8 @@ namespace Android.App
         /// <summary>The activity in front, null before the first starts.</summary>
         public static Activity Top => Activities.LastOrDefault();
 
-        /// <summary>Creates the app of the assembly, calls OnCreate and starts its launcher activity.</summary>
-        public static void Launch(Assembly app)
+        /// <summary>Creates the app of the assembly, calls OnCreate and starts its launcher activity with the extras put.</summary>
+        public static void Launch(Assembly app, Func<Intent, Intent> putExtras = null)
         {
             Looper.PrepareMainLooper().Post(() =>
             {
@@ -747,7 +747,8 @@ namespace Android.App
                     BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer }, null);
                 Application.Context = application;
                 application.OnCreate();
-                Start(new Intent(application, types.Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)));
+                var intent = new Intent(application, types.Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true));
+                Start(putExtras?.Invoke(intent) ?? intent);
             });
         }
 

@@ -31,12 +31,12 @@ namespace Loyalty.Mobile.Tests
 
         public static string LoyaltyServerUrl => SharedServer.Value.Url;
 
-        /// <summary>Starts the device; with demoMode the server is not started (the app calls no server there).</summary>
-        public AppSession(string home = null)
+        /// <summary>Starts the device over the data folder, with the device program's arguments.</summary>
+        public AppSession(string home = null, string arguments = null)
         {
             if (home != null)
                 _home = home;
-            var start = new ProcessStartInfo("dotnet", Path.Combine(Root, "stubs", "Android.Device", "bin", Configuration, "net10.0", "Android.Device.dll"))
+            var start = new ProcessStartInfo("dotnet", Path.Combine(Root, "stubs", "Android.Device", "bin", Configuration, "net10.0", "Android.Device.dll") + " " + arguments)
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,

@@ -111,7 +111,7 @@ namespace Loyalty.Mobile.Tests
                 app.Tap("Ещё");
                 app.Tap("Профиль");
                 app.WaitFor("aziz@example.uz");
-                app.Type("Электронная почта", "aziz.k@example.uz");
+                app.Type("Имя", "Азизбек");
                 app.Run($"tap {app.Number("Профиль", 1)}");
                 app.WaitFor("Главная");
                 home = app.Home;
@@ -120,7 +120,7 @@ namespace Loyalty.Mobile.Tests
             again.Tap("Ещё");
             again.Tap("Профиль");
 
-            again.WaitFor("aziz.k@example.uz");
+            again.WaitFor("Азизбек");
         }
 
         [Fact]

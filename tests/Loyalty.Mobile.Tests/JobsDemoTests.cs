@@ -1,5 +1,4 @@
 using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
 
 namespace Loyalty.Mobile.Tests
@@ -7,10 +6,9 @@ namespace Loyalty.Mobile.Tests
     /// <summary>Demo mode: the brand's demo phone and the demo code, no server answering.</summary>
     public class JobsDemoTests
     {
-        [Fact]
-        public void DemoPhoneSignsInToDemoData()
+        private static AppSession SignInToDemo()
         {
-            using var app = new AppSession();
+            var app = new AppSession();
             app.Tap("Моя карта");
             app.Tap("Я согласен");
             app.Type("Введите номер мобильного телефона", "000000000");
@@ -20,14 +18,33 @@ namespace Loyalty.Mobile.Tests
             foreach (var digit in "046729138")
                 app.Run("tap " + Regex.Match(app.Screen, $@"(\d+)\s+\[tap\]\r?\n\s*\d+\s+{digit}\r?\n").Groups[1].Value);
             // Home: the sign-in view has gone.
-            for (var i = 0; i < 20 && app.Screen.Contains("Получить код"); i++, Thread.Sleep(1000))
-                app.Run("screen");
-            Assert.DoesNotContain("Получить код", app.Screen);
+            app.WaitGone("Получить код");
             app.WaitFor("Бонусные баллы");
+            return app;
+        }
+
+        [Fact]
+        public void DemoPhoneSignsInToDemoData()
+        {
+            using var app = SignInToDemo();
             app.Tap("Ещё");
             app.Tap("Карты");
             // The card only the demo service has: the card sync was resolved before the switch.
             app.WaitFor("1003000000062");
+        }
+
+        [Fact]
+        public void TheDemoAccountIsDeletedFromTheProfileAndTheCardAsksToSignInAgain()
+        {
+            using var app = SignInToDemo();
+            app.Tap("Ещё");
+            app.Tap("Профиль");
+            app.WaitFor("Удалить аккаунт");
+            app.Tap("Удалить аккаунт");
+            app.WaitGone("Удалить аккаунт");
+            app.Tap("Моя карта");
+
+            app.WaitFor("Получить код");
         }
     }
 }

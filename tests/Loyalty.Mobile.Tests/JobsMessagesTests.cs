@@ -44,6 +44,17 @@ namespace Loyalty.Mobile.Tests
         }
 
         [Fact]
+        public void APushTappedWhileTheAppIsNotRunningStartsItOnTheAnnouncement()
+        {
+            string home;
+            using (var app = AppSession.SignedInMember())
+                home = app.Home;
+            using var again = new AppSession(home, "--push notification 2");
+
+            again.WaitFor("В субботу и воскресенье скидка 10%");
+        }
+
+        [Fact]
         public void GiftsShowTheOffersOfTheMembersRegion()
         {
             using var app = AppSession.SignedInMember();
