@@ -73,6 +73,18 @@ namespace Loyalty.Mobile.Tests
         }
 
         [Fact]
+        public void AReturnInTheHistoryShowsTheReturnedProduct()
+        {
+            using var app = AppSession.SignedInMember();
+            app.Tap("chart.png");
+            app.WaitFor("Сумма возврата по чеку 18,000.00 сум");
+            app.Tap("Сумма возврата по чеку 18,000.00 сум");
+
+            app.WaitFor("ЧАЙ ЗЕЛЁНЫЙ 100 Г");
+            Assert.Contains("Самарканд, ул. Регистан, 5", app.Screen);
+        }
+
+        [Fact]
         public void HistoryShowsTheMonthReportAndAReceiptWhoseProductCanBeRated()
         {
             using var app = AppSession.SignedInMember();
