@@ -25,12 +25,17 @@ namespace Loyalty.Mobile.Tests
         }
 
         [Fact]
-        public void MyCardShowsTheDrawnCodeWithItsCountdown()
+        public void MyCardShowsTheDrawnCodeWithItsCountdownFromItsTabAndFromHome()
         {
             using var app = AppSession.SignedInMember();
             app.Tap("Моя карта");
             app.WaitFor("[image]");
             app.WaitFor("Код обновится через");
+            app.Tap("Главная");
+            Assert.DoesNotContain("[image]", app.Screen);
+
+            app.Tap("splash_card.png");
+            app.WaitFor("[image]");
         }
 
         [Fact]

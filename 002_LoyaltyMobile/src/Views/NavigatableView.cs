@@ -95,8 +95,14 @@ namespace Loyalty.Mobile.Views
 
         private static void CurrentContentPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
+            // Shown after the current message: a tab selected by its view model (MainViewModel.SetChapter)
+            // prepares its AssociatedViewModel only after the selection is announced.
             if (bindable is NavigatableView view && !view._isNavigating && newValue != null)
-                view.ShowRoot(newValue);
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    if (view.CurrentContent == newValue)
+                        view.ShowRoot(newValue);
+                });
         }
 
         private void Navigation_OnNavigate(object sender, ViewNavigationEventArgs e)
