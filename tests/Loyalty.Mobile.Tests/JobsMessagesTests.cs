@@ -35,6 +35,25 @@ namespace Loyalty.Mobile.Tests
         }
 
         [Fact]
+        public void TwoMarkedMessagesAreDeletedTogetherAndTheUndoBringsBothBack()
+        {
+            using var app = AppSession.SignedInMember();
+            app.Tap("envelop.png");
+            app.WaitFor("Скидки выходного дня");
+            // Each message is marked by its date (two lines above its subject).
+            app.Run($"tap {app.Number("Бонусы скоро сгорят", -2)}");
+            app.Run($"tap {app.Number("Скидки выходного дня", -2)}");
+            // The panel of the marked messages: its delete comes first under the title.
+            app.Run($"tap {app.Number("Уведомления", 1)}");
+            Assert.Contains("Уведомления удалены", app.Screen);
+            Assert.DoesNotContain("Скидки выходного дня", app.Screen);
+            app.Tap("ОТМЕНА");
+
+            Assert.Contains("Бонусы скоро сгорят", app.Screen);
+            Assert.Contains("Скидки выходного дня", app.Screen);
+        }
+
+        [Fact]
         public void PushArrivesAsLocalNotificationAndItsTapOpensTheAnnouncement()
         {
             using var app = AppSession.SignedInMember();
