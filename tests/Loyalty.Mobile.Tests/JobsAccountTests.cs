@@ -68,21 +68,24 @@ namespace Loyalty.Mobile.Tests
             again.WaitFor("Покажите экран кассиру");
         }
 
-        [Fact]
-        public void ANewPhoneRegistersOnceTheRequiredFieldsAreFilledAndBindsAPlasticCardWithItsCode()
+        /// <summary>A new install signed in with a phone the server does not know: the registration form.</summary>
+        private static AppSession RegistrationForm(string phone)
         {
-            using var app = new AppSession();
+            var app = new AppSession();
             app.Tap("Моя карта");
             app.Tap("Я согласен");
-            app.Type("Введите номер мобильного телефона", "935550011");
+            app.Type("Введите номер мобильного телефона", phone.Substring(4));
             app.Tap("Получить код");
             app.WaitFor("Введите код из СМС");
-            app.EnterCode("+998935550011");
+            app.EnterCode(phone);
             app.WaitFor("Заполните анкету");
-            app.Type("Имя", "Дилноза");
-            app.Tap("Продолжить");
-            Assert.Contains("Заполните анкету", app.Screen);
+            return app;
+        }
 
+        /// <summary>Fills the required fields (the date and region pickers keep their first items) and continues.</summary>
+        private static void Register(AppSession app)
+        {
+            app.Type("Имя", "Дилноза");
             app.Type("Фамилия", "Юсупова");
             app.Run($"tap {app.Number("Дата рождения", 1)}");
             app.Tap("Выбрать");
@@ -90,12 +93,36 @@ namespace Loyalty.Mobile.Tests
             app.Tap("Выбрать");
             app.Tap("Продолжить");
             app.WaitFor("Получение карты");
+        }
+
+        [Fact]
+        public void ANewPhoneRegistersOnceTheRequiredFieldsAreFilledAndBindsAPlasticCardWithItsCode()
+        {
+            using var app = RegistrationForm("+998935550011");
+            app.Tap("Продолжить");
+            Assert.Contains("Заполните анкету", app.Screen);
+
+            Register(app);
             app.Tap("Добавить карту");
             app.Type("Введите номер карты", "2000000000022");
             app.Tap("Активировать");
             app.WaitFor("Введите проверочный код с оборота карты");
             app.Type("Введите проверочный код с оборота карты", "4321");
             app.Tap("Активировать", 1);
+
+            app.WaitFor("Оцените товар из чека");
+            Assert.DoesNotContain("Получение карты", app.Screen);
+        }
+
+        [Fact]
+        public void ANewMemberGetsAVirtualCardOnceTheServersTermsAreAccepted()
+        {
+            using var app = RegistrationForm("+998935550033");
+            Register(app);
+            app.Tap("Получить виртуальную карту");
+            app.Tap("ОК");
+            app.WaitFor("Выпустить виртуальную карту");
+            app.Tap("ОК");
 
             app.WaitFor("Оцените товар из чека");
             Assert.DoesNotContain("Получение карты", app.Screen);

@@ -192,7 +192,7 @@ namespace Loyalty.Mobile.ViewModels.CardActivities
                     }
 
                     IsSplashVisible = false;
-                });
+                }, CancellationToken.None);
 
             // Released on every path, since WithTryAsync handles errors in the callback.
             Interlocked.Exchange(ref _concurrentBlocker, 0);

@@ -277,7 +277,7 @@ namespace Loyalty.Mobile.ViewModels.CardActivities
 						_viewNavigation.DisplayAlert(AppResources.Warning, AppResources.PhysicCardRegistrationError, AppResources.Ok);
 					}
                     IsSplashVisible = false;
-				});
+				}, CancellationToken.None);
 			// The guard is released on both the success path and the handled-error path.
 			Interlocked.Exchange(ref _concurrentBlocker, 0);
 			SetIsLoading(false);
