@@ -198,6 +198,9 @@ namespace Android.Device
                         Line(screen, result, "[button] " + caption);
                 return screen.ToString().TrimEnd();
             }
+            // The window's own brightness, while the app sets one (a barcode on the screen).
+            if (ActivityStack.Top?.Window.Attributes.ScreenBrightness is >= 0 and var brightness)
+                screen.AppendLine($"[brightness {brightness}]");
             RenderPage(mShown, screen);
             // Pictures a web view above takes the touches of, at the end so the numbers above stay.
             foreach (var (picture, _) in Pictures())

@@ -25,14 +25,16 @@ namespace Loyalty.Mobile.Tests
         }
 
         [Fact]
-        public void MyCardShowsTheDrawnCodeWithItsCountdownFromItsTabAndFromHome()
+        public void MyCardShowsTheDrawnCodeWithItsCountdownAtFullBrightnessFromItsTabAndFromHome()
         {
             using var app = AppSession.SignedInMember();
             app.Tap("Моя карта");
             app.WaitFor("[image]");
             app.WaitFor("Код обновится через");
+            Assert.Contains("[brightness 1]", app.Screen);
             app.Tap("Главная");
             Assert.DoesNotContain("[image]", app.Screen);
+            Assert.DoesNotContain("[brightness", app.Screen);
 
             app.Tap("splash_card.png");
             app.WaitFor("[image]");
