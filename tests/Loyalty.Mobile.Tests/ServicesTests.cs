@@ -288,5 +288,23 @@ namespace Loyalty.Mobile.Tests
             Assert.Equal(7, store.Id);
             Assert.Equal("ул. Мира, 1", store.Address);
         }
+
+        [Fact]
+        public void MigrationsRunEachMissingVersionAndAFailedOneIsRecordedToo()
+        {
+            var connection = new SQLiteConnection(Path.Combine(Path.GetTempPath(), $"migrations-{Guid.NewGuid():N}.db"));
+            // A database of version 3 whose Stores already has AreaId, so migration 4 fails at its
+            // first statement.
+            connection.Execute("create table Stores (Id integer primary key, Name varchar, AreaId int)");
+            connection.Execute("create table OneTimeCodes (Id integer primary key, Code varchar)");
+            var repository = new MigrationRepository(Fake<IDbService>.With(new Dictionary<string, object> { ["Connection"] = connection }));
+            repository.SetMigrationVersion(3);
+
+            new DataMigrationService(repository).MigrateToUpToDate();
+
+            Assert.Equal(6, repository.GetCurrentMigrationVersion());
+            Assert.Equal(new[] { "Id", "Name", "AreaId", "Uid" }, connection.GetTableInfo("Stores").Select(c => c.Name));
+            Assert.Contains(connection.GetTableInfo("OneTimeCodes"), c => c.Name == "ErrorCorrectionLevel");
+        }
     }
 }
