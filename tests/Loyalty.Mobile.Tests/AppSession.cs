@@ -31,6 +31,9 @@ namespace Loyalty.Mobile.Tests
 
         public static string LoyaltyServerUrl => SharedServer.Value.Url;
 
+        /// <summary>How many times the back-end stand-in has printed the line (it prints each request with its status).</summary>
+        public static int ServerPrinted(string line) => SharedServer.Value.Count(line);
+
         /// <summary>Starts the device over the data folder, with the device program's arguments.</summary>
         public AppSession(string home = null, string arguments = null)
         {
@@ -200,6 +203,12 @@ namespace Loyalty.Mobile.Tests
                     while ((line = _process.StandardOutput.ReadLine()) != null)
                         lock (_output) _output.Add(line);
                 }) { IsBackground = true }.Start();
+            }
+
+            public int Count(string line)
+            {
+                lock (_output)
+                    return _output.Count(l => l == line);
             }
 
             public string LastCode(string phone)

@@ -54,12 +54,14 @@ namespace Loyalty.Mobile.Tests
         }
 
         [Fact]
-        public void PushArrivesAsLocalNotificationAndItsTapOpensTheAnnouncement()
+        public void TheTokenIsSentAndAPushArrivesAsLocalNotificationWhoseTapOpensTheAnnouncement()
         {
+            var tokensSent = AppSession.ServerPrinted("PUT /mobile/messaging -> 200");
             using var app = AppSession.SignedInMember();
             app.Run("push notification 2");
             Assert.Contains("[notification 2]", app.Screen);
             app.WaitFor("В субботу и воскресенье скидка 10%");
+            Assert.True(AppSession.ServerPrinted("PUT /mobile/messaging -> 200") > tokensSent);
         }
 
         [Fact]
