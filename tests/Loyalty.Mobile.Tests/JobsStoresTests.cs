@@ -61,6 +61,7 @@ namespace Loyalty.Mobile.Tests
 
             app.Tap("Brightleaf Регистан");
             app.WaitFor("09:00–21:00");
+            app.WaitFor("+998 66 200 00 03");
             app.Run($"tap {app.Number("Режим работы", -1)}");
             app.WaitFor("Избранные магазины");
             app.Tap("Маршрут");

@@ -119,7 +119,7 @@ namespace Loyalty.Mobile.Views
 
         /// <summary>
         /// The slide-up details of the selected store: name, address (a tap shows it on the map),
-        /// the favourite toggle, the working mode and the route link.
+        /// the favourite toggle, the working mode, the other properties and the route link.
         /// </summary>
         private View CreateStoreDetailView()
         {
@@ -173,6 +173,21 @@ namespace Loyalty.Mobile.Views
             var modeLayout = new StackLayout { Spacing = 0, Children = { modeNameLabel, modeValueLabel } };
             modeLayout.SetBinding(IsVisibleProperty, new Binding("Mode", BindingMode.OneTime, new IsNotNullOrEmptyConverter()));
 
+            // The store's other properties (phone, parking, ...), each its name over its value, as
+            // StoreView's PropertyTemplate shows them.
+            var propertiesLayout = new StackLayout { Spacing = 0, Margin = new Thickness(0, 10), Padding = new Thickness(0) };
+            propertiesLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Properties", BindingMode.OneTime));
+            BindableLayout.SetItemTemplate(propertiesLayout, new DataTemplate(() =>
+            {
+                var propertyName = new Label();
+                propertyName.SetBinding(Label.TextProperty, new Binding("Name"));
+                propertyName.SetDynamicResource(StyleProperty, "16CaptionColorRegularLabelStyle");
+                var propertyValue = new Label();
+                propertyValue.SetBinding(Label.TextProperty, new Binding("Value"));
+                propertyValue.SetDynamicResource(StyleProperty, "16SpecificColorRegularLabelStyle");
+                return new StackLayout { Spacing = 0, Margin = new Thickness(0, 5), Children = { propertyName, propertyValue } };
+            }));
+
             var routeLabel = new Label { TextDecorations = TextDecorations.Underline };
             routeLabel.SetBinding(Label.TextProperty, Translate("ShowRoute"));
             routeLabel.SetDynamicResource(StyleProperty, "16CaptionColorRegularLabelStyle");
@@ -193,7 +208,7 @@ namespace Loyalty.Mobile.Views
                     {
                         new StackLayout { Orientation = StackOrientation.Horizontal, Children = { headLayout, favoriteButton } },
                         separator,
-                        new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, Children = { modeLayout, routeLabel } }
+                        new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, Children = { modeLayout, propertiesLayout, routeLabel } }
                     }
                 }
             };
