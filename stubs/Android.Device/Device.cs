@@ -30,6 +30,7 @@ namespace Android.Device
         readonly List<object> mNumbered = new List<object>();
         readonly ConditionalWeakTable<object, View> mItemViews = new ConditionalWeakTable<object, View>();
         readonly ConditionalWeakTable<ScrollView, object> mScrollViews = new ConditionalWeakTable<ScrollView, object>();
+        readonly ConditionalWeakTable<ItemsView, object> mItemsViews = new ConditionalWeakTable<ItemsView, object>();
         Page mShown;
         AlertArguments mAlert;
         bool mInBackground;
@@ -261,6 +262,12 @@ namespace Android.Device
                 mScrollViews.Add(scroll, null);
                 ((IScrollViewController)scroll).ScrollToRequested += ScrollTo;
             }
+            if (element is ItemsView itemsView && !mItemsViews.TryGetValue(itemsView, out _))
+            {
+                // As the platform's list does, an item the app scrolls to is shown: laid out in the list.
+                mItemsViews.Add(itemsView, null);
+                itemsView.ScrollToRequested += ShowItem;
+            }
             if (element is ListView list)
             {
                 var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
@@ -299,6 +306,17 @@ namespace Android.Device
             var to = e.Mode == ScrollToMode.Element ? scroll.GetScrollPositionForElement((VisualElement)e.Element, e.Position) : new Point(e.ScrollX, e.ScrollY);
             ((IScrollViewController)scroll).SetScrolledPosition(Math.Max(0, to.X), Math.Max(0, to.Y));
             scroll.SendScrollFinished();
+        }
+
+        void ShowItem(object sender, ScrollToRequestEventArgs e)
+        {
+            var items = (ItemsView)sender;
+            var item = e.Mode == ScrollToMode.Element ? e.Item : items.ItemsSource?.Cast<object>().ElementAtOrDefault(e.Index);
+            if (item == null || mItemViews.GetValue(item, i => ItemView(items, i)) is not View view)
+                return;
+            // A page of a horizontal list takes the list's height; an item of a vertical one, the height it asks for.
+            var horizontal = items is StructuredItemsView { ItemsLayout: LinearItemsLayout { Orientation: ItemsLayoutOrientation.Horizontal } };
+            view.Layout(new Rectangle(0, 0, items.Width, horizontal ? items.Height : view.Measure(items.Width, double.PositiveInfinity).Request.Height));
         }
 
         void WalkCell(Cell cell, StringBuilder screen)
