@@ -105,6 +105,17 @@ namespace Loyalty.Mobile.Tests
         }
 
         [Fact]
+        public void AnotherMonthOfTheHistoryShowsItsReceipts()
+        {
+            using var app = AppSession.SignedInMember();
+            app.Tap("chart.png");
+            app.WaitFor("К оплате 36,000.00 сум +360");
+            // November of this year (its name without the year): cheque 1001 of the seed, 40 days ago.
+            app.Tap("ноябрь");
+            app.WaitFor("К оплате 28,500.00 сум +285");
+        }
+
+        [Fact]
         public void UpdateViewOpensWithTheBrandTemplate()
         {
             TestPlatformServices.Install();

@@ -4,8 +4,9 @@ using Xamarin.Forms;
 namespace Loyalty.Mobile.Views.Behaviors
 {
     /// <summary>
-    /// Asks for more data when the list shows its last item: UpdateDataCommand runs with
-    /// UpdateDataCommandParameter once the item at ItemsCount - 1 appears.
+    /// Asks for more data while the list's content does not fill it: UpdateDataCommand runs with
+    /// UpdateDataCommandParameter when the list is laid out with no items, and once the item at
+    /// ItemsCount - 1 appears.
     /// </summary>
     public class ListViewContentHeightBehavior : Behavior<ListView>
     {
@@ -38,17 +39,25 @@ namespace Loyalty.Mobile.Views.Behaviors
         {
             base.OnAttachedTo(bindable);
             bindable.ItemAppearing += ListView_ItemAppearing;
+            bindable.SizeChanged += ListView_SizeChanged;
         }
 
         protected override void OnDetachingFrom(ListView bindable)
         {
             bindable.ItemAppearing -= ListView_ItemAppearing;
+            bindable.SizeChanged -= ListView_SizeChanged;
             base.OnDetachingFrom(bindable);
         }
 
         private void ListView_ItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
             if (e.ItemIndex == ItemsCount - 1 && UpdateDataCommand?.CanExecute(UpdateDataCommandParameter) == true)
+                UpdateDataCommand.Execute(UpdateDataCommandParameter);
+        }
+
+        private void ListView_SizeChanged(object sender, System.EventArgs e)
+        {
+            if (((ListView)sender).Height > 0 && ItemsCount == 0 && UpdateDataCommand?.CanExecute(UpdateDataCommandParameter) == true)
                 UpdateDataCommand.Execute(UpdateDataCommandParameter);
         }
     }
