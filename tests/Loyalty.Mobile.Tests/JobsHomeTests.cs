@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using Loyalty.Mobile.JALLEVIO.Droid.DependencyServices;
 using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.Views;
@@ -110,8 +112,9 @@ namespace Loyalty.Mobile.Tests
             using var app = AppSession.SignedInMember();
             app.Tap("chart.png");
             app.WaitFor("К оплате 36,000.00 сум +360");
-            // November of this year (its name without the year): cheque 1001 of the seed, 40 days ago.
-            app.Tap("ноябрь");
+            // The month of cheque 1001 of the seed, 40 days ago (a month of this year shows without its year).
+            var month = DateTime.Today.AddDays(-40);
+            app.Tap(month.ToString("MMMM", new CultureInfo("ru-RU")) + (month.Year == DateTime.Today.Year ? "" : month.ToString(" yyyy")));
             app.WaitFor("К оплате 28,500.00 сум +285");
         }
 
