@@ -7,9 +7,8 @@ namespace Loyalty.Mobile.Views
 {
     /// <summary>
     /// A phone entry: shows the prefix and country code of the customer followed by the typed
-    /// digits in groups, reports the country code and digits as StringValue (and shows a StringValue
-    /// bound in), and IsValid once as
-    /// many digits as area code and number need are typed.
+    /// digits in groups, reports the country code and digits as StringValue (and shows a number
+    /// bound to it), and IsValid once as many digits as area code and number need are typed.
     /// </summary>
     public class PhoneEntry : Entry, IDisposable
     {
