@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Threading;
 using Loyalty.Mobile.JALLEVIO.Droid.DependencyServices;
 using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.Views;
@@ -39,6 +40,22 @@ namespace Loyalty.Mobile.Tests
             Assert.DoesNotContain("[brightness", app.Screen);
 
             app.Tap("splash_card.png");
+            app.WaitFor("[image]");
+        }
+
+        [Fact]
+        public void TheCodeIsRenewedWhenItsCountdownEnds()
+        {
+            const string codeAsked = "GET /api/discountCard/onetimecode?number=2000000000015 -> 200";
+            using var app = AppSession.SignedInMember();
+            app.Tap("Моя карта");
+            app.WaitFor("[image]");
+            var asked = AppSession.ServerPrinted(codeAsked);
+            // The seed's codes live 60 seconds.
+            for (var i = 0; i < 80 && AppSession.ServerPrinted(codeAsked) == asked; i++)
+                Thread.Sleep(1000);
+
+            Assert.True(AppSession.ServerPrinted(codeAsked) > asked);
             app.WaitFor("[image]");
         }
 

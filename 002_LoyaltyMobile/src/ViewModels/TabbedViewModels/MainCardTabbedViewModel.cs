@@ -54,6 +54,24 @@ namespace Loyalty.Mobile.ViewModels.TabbedViewModels
                 return;
             }
 
+            // When the countdown ends, the code is renewed ("the code will be updated in").
+            AssociatedViewModel.CountDownIsExpired -= AssociatedViewModel_CountDownIsExpired;
+            AssociatedViewModel.CountDownIsExpired += AssociatedViewModel_CountDownIsExpired;
+
+            await AssociatedViewModel
+                .DisplasyBarcodeImageAsync(mainCardNumber)
+                .ConfigureAwait(false);
+        }
+
+        private async void AssociatedViewModel_CountDownIsExpired(object sender, System.EventArgs e)
+        {
+            var mainCardNumber = _cards?.FirstOrDefault(x => x.IsMainCard)?.Number;
+
+            if (mainCardNumber is null || sender != AssociatedViewModel)
+            {
+                return;
+            }
+
             await AssociatedViewModel
                 .DisplasyBarcodeImageAsync(mainCardNumber)
                 .ConfigureAwait(false);
