@@ -215,6 +215,9 @@ namespace Loyalty.Mobile.ViewModels
         public async Task ShowMainCardAsync(string mainCardNumber)
         {
             await Task.Delay(1);
+            // When the countdown ends, the code is renewed, as on the card tab.
+            this.OneTimeCodeViewModel.CountDownIsExpired += async (sender, e) =>
+                await ((OneTimeCodeViewModel)sender).DisplasyBarcodeImageAsync(mainCardNumber).ConfigureAwait(false);
             await this.OneTimeCodeViewModel.DisplasyBarcodeImageAsync(mainCardNumber).ConfigureAwait(false);
         }
 
