@@ -71,18 +71,18 @@ namespace Loyalty.Mobile.Tests
         public int Number(string text, int offset = 0) =>
             Lines().FirstOrDefault(l => l.Text == text) is { Number: > 0 } line ? line.Number + offset : 0;
 
-        /// <summary>A new install signed in as the seeded member, on Home with the member's balance.</summary>
-        public static AppSession SignedInMember()
+        /// <summary>A new install signed in as a seeded member, on Home once it shows the text (the member's balance).</summary>
+        public static AppSession SignedInMember(string phone = "+998901234567", string shown = "4760")
         {
             var app = new AppSession();
             app.Tap("Моя карта");
             app.Tap("Я согласен");
-            app.Type("Введите номер мобильного телефона", "901234567");
+            app.Type("Введите номер мобильного телефона", phone.Substring(4));
             app.Tap("Получить код");
             // The server has printed the code once the code screen shows.
             app.WaitFor("Введите код из СМС");
-            app.EnterCode("+998901234567");
-            app.WaitFor("4760");
+            app.EnterCode(phone);
+            app.WaitFor(shown);
             return app;
         }
 

@@ -73,14 +73,7 @@ namespace Loyalty.Mobile.Tests
         [Fact]
         public void CardManagementKeepsAMainCardBlocksACardAndOffersTheSupportCallToUnblockIt()
         {
-            using var app = new AppSession();
-            app.Tap("Моя карта");
-            app.Tap("Я согласен");
-            app.Type("Введите номер мобильного телефона", "935550022");
-            app.Tap("Получить код");
-            app.WaitFor("Введите код из СМС");
-            app.EnterCode("+998935550022");
-            app.WaitFor("Оцените товар из чека");
+            using var app = AppSession.SignedInMember("+998935550022", "Оцените товар из чека");
             app.Tap("Ещё");
             app.Tap("Профиль");
             app.Tap("Управление картой");
