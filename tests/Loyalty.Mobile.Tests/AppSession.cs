@@ -71,7 +71,7 @@ namespace Loyalty.Mobile.Tests
         public int Number(string text, int offset = 0) =>
             Lines().FirstOrDefault(l => l.Text == text) is { Number: > 0 } line ? line.Number + offset : 0;
 
-        /// <summary>A new install signed in as a seeded member, on Home once it shows the text (the member's balance).</summary>
+        /// <summary>A new install signed in with a seeded phone, once the screen shows the text (the member's balance on Home; the registration form for a new phone).</summary>
         public static AppSession SignedInMember(string phone = "+998901234567", string shown = "4760")
         {
             var app = new AppSession();

@@ -68,20 +68,6 @@ namespace Loyalty.Mobile.Tests
             again.WaitFor("Покажите экран кассиру");
         }
 
-        /// <summary>A new install signed in with a phone the server does not know: the registration form.</summary>
-        private static AppSession RegistrationForm(string phone)
-        {
-            var app = new AppSession();
-            app.Tap("Моя карта");
-            app.Tap("Я согласен");
-            app.Type("Введите номер мобильного телефона", phone.Substring(4));
-            app.Tap("Получить код");
-            app.WaitFor("Введите код из СМС");
-            app.EnterCode(phone);
-            app.WaitFor("Заполните анкету");
-            return app;
-        }
-
         /// <summary>Fills the required fields (the date and region pickers keep their first items) and continues.</summary>
         private static void Register(AppSession app)
         {
@@ -98,7 +84,7 @@ namespace Loyalty.Mobile.Tests
         [Fact]
         public void ANewPhoneRegistersOnceTheRequiredFieldsAreFilledAndBindsAPlasticCardWithItsCode()
         {
-            using var app = RegistrationForm("+998935550011");
+            using var app = AppSession.SignedInMember("+998935550011", "Заполните анкету");
             app.Tap("Продолжить");
             Assert.Contains("Заполните анкету", app.Screen);
 
@@ -117,7 +103,7 @@ namespace Loyalty.Mobile.Tests
         [Fact]
         public void ANewMemberGetsAVirtualCardOnceTheServersTermsAreAccepted()
         {
-            using var app = RegistrationForm("+998935550033");
+            using var app = AppSession.SignedInMember("+998935550033", "Заполните анкету");
             Register(app);
             app.Tap("Получить виртуальную карту");
             app.Tap("ОК");
