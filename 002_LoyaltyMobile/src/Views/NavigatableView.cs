@@ -116,6 +116,10 @@ namespace Loyalty.Mobile.Views
 
                 _isNavigating = true;
                 CurrentContent = viewModel;
+                // The toolbar's SelectedItem setter takes no value, so the two-way binding cannot carry
+                // the new root to the toolbar's selection (and on to the selected tab): set it there.
+                for (var parent = Parent; parent != null; parent = parent.Parent)
+                    (parent as OptionalCutomToolbar)?.SetValue(OptionalCutomToolbar.SelectedItemProperty, viewModel);
                 _isNavigating = false;
                 ShowRoot(viewModel);
 
