@@ -101,10 +101,18 @@ namespace Loyalty.Mobile.Tests
         }
 
         [Fact]
-        public void ANewMemberGetsAVirtualCardOnceTheServersTermsAreAccepted()
+        public void ANewMemberWhoLeftAtTheCardStepGetsAVirtualCardAfterARestartAndHomeLoads()
         {
-            using var app = AppSession.SignedInMember("+998935550033", "Заполните анкету");
-            Register(app);
+            const string cardAsked = "GET /api/discountCard/get -> 200";
+            string home;
+            using (var first = AppSession.SignedInMember("+998935550033", "Заполните анкету"))
+            {
+                Register(first);
+                home = first.Home;
+            }
+            using var app = new AppSession(home);
+            app.WaitFor("Получение карты");
+            var asked = AppSession.ServerPrinted(cardAsked);
             app.Tap("Получить виртуальную карту");
             app.Tap("ОК");
             app.WaitFor("Выпустить виртуальную карту");
@@ -112,6 +120,9 @@ namespace Loyalty.Mobile.Tests
 
             app.WaitFor("Оцените товар из чека");
             Assert.DoesNotContain("Получение карты", app.Screen);
+            for (var i = 0; i < 20 && AppSession.ServerPrinted(cardAsked) == asked; i++)
+                Thread.Sleep(1000);
+            Assert.True(AppSession.ServerPrinted(cardAsked) > asked);
         }
 
         [Fact]
