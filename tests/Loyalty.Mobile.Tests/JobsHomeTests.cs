@@ -60,7 +60,7 @@ namespace Loyalty.Mobile.Tests
         }
 
         [Fact]
-        public void CardsShowTheCardAndTheBonusSummary()
+        public void CardsShowTheCardAndTheBonusSummaryAndKeepTheAddButtonAfterAPull()
         {
             using var app = AppSession.SignedInMember();
             app.Tap("Ещё");
@@ -68,6 +68,11 @@ namespace Loyalty.Mobile.Tests
             app.WaitFor("2000000000015");
             Assert.Contains("Доступно", app.Screen);
             Assert.Contains("Сгорело", app.Screen);
+            app.Run("pull");
+            // Past the button's fade out when the refresh starts.
+            Thread.Sleep(1000);
+            app.Run("screen");
+            app.WaitFor("Добавить карту");
         }
 
         [Fact]
