@@ -60,7 +60,7 @@ namespace Loyalty.Mobile.Tests
         }
 
         [Fact]
-        public void CardsShowTheCardAndTheBonusSummaryAndKeepTheAddButtonAfterAPull()
+        public void CardsShowTheCardAndTheBonusSummaryKeepTheAddButtonAfterAPullAndOpenTheCardsHistory()
         {
             using var app = AppSession.SignedInMember();
             app.Tap("Ещё");
@@ -73,6 +73,12 @@ namespace Loyalty.Mobile.Tests
             Thread.Sleep(1000);
             app.Run("screen");
             app.WaitFor("Добавить карту");
+
+            app.Tap("2000000000015");
+            app.WaitFor("К оплате 36,000.00 сум +360");
+            var month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+            string Date(DateTime d) => Uri.EscapeDataString(d.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
+            Assert.True(AppSession.ServerPrinted($"GET /api/cheque/getcheques?discountCardID=1&skip=0&take=10&dtFrom={Date(month)}&dtTo={Date(month.AddMonths(1))} -> 200") > 0);
         }
 
         [Fact]

@@ -38,7 +38,6 @@ namespace Loyalty.Mobile.ViewModels
         private DateTime _endDate;
         private DateTime? _selectedDate;
         private bool _isStartDateChoosing;
-        private long? _applyedCardId;
 
         public IConnectivity Connectivity => _connectivity;
         public ICustomerProvider CustomerProvider { get; }
@@ -142,7 +141,11 @@ namespace Loyalty.Mobile.ViewModels
         /// <summary>
         /// The card the history was opened from (the cards page).
         /// </summary>
-        public void SetApplyedCard(long cardId) => _applyedCardId = cardId;
+        public void SetApplyedCard(long cardId)
+        {
+            foreach (var chapter in Chapters)
+                chapter.SetApplyedCard(cardId);
+        }
 
         /// <summary>
         /// Months that had been loaded are loaded again, and so is the range when it is shown.

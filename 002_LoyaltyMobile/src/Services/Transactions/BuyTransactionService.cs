@@ -8,7 +8,8 @@ using Loyalty.Mobile.ViewModels.Buys;
 namespace Loyalty.Mobile.Services.Transactions
 {
     /// <summary>
-    /// Purchase and return receipts of every card, in groups of ten like the bonuses.
+    /// Purchase and return receipts of the card asked for (of every card without one), in groups
+    /// of ten like the bonuses.
     /// </summary>
     public class BuyTransactionService
         : TransactionService<ModernChequeRefDTO, ChequeViewModel>
@@ -23,7 +24,7 @@ namespace Loyalty.Mobile.Services.Transactions
             {
                 var token = await loyaltyCredentialsProvider.GetTokenAsync();
                 return await _remoteDataService
-                    .GetChequeGroupsAsync(null, groupsLoaded * 10, 10, lower, upper,
+                    .GetChequeGroupsAsync(CardId, groupsLoaded * 10, 10, lower, upper,
                         loyaltyCredentialsProvider.Url, token, _customerProvider.ApplicationId, cancellationToken)
                     .ConfigureAwait(false);
             };
@@ -31,7 +32,7 @@ namespace Loyalty.Mobile.Services.Transactions
             {
                 var token = await loyaltyCredentialsProvider.GetTokenAsync();
                 return await _remoteDataService
-                    .GetChequeGroupsAsync(null, groupsLoaded * 10, 10, dateTime.Date, dateTime.AddMonths(1),
+                    .GetChequeGroupsAsync(CardId, groupsLoaded * 10, 10, dateTime.Date, dateTime.AddMonths(1),
                         loyaltyCredentialsProvider.Url, token, _customerProvider.ApplicationId, cancellationToken)
                     .ConfigureAwait(false);
             };

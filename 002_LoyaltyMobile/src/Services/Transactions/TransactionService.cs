@@ -23,6 +23,8 @@ namespace Loyalty.Mobile.Services.Transactions
         protected IMapper _mapper;
         protected ILoyaltyCredentialsProvider _loyaltyCredentialsProvider;
 
+        public long? CardId { get; set; }
+
         /// <summary>
         /// Loads the transactions of a period; the int is the number of groups already loaded.
         /// </summary>
@@ -98,7 +100,7 @@ namespace Loyalty.Mobile.Services.Transactions
 
             var token = await _loyaltyCredentialsProvider.GetTokenAsync().ConfigureAwait(false);
             var dto = await _remoteDataService.GetReportAsync(_loyaltyCredentialsProvider.Url, token,
-                _customerProvider.ApplicationId, cancellationToken, from, to, null).ConfigureAwait(false);
+                _customerProvider.ApplicationId, cancellationToken, from, to, CardId).ConfigureAwait(false);
             var report = _mapper.Map<ReportViewModel>(dto);
 
             if (cacheable)

@@ -47,6 +47,11 @@ namespace Loyalty.Mobile.ViewModels.Abstract
         /// </summary>
         void ResetTransactionsForMonth(DateTime month);
 
+        /// <summary>
+        /// Asks for the transactions of that card only.
+        /// </summary>
+        void SetApplyedCard(long cardId);
+
         Task GetChequeDetailsAsync(object parameter, Func<ChequeViewModel, bool> isChequeUpdatedFunc);
     }
 }

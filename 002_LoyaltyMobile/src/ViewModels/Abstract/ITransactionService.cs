@@ -8,6 +8,7 @@ namespace Loyalty.Mobile.ViewModels.Abstract
 {
     public interface ITransactionService
     {
+        long? CardId { get; set; }
         Task<IEnumerable<ITransactionItem>> GetForPeriodAsync(DateTime from, DateTime to, int groupsLoaded, CancellationToken cancellationToken);
         IEnumerable<ITransactionItem> GetExisting(DateTime dateTime);
         Task<IEnumerable<ITransactionItem>> GetNextGroupAsync(DateTime dateTime, IEnumerable<ITransactionItem> prevItems, CancellationToken cancellationToken);

@@ -88,5 +88,10 @@ namespace Loyalty.Mobile.ViewModels.BuysHistoryViewModels
         {
             _transactionService.ResetTransactionsForMonth(month);
         }
+
+        public void SetApplyedCard(long cardId)
+        {
+            _transactionService.CardId = cardId;
+        }
     }
 }
