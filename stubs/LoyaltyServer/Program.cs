@@ -300,7 +300,7 @@ app.MapGet("/api/cheque/getcheques", (HttpContext c) =>
     Ok(Page(c, MyCheques(c, Me(c), "dtFrom", "dtTo", "discountCardID")).Select(q =>
     {
         var t = S.Totals(q);
-        return new { id = q.Id, datetime = q.DateTime, storeaddress = StoreAddress(q.StoreId), type = q.Type, amount = t.Gross, paidmoney = t.Payment, discount = t.Money + t.Pay * S.Rate, accrualbonus = t.Inc };
+        return new { id = q.Id, datetime = q.DateTime, storeaddress = StoreAddress(q.StoreId), type = q.Type, amount = t.Gross, paidmoney = t.Payment, discount = t.Money, accrualbonus = t.Inc };
     })));
 
 app.MapGet("/api/cheque/getreport", (HttpContext c) =>
@@ -331,7 +331,7 @@ app.MapGet("/api/cheque/get", (HttpContext c) =>
         {
             id = l.ProductId, S.Products.FirstOrDefault(p => p.Id == l.ProductId)?.Name, Quantity = l.Qty,
             Discounts = new { Amount = l.Discount + bonusShare, Bonus = bonusShare, Money = l.Discount },
-            Amount = gross, l.Discount, Payment = gross - l.Discount - bonusShare,
+            Amount = gross - l.Discount, l.Discount, Payment = gross - l.Discount - bonusShare,
             rating = new { evaluation = S.Evaluations.TryGetValue((me.Id, q.Id, l.ProductId), out var mine) ? mine.Evaluation : 0, rating = ratings.Count > 0 ? ratings.Average() : (double?)null },
         };
     });

@@ -128,15 +128,22 @@ namespace Loyalty.Mobile.Tests
         }
 
         [Fact]
-        public void AnotherMonthOfTheHistoryShowsItsReceipts()
+        public void AnotherMonthOfTheHistoryShowsItsReceiptsEachAtTheSumItsReceiptShows()
         {
             using var app = AppSession.SignedInMember();
             app.Tap("chart.png");
             app.WaitFor("К оплате 36,000.00 сум +360");
             // The month of cheque 1001 of the seed, 40 days ago (a month of this year shows without its year).
-            var month = DateTime.Today.AddDays(-40);
-            app.Tap(month.ToString("MMMM", new CultureInfo("ru-RU")) + (month.Year == DateTime.Today.Year ? "" : month.ToString(" yyyy")));
+            string Month(DateTime month) => month.ToString("MMMM", new CultureInfo("ru-RU")) + (month.Year == DateTime.Today.Year ? "" : month.ToString(" yyyy"));
+            app.Tap(Month(DateTime.Today.AddDays(-40)));
             app.WaitFor("К оплате 28,500.00 сум +285");
+
+            // Cheque 1002, 20 days ago: 154,000 less a discount of 6,500 on the cheese; the 2,000 bonuses paid stay in the sum to pay.
+            app.Tap(Month(DateTime.Today.AddDays(-20)));
+            app.WaitFor("К оплате 147,500.00 сум +1475");
+            app.Tap("К оплате 147,500.00 сум +1475");
+            app.WaitFor("58,500.00");
+            Assert.True(app.Number("147,500.00") > 0);
         }
 
         [Fact]
