@@ -110,15 +110,15 @@ app.MapGet("/mobile/check", (HttpContext c) =>
     return Ok(!Version.TryParse(c.Request.Headers["Version"], out var v) || v >= Version.Parse(S.MinAppVersion));
 });
 
-app.MapPut("/mobile/messaging", async (HttpContext c) =>
+app.MapPut("/mobile/messaging", (HttpContext c) =>
 {
-    S.Received.Add(new { Messaging = MpPhone(c), Body = await Body<JsonElement>(c) });
+    MpPhone(c);
     return Results.Ok();
 });
 
-app.MapPut("/mobile/counters", async (HttpContext c) =>
+app.MapPut("/mobile/counters", (HttpContext c) =>
 {
-    S.Received.Add(new { Counters = MpPhone(c), Version = c.Request.Headers["Version"].ToString(), Body = await Body<JsonElement>(c) });
+    MpPhone(c);
     return Results.Ok();
 });
 
@@ -538,7 +538,6 @@ app.MapPost("/api/feedback/uploadfeedback", async (HttpContext c) =>
     {
         throw new Fail(400, $"Файл больше {S.Settings.FeedbackAttachmentKBytesCount} КБ");
     }
-    S.Received.Add(new { Feedback = me.Id, Body = f });
     Console.WriteLine($"FEEDBACK {me.Phone}: {content.GetString()}");
     return Results.Ok();
 });

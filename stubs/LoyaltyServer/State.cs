@@ -210,7 +210,6 @@ public class State
     [JsonIgnore] public Dictionary<string, long> LoyaltyTokens { get; } = [];
     [JsonIgnore] public Dictionary<(long Customer, long Cheque, long Product), (byte Evaluation, byte Reason, string Comment)> Evaluations { get; } = [];
     [JsonIgnore] public Dictionary<long, string> OneTimeCodes { get; } = [];
-    [JsonIgnore] public List<object> Received { get; } = [];
 
     public static readonly JsonSerializerOptions Json = new(JsonSerializerDefaults.Web)
     {

@@ -1,8 +1,7 @@
 // Stand-in for the Shiny packages (Shiny.Core + Shiny.Notifications, not served here): the startup,
 // ShinyHost.Resolve and the local-notification members the app calls. The device's notification
-// tray is a plain stand-in: sent notifications are recorded and printed.
+// tray is a plain stand-in: sent notifications are printed.
 using System;
-using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Shiny.Notifications;
@@ -78,24 +77,15 @@ namespace Shiny.Notifications
     }
 
     /// <summary>
-    /// The device's notification tray: access is always there; each sent notification is kept in
-    /// Sent and printed on standard output.
+    /// The device's notification tray: access is always there; each sent notification is printed
+    /// on standard output.
     /// </summary>
     public class DeviceNotificationManager : INotificationManager
     {
-        readonly List<Notification> sent = new List<Notification>();
-
-        public IReadOnlyList<Notification> Sent
-        {
-            get { lock (sent) return sent.ToArray(); }
-        }
-
         public Task<AccessState> RequestAccess() => Task.FromResult(AccessState.Available);
 
         public Task Send(Notification notification)
         {
-            lock (sent)
-                sent.Add(notification);
             Console.WriteLine($"[notification {notification.Id}] {notification.Title}: {notification.Message}");
             return Task.CompletedTask;
         }

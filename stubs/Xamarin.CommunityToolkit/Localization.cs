@@ -84,13 +84,3 @@ namespace Xamarin.CommunityToolkit.UI.Views
 {
     public static class UIViewsNamespacePlaceholder { }
 }
-
-namespace Xamarin.CommunityToolkit.UI.Views.Options
-{
-    public static class UIViewsOptionsNamespacePlaceholder { }
-}
-
-namespace Xamarin.CommunityToolkit.Markup
-{
-    public static class MarkupNamespacePlaceholder { }
-}

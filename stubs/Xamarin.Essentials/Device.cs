@@ -1,6 +1,6 @@
 // Stand-in for the Xamarin.Essentials package (its netstandard build throws; on a phone its
-// Android build does this work): permissions, location, launching other apps and the platform,
-// as the app calls them. Distances are really computed; the device parts are plain: a
+// Android build does this work): permissions, location and launching other apps, as the app
+// calls them. Distances are really computed; the device parts are plain: a
 // permission is granted when asked for, no location is known, and what other apps would open is printed.
 using System;
 using System.Threading.Tasks;
@@ -139,34 +139,5 @@ namespace Xamarin.Essentials
             Console.WriteLine($"[browser] {uri}");
             return Task.CompletedTask;
         }
-    }
-
-    public static class DeviceInfo
-    {
-        /// <summary>This build stands in for Essentials on Android.</summary>
-        public static DevicePlatform Platform => DevicePlatform.Android;
-    }
-
-    public readonly struct DevicePlatform : IEquatable<DevicePlatform>
-    {
-        readonly string name;
-
-        DevicePlatform(string name) => this.name = name;
-
-        public static DevicePlatform Android { get; } = new DevicePlatform("Android");
-
-        public static DevicePlatform iOS { get; } = new DevicePlatform("iOS");
-
-        public bool Equals(DevicePlatform other) => name == other.name;
-
-        public override bool Equals(object obj) => obj is DevicePlatform other && Equals(other);
-
-        public override int GetHashCode() => name?.GetHashCode() ?? 0;
-
-        public override string ToString() => name ?? string.Empty;
-
-        public static bool operator ==(DevicePlatform left, DevicePlatform right) => left.Equals(right);
-
-        public static bool operator !=(DevicePlatform left, DevicePlatform right) => !left.Equals(right);
     }
 }

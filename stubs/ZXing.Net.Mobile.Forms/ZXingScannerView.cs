@@ -1,18 +1,7 @@
 // Stand-in for the ZXing.Net.Mobile.Forms package (not served here): the scanner view the app's
 // XAML and code use. The camera is a device part: here a scan comes only through RaiseScanResult.
-using System.Collections.Generic;
 using Xamarin.Forms;
 using ZXing;
-using ZXing.Mobile;
-
-namespace ZXing.Mobile
-{
-    public class MobileBarcodeScanningOptions
-    {
-        /// <summary>The formats to decode; empty means all.</summary>
-        public List<BarcodeFormat> PossibleFormats { get; set; } = new List<BarcodeFormat>();
-    }
-}
 
 namespace ZXing.Net.Mobile.Forms
 {
@@ -39,19 +28,13 @@ namespace ZXing.Net.Mobile.Forms
         /// <summary>Whether decoding runs while the camera does.</summary>
         public bool IsAnalyzing { get; set; } = true;
 
-        public MobileBarcodeScanningOptions Options { get; set; } = new MobileBarcodeScanningOptions();
-
         /// <summary>
         /// The camera's part: a code in front of it was decoded. Raises OnScanResult when scanning
-        /// and analyzing and the code's format is one of Options.PossibleFormats (or that list is
-        /// empty), and returns whether it did.
+        /// and analyzing, and returns whether it did.
         /// </summary>
         public bool RaiseScanResult(Result result)
         {
             if (!IsScanning || !IsAnalyzing)
-                return false;
-            var formats = Options?.PossibleFormats;
-            if (formats != null && formats.Count > 0 && !formats.Contains(result.BarcodeFormat))
                 return false;
             OnScanResult?.Invoke(result);
             return true;

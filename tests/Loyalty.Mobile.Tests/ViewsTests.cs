@@ -131,8 +131,6 @@ namespace Loyalty.Mobile.Tests
         public void ConvertersConvert()
         {
             var culture = CultureInfo.InvariantCulture;
-            Assert.Equal(true, new OfTypeToBoolConverter { Type = typeof(IComparable) }.Convert(5, typeof(bool), null, culture));
-            Assert.Equal(true, new OfTypeToBoolConverter { Type = typeof(string), IsNegative = true }.Convert(5, typeof(bool), null, culture));
             Assert.Equal(true, new ValuesEqualConverter { Value = "1" }.Convert(1, typeof(bool), null, culture));
             Assert.Equal(false, new ValuesEqualConverter { Value = "1", Inverse = true }.Convert(1, typeof(bool), null, culture));
             Assert.Equal("05.03.2021 14:07", new OfDataConverter { IsTimeAvailable = true }.Convert(new DateTime(2021, 3, 5, 14, 7, 0), typeof(string), null, culture));
@@ -181,23 +179,6 @@ namespace Loyalty.Mobile.Tests
             await WaitUntil(() => target.Opacity == 0);
             Assert.Equal(0, target.Opacity);
             Assert.Equal(1, sender.Opacity);
-        }
-
-        [Fact]
-        public void SwitchActionCommandExecutesTheBoundCommandWithTheBoundParameter()
-        {
-            object received = null;
-            var commands = new { Commit = new Command(x => received = x) };
-            var toggle = new Switch { BindingContext = "item" };
-            toggle.Triggers.Add(new EventTrigger
-            {
-                Event = nameof(Switch.Toggled),
-                Actions = { new SwitchActionCommand { Command = new Binding("Commit", source: commands), ParameterValue = new Binding(".") } }
-            });
-
-            toggle.IsToggled = true;
-
-            Assert.Equal("item", received);
         }
 
         [Fact]

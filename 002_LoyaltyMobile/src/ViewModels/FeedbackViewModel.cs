@@ -24,7 +24,7 @@ using Xamarin.Forms;
 
 namespace Loyalty.Mobile.ViewModels
 {
-    public class FeedbackViewModel : BindableBaseViewModel, Abstractions.IFeedbackViewModel, Abstractions.ISupportContactPageViewModel
+    public class FeedbackViewModel : BindableBaseViewModel
     {
         private readonly IViewNavigation _viewNavigation;
         private readonly IRemoteDataService _remoteDataService;

@@ -41,7 +41,6 @@ namespace Loyalty.Mobile.Views
             Resources.Add("SelectionModeItemTemplate", new DataTemplate(LoadSelectionModeItemTemplate));
             Resources.Add("PriceCheckSucceededResultTemplate", new DataTemplate(LoadPriceCheckSucceededResultTemplate));
             Resources.Add("PriceCheckFailedResultTemplate", new DataTemplate(LoadPriceCheckFailedResultTemplate));
-            Resources.Add("ReferenceColor", Color.FromHex("#1E88E5"));
 
             RootGrid = new Grid();
             RootGrid.SetBinding(BindingContextProperty, new Binding("AssociatedViewModel", BindingMode.OneTime));
