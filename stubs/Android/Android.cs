@@ -28,10 +28,7 @@ namespace Java.Lang
 
         public Object(IntPtr handle, JniHandleOwnership transfer)
         {
-            Handle = handle;
         }
-
-        public IntPtr Handle { get; }
 
         public void Dispose()
         {
@@ -90,8 +87,6 @@ namespace Android.Runtime
     public sealed class PreserveAttribute : Attribute
     {
         public bool AllMembers;
-
-        public bool Conditional;
     }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
@@ -677,8 +672,6 @@ namespace Android.App
         public View CurrentFocus => null;
 
         public ScreenOrientation RequestedOrientation { get; set; }
-
-        internal bool IsFinished { get; set; }
 
         protected virtual void OnCreate(Bundle savedInstanceState)
         {

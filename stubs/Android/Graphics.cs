@@ -136,8 +136,6 @@ namespace Android.Graphics
         public sealed class Direction : Java.Lang.Object
         {
             public static Direction Cw { get; } = new Direction();
-
-            public static Direction Ccw { get; } = new Direction();
         }
     }
 
