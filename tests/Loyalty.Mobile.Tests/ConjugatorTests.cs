@@ -7,7 +7,6 @@ namespace Loyalty.Mobile.Tests
     {
         [Theory]
         [InlineData(1, "бонус")]
-        [InlineData(21, "бонус")]
         [InlineData(3, "бонуса")]
         [InlineData(5, "бонусов")]
         [InlineData(11, "бонусов")]

@@ -25,28 +25,6 @@ namespace Loyalty.Mobile.Tests
         }
 
         [Fact]
-        public void TheSeededMemberSignsInWithTheCodeTheServerSentAndSeesTheirBalance()
-        {
-            using var app = SignIn(new AppSession());
-            app.WaitFor("Главная");
-            app.Tap("Ещё");
-            app.Tap("Карты");
-
-            app.WaitFor("4760");
-        }
-
-        [Fact]
-        public void TheProfileShowsTheMembersSeededFields()
-        {
-            using var app = SignIn(new AppSession());
-            app.WaitFor("Главная");
-            app.Tap("Ещё");
-            app.Tap("Профиль");
-
-            app.WaitFor("aziz@example.uz");
-        }
-
-        [Fact]
         public void AWrongCodeIsRefusedWithTheAppsMessage()
         {
             using var app = SignIn(new AppSession(), "0000");

@@ -5,7 +5,7 @@ using Xunit;
 namespace Loyalty.Mobile.Tests
 {
     /// <summary>
-    /// Jobs of issue 13 through the app from its start, signed in as the seeded member: messages, a push,
+    /// Jobs through the app from its start, signed in as the seeded member: messages, a push,
     /// gifts, coupons, favourite categories and the program's description.
     /// </summary>
     public class JobsMessagesTests
