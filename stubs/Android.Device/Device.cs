@@ -1,3 +1,5 @@
+// Stand-in for the phone (Android and its screen, not here): starts the app's launcher activity as
+// Android does, runs the user's commands on the main thread and prints the screen as text.
 using System;
 using System.Collections;
 using System.Collections.Generic;

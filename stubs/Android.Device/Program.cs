@@ -1,6 +1,6 @@
 // The device program: plays Android for the app (stubs/Android) and shows its screen as text.
 // Commands on standard input: tap N, type N TEXT, pull, back, sleep, resume, push CHAPTER OBJECTID,
-// screen, quit.
+// scroll N, scan CODE, screen, quit.
 using System;
 using System.Reflection;
 
