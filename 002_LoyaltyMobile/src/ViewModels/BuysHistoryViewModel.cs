@@ -148,6 +148,16 @@ namespace Loyalty.Mobile.ViewModels
         }
 
         /// <summary>
+        /// Months that had been loaded are loaded again, and so is the range when it is shown.
+        /// </summary>
+        public async Task UpdateListOnConnectionRestoredAsync()
+        {
+            await ForcedMonthlyRefreshAsync().ConfigureAwait(false);
+            if (FilterType == FilterType.Range)
+                await LoadRangeAsync(true).ConfigureAwait(false);
+        }
+
+        /// <summary>
         /// From the open range panel it applies the range; from the range list it loads the
         /// range's next group.
         /// </summary>
