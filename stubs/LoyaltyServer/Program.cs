@@ -1,7 +1,8 @@
 // Stands in for the two back ends the app calls through RemoteDataService: the mobile proxy (/mobile/...: sign-in
-// codes, registration, terms, the loyalty URL) and the loyalty server (/api/...). Every answer is computed from the
-// in-memory State seeded from seed.json; sign-in and password codes are printed here ("CODE <to> <code>") for want
-// of SMS. The loyalty URL it hands out is its own address. Start: dotnet run -- --urls http://127.0.0.1:5080
+// codes, registration, terms, the loyalty URL) and the loyalty server (/api/...), and for the store's page of the app
+// that its update check reads (/store/apps/details). Every answer is computed from the in-memory State seeded from
+// seed.json; sign-in and password codes are printed here ("CODE <to> <code>") for want of SMS. The loyalty URL it
+// hands out is its own address. Start: dotnet run -- --urls http://127.0.0.1:5080 [--storeVersion 2.0]
 using System.Globalization;
 using System.Text.Json;
 using LoyaltyServer;
@@ -10,6 +11,7 @@ var builder = WebApplication.CreateBuilder(args);
 builder.Logging.SetMinimumLevel(LogLevel.Warning).AddFilter("Microsoft.Hosting.Lifetime", LogLevel.Information);
 var app = builder.Build();
 var S = State.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
+S.StoreVersion = app.Configuration["storeVersion"] ?? S.StoreVersion;
 var gate = new SemaphoreSlim(1);
 
 // One request at a time over the state; the Company header must name the seeded company; Fail → LoyaltyException body.
@@ -18,7 +20,7 @@ app.Use(async (ctx, next) =>
     await gate.WaitAsync();
     try
     {
-        if (!ctx.Request.Path.Equals("/api/alive", StringComparison.OrdinalIgnoreCase) && ctx.Request.Headers["Company"] != S.Company)
+        if (!ctx.Request.Path.Equals("/api/alive", StringComparison.OrdinalIgnoreCase) && !ctx.Request.Path.StartsWithSegments("/store") && ctx.Request.Headers["Company"] != S.Company)
         {
             throw new Fail(400, "Неизвестная компания");
         }
@@ -542,6 +544,12 @@ app.MapPost("/api/feedback/uploadfeedback", async (HttpContext c) =>
     Console.WriteLine($"FEEDBACK {me.Phone}: {content.GetString()}");
     return Results.Ok();
 });
+
+// ---------------------------------------------------------------- the store's page of the app (/store), read by its update check
+
+app.MapGet("/store/apps/details", (HttpContext c) => Q(c, "id") == S.StorePackage
+    ? Results.Content($"<html><body><script>data:[[[\"{S.StoreVersion}\"]]]</script></body></html>", "text/html")
+    : Results.NotFound());
 
 app.Lifetime.ApplicationStarted.Register(() => Console.WriteLine($"LISTENING {string.Join(" ", app.Urls)}"));
 app.Run();

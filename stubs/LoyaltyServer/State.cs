@@ -170,6 +170,8 @@ public class State
     public int CodeTries { get; set; }
     public bool UseCaptcha { get; set; }
     public string MinAppVersion { get; set; }
+    public string StorePackage { get; set; }
+    public string StoreVersion { get; set; }
     public string Terms { get; set; }
     public string AboutProgram { get; set; }
     public string CurrencySign { get; set; }

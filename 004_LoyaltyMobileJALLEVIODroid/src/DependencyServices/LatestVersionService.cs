@@ -19,11 +19,13 @@ namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
         /// </summary>
         string _packageName => Application.Context.PackageName;
 
+        static readonly string _storeUrl = System.Environment.GetEnvironmentVariable("LOYALTY_STORE_URL") ?? "https://play.google.com";
+
         public async Task<bool> IsRunLatestVersionAsync(string applicationId)
         {
             // hl=en requests the English page, so the version text follows the format the regex
             // expects.
-            var url = $"https://play.google.com/store/apps/details?id={_packageName}&hl=en";
+            var url = $"{_storeUrl}/store/apps/details?id={_packageName}&hl=en";
 
             using var handler = new HttpClientHandler();
 
@@ -75,7 +77,7 @@ namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
             catch (ActivityNotFoundException)
             {
                 // Google Play app isn't installed in the device, open the site
-                var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse($"https://play.google.com/store/apps/details?id={_packageName}"));
+                var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse($"{_storeUrl}/store/apps/details?id={_packageName}"));
                 Application.Context.StartActivity(intent);
             }
 
