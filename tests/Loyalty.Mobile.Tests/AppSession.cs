@@ -23,6 +23,8 @@ namespace Loyalty.Mobile.Tests
         private static readonly string Root = FindRoot();
         private static readonly string Configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
         private static readonly Lazy<Server> SharedServer = new Lazy<Server>(() => new Server());
+        /// <summary>A second stand-in whose store page offers a version above the app's, for the update.</summary>
+        private static readonly Lazy<Server> NewerStore = new Lazy<Server>(() => new Server("--storeVersion 2.0"));
 
         private readonly Process _device;
         private readonly string _home = Directory.CreateTempSubdirectory("loyalty-home-").FullName;
@@ -34,8 +36,8 @@ namespace Loyalty.Mobile.Tests
         /// <summary>How many times the back-end stand-in has printed the line (it prints each request with its status).</summary>
         public static int ServerPrinted(string line) => SharedServer.Value.Count(line);
 
-        /// <summary>Starts the device over the data folder, with the device program's arguments.</summary>
-        public AppSession(string home = null, string arguments = null)
+        /// <summary>Starts the device over the data folder, with the device program's arguments; the store's page is the shared server's unless a newer store is asked.</summary>
+        public AppSession(string home = null, string arguments = null, bool newerStore = false)
         {
             if (home != null)
                 _home = home;
@@ -48,6 +50,7 @@ namespace Loyalty.Mobile.Tests
             };
             start.Environment["HOME"] = _home;
             start.Environment["LOYALTY_SERVER_URL"] = SharedServer.Value.Url + "/mobile";
+            start.Environment["LOYALTY_STORE_URL"] = (newerStore ? NewerStore : SharedServer).Value.Url;
             _device = Process.Start(start);
             Screen = ReadScreen();
         }
@@ -72,9 +75,9 @@ namespace Loyalty.Mobile.Tests
             Lines().FirstOrDefault(l => l.Text == text) is { Number: > 0 } line ? line.Number + offset : 0;
 
         /// <summary>A new install signed in with a seeded phone, once the screen shows the text (the member's balance on Home; the registration form for a new phone).</summary>
-        public static AppSession SignedInMember(string phone = "+998901234567", string shown = "4760")
+        public static AppSession SignedInMember(string phone = "+998901234567", string shown = "4760", bool newerStore = false)
         {
-            var app = new AppSession();
+            var app = new AppSession(newerStore: newerStore);
             app.Tap("Моя карта");
             app.Tap("Я согласен");
             app.Type("Введите номер мобильного телефона", phone.Substring(4));
@@ -179,14 +182,14 @@ namespace Loyalty.Mobile.Tests
 
             public string Url { get; }
 
-            public Server()
+            public Server(string arguments = null)
             {
                 var listener = new TcpListener(IPAddress.Loopback, 0);
                 listener.Start();
                 var port = ((IPEndPoint)listener.LocalEndpoint).Port;
                 listener.Stop();
                 Url = $"http://127.0.0.1:{port}";
-                var start = new ProcessStartInfo("dotnet", $"{Path.Combine(Root, "stubs", "LoyaltyServer", "bin", Configuration, "net10.0", "LoyaltyServer.dll")} --urls {Url}")
+                var start = new ProcessStartInfo("dotnet", $"{Path.Combine(Root, "stubs", "LoyaltyServer", "bin", Configuration, "net10.0", "LoyaltyServer.dll")} --urls {Url} {arguments}")
                 {
                     RedirectStandardOutput = true,
                     UseShellExecute = false,

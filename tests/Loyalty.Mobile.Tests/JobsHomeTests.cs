@@ -1,10 +1,6 @@
 using System;
 using System.Globalization;
 using System.Threading;
-using Loyalty.Mobile.JALLEVIO.Droid.DependencyServices;
-using Loyalty.Mobile.ViewModels;
-using Loyalty.Mobile.Views;
-using Xamarin.Forms;
 using Xunit;
 
 namespace Loyalty.Mobile.Tests
@@ -15,9 +11,12 @@ namespace Loyalty.Mobile.Tests
     /// </summary>
     public class JobsHomeTests
     {
+        private const string StorePageAsked = "GET /store/apps/details?id=com.brightleaf.loyalty&hl=en -> 200";
+
         [Fact]
         public void HomeShowsBalanceOffersAndUnreadCountAndRefreshes()
         {
+            var storeAsked = AppSession.ServerPrinted(StorePageAsked);
             using var app = AppSession.SignedInMember();
             app.WaitFor("Двойные бонусы на выпечку");
             Assert.Contains("Бонусные баллы", app.Screen);
@@ -25,6 +24,11 @@ namespace Loyalty.Mobile.Tests
             Assert.Matches(@"(?m)^\s*2  [12]$", app.Screen);
             app.Run("pull");
             app.WaitFor("4760");
+
+            // The store offers the app's own version: Home stays, with no update (it would follow the store's answer by a second).
+            Assert.True(AppSession.ServerPrinted(StorePageAsked) > storeAsked);
+            Thread.Sleep(1000);
+            Assert.DoesNotContain("Обновите приложение", app.Run("screen"));
         }
 
         [Fact]
@@ -129,12 +133,14 @@ namespace Loyalty.Mobile.Tests
         }
 
         [Fact]
-        public void UpdateViewOpensWithTheBrandTemplate()
+        public void AStoreOfferingANewerVersionOpensTheUpdateWhoseButtonOpensTheAppsStorePage()
         {
-            TestPlatformServices.Install();
-            var provider = new CustomerProvider();
-            var view = new ApplicationUpdateView { BindingContext = new ApplicationUpdateViewModel(null, null, provider) };
-            Assert.Same(provider.AppUpdateTemplate, ((ContentView)view.FindByName("MainContentView")).ControlTemplate);
+            using var app = AppSession.SignedInMember(newerStore: true);
+            app.WaitFor("Обновите приложение");
+            Assert.Contains("Доступно обновление", app.Screen);
+
+            // The device has no store app, so the store's web page of the package is opened.
+            Assert.Matches(@"(?m)^\[open\] http://\S+/store/apps/details\?id=com\.brightleaf\.loyalty$", app.Tap("Обновить"));
         }
     }
 }
