@@ -16,6 +16,8 @@ namespace Loyalty.Mobile.Tests
             app.Tap("Я согласен");
             app.Type("Введите номер мобильного телефона", Phone.Substring(4));
             app.Tap("Получить код");
+            // The server has printed the new code once the code screen shows.
+            app.WaitFor("Введите код из СМС");
             if (code == null)
                 app.EnterCode(Phone);
             else
