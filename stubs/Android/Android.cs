@@ -66,6 +66,21 @@ namespace Java.Lang
     }
 }
 
+namespace Java.Interop
+{
+    /// <summary>The Java name a method is called by.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class ExportAttribute : Attribute
+    {
+        public ExportAttribute(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
+    }
+}
+
 namespace Android
 {
     public class Manifest

@@ -272,6 +272,13 @@ namespace Xamarin.Forms.Platform.Android
         public WebViewRenderer(Context context) : base(context)
         {
         }
+
+        /// <summary>The native web view is made with the first element.</summary>
+        protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
+        {
+            if (Control == null && e.NewElement != null)
+                SetNativeControl(new global::Android.Webkit.WebView(Context));
+        }
     }
 
     public static class ColorExtensions

@@ -1,6 +1,7 @@
 // Stand-in for Android's views, widgets and Google Maps types the head's renderers and effects
 // name. Nothing is drawn on this device, so they only hold what is set on them.
 using System;
+using System.Collections.Generic;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
@@ -264,6 +265,12 @@ namespace Android.Webkit
 
     public class WebView : Android.Views.ViewGroup
     {
+        /// <summary>The objects the app hands the page's scripts, by the name the scripts call each under.</summary>
+        internal readonly Dictionary<string, Java.Lang.Object> JavascriptInterfaces = new Dictionary<string, Java.Lang.Object>();
+
+        /// <summary>The scripts the app asked the page to run, in order; nothing runs them.</summary>
+        internal readonly List<string> Scripts = new List<string>();
+
         public WebView(Context context) : base(context)
         {
         }
@@ -271,6 +278,22 @@ namespace Android.Webkit
         public void SetWebViewClient(WebViewClient client)
         {
         }
+
+        public void AddJavascriptInterface(Java.Lang.Object obj, string interfaceName) => JavascriptInterfaces[interfaceName] = obj;
+
+        public void RemoveJavascriptInterface(string name) => JavascriptInterfaces.Remove(name);
+
+        public void EvaluateJavascript(string script, IValueCallback resultCallback) => Scripts.Add(script);
+    }
+
+    public interface IValueCallback
+    {
+    }
+
+    /// <summary>Marks a method of a JavaScript interface object that the page's scripts may call.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class JavascriptInterfaceAttribute : Attribute
+    {
     }
 }
 
