@@ -31,6 +31,7 @@ namespace Android.Device
         readonly ConditionalWeakTable<object, View> mItemViews = new ConditionalWeakTable<object, View>();
         readonly ConditionalWeakTable<ScrollView, object> mScrollViews = new ConditionalWeakTable<ScrollView, object>();
         readonly ConditionalWeakTable<ItemsView, object> mItemsViews = new ConditionalWeakTable<ItemsView, object>();
+        readonly ConditionalWeakTable<WebView, Xamarin.Forms.Platform.Android.WebViewRenderer> mWebViewRenderers = new ConditionalWeakTable<WebView, Xamarin.Forms.Platform.Android.WebViewRenderer>();
         Page mShown;
         AlertArguments mAlert;
         bool mInBackground;
@@ -340,9 +341,11 @@ namespace Android.Device
         /// <summary>
         /// Shows a web page as its text, one line per piece of text; an element with onclick is a
         /// [tap] line (an image with its file name) whose tap runs the script's call with its argument.
+        /// The scripts the app asked the page to run follow, one [script] line each (none is run).
         /// </summary>
         string WebPage(WebView web, string html, StringBuilder screen)
         {
+            var native = NativeWebView(web);
             html = Regex.Replace(html ?? "", @"<(script|style|head)\b.*?</\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
             foreach (Match part in Regex.Matches(html, @"<[^>]*>|[^<]+"))
             {
@@ -353,8 +356,21 @@ namespace Android.Device
                 else if (!part.Value.StartsWith("<") && text.Length > 0)
                     Line(screen, web, text);
             }
+            foreach (var script in native?.Scripts ?? new List<string>())
+                Line(screen, web, "[script] " + script);
             return null;
         }
+
+        /// <summary>The native web view of the renderer registered for the web view, made as the platform makes it when it shows the view.</summary>
+        Android.Webkit.WebView NativeWebView(WebView web) =>
+            mWebViewRenderers.GetValue(web, w =>
+            {
+                if (Registrar.Registered.GetHandlerTypeForObject(w) is not Type type)
+                    return null;
+                var renderer = (Xamarin.Forms.Platform.Android.WebViewRenderer)Activator.CreateInstance(type, ActivityStack.Top);
+                renderer.SetElement(w);
+                return renderer;
+            })?.Control;
 
         void Line(StringBuilder screen, object target, string text)
         {
@@ -385,8 +401,14 @@ namespace Android.Device
                     selectable.SelectedItem = item.Item2;
                     return;
                 case ValueTuple<WebView, string> click:
-                    // The page's script hands the argument to the app's JS bridge, which passes it to the view.
-                    click.Item1.GetType().GetMethod("ExecuteCommand", new[] { typeof(string) })?.Invoke(click.Item1, new object[] { click.Item2 });
+                    // The page's script hands the argument to the object the app registered under the name the script calls.
+                    var interfaces = NativeWebView(click.Item1)?.JavascriptInterfaces ?? new Dictionary<string, Java.Lang.Object>();
+                    var call = Regex.Matches(((HtmlWebViewSource)click.Item1.Source).Html, @"<script\b[^>]*>(.*?)</script>", RegexOptions.Singleline | RegexOptions.IgnoreCase)
+                        .SelectMany(script => Regex.Matches(script.Groups[1].Value, @"\b(\w+)\.(\w+)\(")).FirstOrDefault(c => interfaces.ContainsKey(c.Groups[1].Value));
+                    var bridge = call == null ? null : interfaces[call.Groups[1].Value];
+                    // Only the methods marked for scripts are reached, by their Java name.
+                    bridge?.GetType().GetMethods().FirstOrDefault(m => m.IsDefined(typeof(Android.Webkit.JavascriptInterfaceAttribute))
+                        && m.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name == call.Groups[2].Value)?.Invoke(bridge, new object[] { click.Item2 });
                     return;
                 case ValueTuple<SwipeView, SwipeItemView>(var swipe, var swipeItem):
                     // A full swipe that reveals the item, then a tap on it.

@@ -104,6 +104,8 @@ namespace Loyalty.Mobile.Tests
             app.WaitFor("Можно выбрать ещё: 2");
             app.Tap("heart_unselected.png");
             app.WaitFor("Выбрать");
+            // The page is asked to show the tapped category's heart as chosen.
+            Assert.Contains("[script] document.getElementById('favorite-2').src = 'heart_selected.png';", app.Screen);
             app.Tap("heart_unselected.png", 1);
             app.WaitFor("максимальное число категорий");
             app.WaitFor("Выбрать", 10);
