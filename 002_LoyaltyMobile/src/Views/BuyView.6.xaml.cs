@@ -18,6 +18,7 @@ namespace Loyalty.Mobile.Views
             var reasonPicker = new DraggableView { AutomationId = "ReasonPicker" };
             reasonPicker.SetValue(DraggableView.IsDragEnabledProperty, true);
             reasonPicker.SetValue(FlyoutView.SnapTypeProperty, SnapType.Down);
+            reasonPicker.SetValue(Grid.RowSpanProperty, 2);
             // The panel's bindings resolve against ProductEvaluationViewModel, read once; if the
             // screen later swaps that object, the panel keeps the old one.
             reasonPicker.SetBinding(BindingContextProperty, new Binding("ProductEvaluationViewModel", BindingMode.OneTime));
