@@ -111,9 +111,27 @@ namespace Loyalty.Mobile.Tests
             app.WaitFor("К оплате 36,000.00 сум +360");
             app.Tap("К оплате 36,000.00 сум +360");
             app.WaitFor("ЧАЙ ЗЕЛЁНЫЙ 100 Г");
+            // The receipt hides its panels once it has been laid out, 0.8 s after it opens.
+            Thread.Sleep(1500);
             app.Tap("ЧАЙ ЗЕЛЁНЫЙ 100 Г");
             app.WaitFor("Отправить оценку");
             Assert.Contains("Комментарий", app.Screen);
+
+            // One star (the first after the product's name) asks why; the picker offers the reasons.
+            app.Run($"tap {app.Number("Чай зелёный 100 г", 1)}");
+            app.WaitFor("Что не понравилось?");
+            app.Tap("Что не понравилось?");
+            app.WaitFor("Выберите причину");
+            Assert.Contains("Слишком дорого", app.Screen);
+            app.Tap("Выбрать");
+            app.WaitFor("Отправить оценку");
+            app.Tap("Отправить оценку");
+            app.WaitFor("Оценка отправлена");
+            app.Tap("ОК");
+
+            // The receipt has kept its back arrow (above its total), which closes it.
+            app.Run($"tap {app.Number("К оплате", -1)}");
+            app.WaitGone("ЧАЙ ЗЕЛЁНЫЙ 100 Г");
         }
 
         [Fact]

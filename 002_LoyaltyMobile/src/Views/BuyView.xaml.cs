@@ -26,12 +26,14 @@ namespace Loyalty.Mobile.Views
 
             InitializeComponent();
             InitializeChequeLineTemplate();
-            RootGrid.Children.Add((View)CreateReasonPicker());
+            _reasonPicker = (View)CreateReasonPicker();
+            RootGrid.Children.Add(_reasonPicker);
 
             SetBinding(IsProductEvaluatorVisibleProperty, new Binding("ProductEvaluationViewModel.IsProductEvaluatorVisible", BindingMode.OneWay));
             // TwoWay, so changes made here flow back to the view model.
             SetBinding(IsLowEvaluationReasonExpanderVisibleProperty, new Binding("ProductEvaluationViewModel.IsLowEvaluationReasonExpanderVisible", BindingMode.TwoWay));
-            SetBinding(IsReasonPickerVisibleProperty, new Binding("ProductEvaluationViewModel.IsLowEvaluationReasonPickerVisible", BindingMode.OneWay));
+            // TwoWay too: the picker writes its visibility back here, which would drop a one-way binding.
+            SetBinding(IsReasonPickerVisibleProperty, new Binding("ProductEvaluationViewModel.IsLowEvaluationReasonPickerVisible", BindingMode.TwoWay));
 
             LayoutChanged += BuyView_LayoutChanged;
         }
@@ -44,7 +46,7 @@ namespace Loyalty.Mobile.Views
             if (_productEvaluator != null)
                 return;
 
-            _productEvaluator = GetChild<View>(RootGrid, "ProductEvaluation");
+            _productEvaluator = ProductEvaluator;
 
             if (_productEvaluator != null)
             {
@@ -65,8 +67,6 @@ namespace Loyalty.Mobile.Views
 
                 _tonedBackgroundGrid.OnPress += TonedBackgroundVGrid_OnPress;
             }
-
-            _reasonPicker = GetChild<View>(RootGrid, "ReasonPicker");
 
             // Wait so the first layout pass can finish with every panel in place, then hide both
             // panels. Completing _initializationTask afterwards releases any expander opening that
