@@ -61,6 +61,8 @@ namespace Loyalty.Mobile.Tests
             app.Run("push notification 2");
             Assert.Contains("[notification 2]", app.Screen);
             app.WaitFor("В субботу и воскресенье скидка 10%");
+            // The announcement's header is the mailing's subject.
+            Assert.Contains("Скидки выходного дня", app.Screen);
             Assert.True(AppSession.ServerPrinted("PUT /mobile/messaging -> 200") > tokensSent);
         }
 

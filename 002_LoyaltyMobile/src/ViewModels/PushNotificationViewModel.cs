@@ -35,12 +35,13 @@ namespace Loyalty.Mobile.ViewModels
         private bool _isSplashVisible;
         private string _splashHeader;
         private string _splashDescription;
+        private string _title;
 
         public virtual bool IsDisplayingFirstly { get; protected set; }
         public ICustomerProvider CustomerProvider { get; }
         public WebViewSource Source { get => _source; set => SetProperty(ref _source, value); }
         public string CommandButtonCaption { get; }
-        public string Title { get; private set; }
+        public string Title { get => _title; private set => SetProperty(ref _title, value); }
 
         public virtual bool IsLoading
         {
