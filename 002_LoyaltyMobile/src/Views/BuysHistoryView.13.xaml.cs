@@ -19,7 +19,30 @@ namespace Loyalty.Mobile.Views
     {
         private const double FadeDuration = 150d;
 
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+
+            if (this.BindingContext is BuysHistoryViewModel viewModel)
+            {
+                // Subscribes on every binding context change without unsubscribing from the
+                // previous view model; Dispose only detaches from the current one.
+                viewModel.Connectivity.ConnectivityChanged += OnConnectivityChanged;
+            }
+        }
+
         #region -- Private helpers --
+
+        private void OnConnectivityChanged(object sender, Plugin.Connectivity.Abstractions.ConnectivityChangedEventArgs e)
+        {
+            // Reloads only when the connection comes back, not when it drops.
+            if (this.BindingContext is BuysHistoryViewModel viewModel && e.IsConnected)
+            {
+                // Fire-and-forget: the returned task is discarded, so exceptions from the reload
+                // are not observed here.
+                _ = viewModel.UpdateListOnConnectionRestoredAsync();
+            }
+        }
 
         private DataTemplate CreateRangeTransactionsTemplate() => new DataTemplate(CreateRangeTransactionsView);
 

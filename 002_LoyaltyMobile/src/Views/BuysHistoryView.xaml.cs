@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.ViewModels.BuysHistoryViewModels;
 using Loyalty.Mobile.ViewModels.Extensions;
 using Loyalty.Mobile.Views.Enums;
@@ -471,6 +472,13 @@ namespace Loyalty.Mobile.Views
             
             this.SizeChanged -= View_SizeChanged;
             ContentScrollableCollectionView.Scrolled -= ContentScrollableCollectionView_Scrolled;
+
+            if (this.BindingContext is BuysHistoryViewModel viewModel)
+            {
+                // Detaches the handler so the view model's connectivity source stops holding
+                // this view after disposal.
+                viewModel.Connectivity.ConnectivityChanged -= OnConnectivityChanged;
+            }
 
             // The children are copied first so that Dispose calls on them do not change the
             // collection being enumerated.
