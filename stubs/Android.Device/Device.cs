@@ -30,7 +30,10 @@ namespace Android.Device
         readonly List<object> mNumbered = new List<object>();
         readonly ConditionalWeakTable<object, View> mItemViews = new ConditionalWeakTable<object, View>();
         readonly ConditionalWeakTable<ScrollView, object> mScrollViews = new ConditionalWeakTable<ScrollView, object>();
-        readonly ConditionalWeakTable<ItemsView, object> mItemsViews = new ConditionalWeakTable<ItemsView, object>();
+        // Per list view: the items whose rows have appeared.
+        readonly ConditionalWeakTable<ListView, HashSet<object>> mAppeared = new ConditionalWeakTable<ListView, HashSet<object>>();
+        // Per collection view: the item it is scrolled to, and the first and last item it shows.
+        readonly ConditionalWeakTable<ItemsView, int[]> mShownItems = new ConditionalWeakTable<ItemsView, int[]>();
         Page mShown;
         AlertArguments mAlert;
         bool mInBackground;
@@ -154,10 +157,66 @@ namespace Android.Device
         /// <summary>Lays the page out as its renderers would: each element, once it has one, takes part in layout.</summary>
         bool LayOut()
         {
+            // The lists show their items first, so that the item views they make are laid out with the rest.
+            var shown = mShown != null && ShowItems(mShown);
             var laidOut = mShown != null && Enable(mShown);
             if (laidOut)
                 mShown.ForceLayout();
-            return laidOut;
+            return shown || laidOut;
+        }
+
+        /// <summary>
+        /// Tells the app which items its laid-out lists show, as the platform's lists do: a list view
+        /// raises item appearing for each row it shows for the first time; a collection view, when
+        /// the items it shows change, reports a scroll with them, and the remaining-items threshold
+        /// once its last ones show. A vertical list shows all its items (this screen has no bottom);
+        /// a horizontal one, those its width holds from the item it is scrolled to.
+        /// </summary>
+        bool ShowItems(Element element)
+        {
+            if (element is VisualElement { IsVisible: false })
+                return false;
+            var shown = false;
+            var children = element.LogicalChildren.ToList();
+            if (element is ListView list && list.Height > 0)
+                foreach (var cell in Cells(list).ToList())
+                    if (mAppeared.GetOrCreateValue(list).Add(cell.BindingContext))
+                    {
+                        list.SendCellAppearing(cell);
+                        shown = true;
+                    }
+            if (element is ItemsView items)
+            {
+                if (!mShownItems.TryGetValue(items, out var state))
+                {
+                    // As the platform's list does, an item the app scrolls to is shown: laid out in the list.
+                    mShownItems.Add(items, state = new[] { 0, -1, -1 });
+                    items.ScrollToRequested += ShowItem;
+                }
+                if (items.Height > 0 && items.ItemsSource != null)
+                {
+                    var all = items.ItemsSource.Cast<object>().ToList();
+                    int first = all.Count == 0 ? -1 : 0, last = all.Count - 1;
+                    if (first == 0 && Horizontal(items))
+                    {
+                        first = last = Math.Min(state[0], all.Count - 1);
+                        for (var width = ItemWidth(items, all[first]); width < items.Width && last + 1 < all.Count;)
+                            width += ItemWidth(items, all[++last]);
+                    }
+                    if (first != state[1] || last != state[2])
+                    {
+                        (state[1], state[2]) = (first, last);
+                        items.SendScrolled(new ItemsViewScrolledEventArgs { FirstVisibleItemIndex = first, CenterItemIndex = (first + last) / 2, LastVisibleItemIndex = last });
+                        if (last >= 0 && items.RemainingItemsThreshold >= 0 && all.Count - 1 - last <= items.RemainingItemsThreshold)
+                            items.SendRemainingItemsThresholdReached();
+                        shown = true;
+                    }
+                    children = all.Skip(Math.Max(first, 0)).Take(last - first + 1).Select(item => mItemViews.GetValue(item, i => ItemView(items, i))).OfType<Element>().ToList();
+                }
+            }
+            foreach (var child in children)
+                shown |= ShowItems(child);
+            return shown;
         }
 
         static bool Enable(Element element)
@@ -262,24 +321,9 @@ namespace Android.Device
                 mScrollViews.Add(scroll, null);
                 ((IScrollViewController)scroll).ScrollToRequested += ScrollTo;
             }
-            if (element is ItemsView itemsView && !mItemsViews.TryGetValue(itemsView, out _))
-            {
-                // As the platform's list does, an item the app scrolls to is shown: laid out in the list.
-                mItemsViews.Add(itemsView, null);
-                itemsView.ScrollToRequested += ShowItem;
-            }
             if (element is ListView list)
-            {
-                var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-                var group = 0;
-                foreach (Cell cell in cells)
-                {
+                foreach (var cell in Cells(list))
                     WalkCell(cell, screen);
-                    if (list.IsGroupingEnabled)
-                        foreach (Cell item in cells.GetGroup(group++))
-                            WalkCell(item, screen);
-                }
-            }
             else if (element is ItemsView items && items.ItemsSource != null)
                 foreach (var item in items.ItemsSource)
                 {
@@ -311,12 +355,35 @@ namespace Android.Device
         void ShowItem(object sender, ScrollToRequestEventArgs e)
         {
             var items = (ItemsView)sender;
-            var item = e.Mode == ScrollToMode.Element ? e.Item : items.ItemsSource?.Cast<object>().ElementAtOrDefault(e.Index);
-            if (item == null || mItemViews.GetValue(item, i => ItemView(items, i)) is not View view)
+            var all = items.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            var index = e.Mode == ScrollToMode.Element ? all.IndexOf(e.Item) : e.Index;
+            if (index < 0 || index >= all.Count || mItemViews.GetValue(all[index], i => ItemView(items, i)) is not View view)
                 return;
+            mShownItems.TryGetValue(items, out var state);
+            state[0] = index;
             // A page of a horizontal list takes the list's height; an item of a vertical one, the height it asks for.
-            var horizontal = items is StructuredItemsView { ItemsLayout: LinearItemsLayout { Orientation: ItemsLayoutOrientation.Horizontal } };
-            view.Layout(new Rectangle(0, 0, items.Width, horizontal ? items.Height : view.Measure(items.Width, double.PositiveInfinity).Request.Height));
+            view.Layout(new Rectangle(0, 0, items.Width, Horizontal(items) ? items.Height : view.Measure(items.Width, double.PositiveInfinity).Request.Height));
+        }
+
+        static bool Horizontal(ItemsView items) =>
+            items is StructuredItemsView { ItemsLayout: LinearItemsLayout { Orientation: ItemsLayoutOrientation.Horizontal } };
+
+        double ItemWidth(ItemsView items, object item) =>
+            mItemViews.GetValue(item, i => ItemView(items, i)) is not View view ? items.Width
+            : view.Width > 0 ? view.Width : view.Measure(double.PositiveInfinity, items.Height).Request.Width;
+
+        /// <summary>The rows of the list: with grouping, each group's header and then its items.</summary>
+        static IEnumerable<Cell> Cells(ListView list)
+        {
+            var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            var group = 0;
+            foreach (Cell cell in cells)
+            {
+                yield return cell;
+                if (list.IsGroupingEnabled)
+                    foreach (Cell item in cells.GetGroup(group++))
+                        yield return item;
+            }
         }
 
         void WalkCell(Cell cell, StringBuilder screen)
