@@ -66,6 +66,11 @@ namespace Loyalty.Mobile.Tests
             app.WaitFor("Избранные магазины");
             app.Tap("Маршрут");
             Assert.Contains("[maps] 39.6548,66.9757", app.Screen);
+
+            // The store's name in its details shows it on the map: the map chapter takes the list's place.
+            app.Tap("Brightleaf Регистан", 1);
+            Assert.DoesNotContain("[crash]", app.Screen);
+            Assert.DoesNotContain("Самарканд, ул. Регистан, 5", app.Screen);
         }
 
         [Fact]
