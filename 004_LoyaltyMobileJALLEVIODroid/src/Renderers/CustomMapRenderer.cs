@@ -55,8 +55,9 @@ namespace Loyalty.Mobile.JALLEVIO.Droid.Renderers
 
             // Cached marker and info view belong to the old map's markers and must not be
             // hit-tested against the new one.
-            if (e.OldElement is CustomXamarinMap)
+            if (e.OldElement is CustomXamarinMap oldCustomMap)
             {
+                oldCustomMap.OnInfoWindowOpenRequest -= CustomXamarinMap_OnInfoWindowOpenRequest;
                 _lastTouchedMarker = null;
                 _lastTouchedInfoView = null;
             }
@@ -64,6 +65,7 @@ namespace Loyalty.Mobile.JALLEVIO.Droid.Renderers
             if (e.NewElement is CustomXamarinMap newCustomMap)
             {
                 _customXamarinMap = newCustomMap;
+                newCustomMap.OnInfoWindowOpenRequest += CustomXamarinMap_OnInfoWindowOpenRequest;
             }
         }
 
@@ -88,6 +90,11 @@ namespace Loyalty.Mobile.JALLEVIO.Droid.Renderers
 
             // Set before cleanup so a second Dispose call returns early.
             _disposed = true;
+
+            if (disposing && _customXamarinMap != null)
+            {
+                _customXamarinMap.OnInfoWindowOpenRequest -= CustomXamarinMap_OnInfoWindowOpenRequest;
+            }
 
             if (disposing && NativeMap != null)
             {
