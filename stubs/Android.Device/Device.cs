@@ -17,6 +17,8 @@ using Android.OS;
 using Refractored.XamForms.PullToRefresh;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Xamarin.Forms.Maps;
+using Xamarin.Forms.Maps.Android;
 using Application = Xamarin.Forms.Application;
 using Loyalty.Mobile.Views.Abstract;
 
@@ -32,7 +34,7 @@ namespace Android.Device
         readonly List<object> mNumbered = new List<object>();
         readonly ConditionalWeakTable<object, View> mItemViews = new ConditionalWeakTable<object, View>();
         readonly ConditionalWeakTable<ScrollView, object> mScrollViews = new ConditionalWeakTable<ScrollView, object>();
-        readonly ConditionalWeakTable<WebView, Xamarin.Forms.Platform.Android.WebViewRenderer> mWebViewRenderers = new ConditionalWeakTable<WebView, Xamarin.Forms.Platform.Android.WebViewRenderer>();
+        readonly ConditionalWeakTable<View, object> mRenderers = new ConditionalWeakTable<View, object>();
         // Per list view: the items whose rows have appeared.
         readonly ConditionalWeakTable<ListView, HashSet<object>> mAppeared = new ConditionalWeakTable<ListView, HashSet<object>>();
         // Per collection view: the item it is scrolled to, and the first and last item it shows.
@@ -165,7 +167,25 @@ namespace Android.Device
             var laidOut = mShown != null && Enable(mShown);
             if (laidOut)
                 mShown.ForceLayout();
-            return shown || laidOut;
+            return shown | laidOut | (mShown != null && LayOutMaps());
+        }
+
+        /// <summary>
+        /// Places the renderers of the maps shown, in pixels, as the platform does in each layout
+        /// pass; the pass that first gives one its size is followed by another.
+        /// </summary>
+        bool LayOutMaps()
+        {
+            var sized = false;
+            var density = Xamarin.Forms.Device.Info.ScalingFactor;
+            foreach (var map in Shown(mShown).OfType<Map>().Where(m => m.Width > 0))
+                if (Renderer<Map, MapRenderer>(map) is { } renderer)
+                {
+                    var area = Area(map);
+                    sized |= renderer.Width == 0;
+                    renderer.Layout((int)(area.Left * density), (int)(area.Top * density), (int)(area.Right * density), (int)(area.Bottom * density));
+                }
+            return sized;
         }
 
         /// <summary>
@@ -222,13 +242,16 @@ namespace Android.Device
             return shown;
         }
 
-        static bool Enable(Element element)
+        bool Enable(Element element)
         {
             var enabled = false;
             if (element is VisualElement visual && !(bool)PlatformEnabled.GetValue(visual))
             {
                 PlatformEnabled.SetValue(visual, true);
                 enabled = true;
+                // A map's renderer is made with it, shown or not, so that it takes the app's requests.
+                if (element is Map map)
+                    Renderer<Map, MapRenderer>(map);
             }
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 enabled |= Enable(child);
@@ -312,6 +335,7 @@ namespace Android.Device
                 Switch toggle => toggle.IsToggled ? "[switch on]" : "[switch off]",
                 WebView web when web.Source is HtmlWebViewSource html => WebPage(web, html.Html, screen),
                 WebView web when web.Source is UrlWebViewSource url => "[web] " + url.Url,
+                Map map => MapPins(map, screen),
                 CheckBox check => check.IsChecked ? "[x]" : "[ ]",
                 View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || view is IMotionEventAction => "[tap]",
                 _ => null
@@ -430,16 +454,28 @@ namespace Android.Device
             return null;
         }
 
-        /// <summary>The native web view of the renderer registered for the web view, made as the platform makes it when it shows the view.</summary>
-        Android.Webkit.WebView NativeWebView(WebView web) =>
-            mWebViewRenderers.GetValue(web, w =>
+        /// <summary>The native web view of the renderer registered for the web view.</summary>
+        Android.Webkit.WebView NativeWebView(WebView web) => Renderer<WebView, Xamarin.Forms.Platform.Android.WebViewRenderer>(web)?.Control;
+
+        /// <summary>The map as its pins, a line each with its label; [pin*] where the renderer has shown the marker's info window.</summary>
+        string MapPins(Map map, StringBuilder screen)
+        {
+            var renderer = Renderer<Map, MapRenderer>(map);
+            foreach (var pin in map.Pins)
+                Line(screen, pin, (renderer?.GetMarkerForPin(pin).IsInfoWindowShown == true ? "[pin*] " : "[pin] ") + pin.Label);
+            return null;
+        }
+
+        /// <summary>The renderer registered for the view, made as the platform makes it when it shows the view.</summary>
+        TRenderer Renderer<TView, TRenderer>(TView view) where TView : View where TRenderer : Xamarin.Forms.Platform.Android.VisualElementRenderer<TView> =>
+            (TRenderer)mRenderers.GetValue(view, v =>
             {
-                if (Registrar.Registered.GetHandlerTypeForObject(w) is not Type type)
+                if (Registrar.Registered.GetHandlerTypeForObject(v) is not Type type)
                     return null;
-                var renderer = (Xamarin.Forms.Platform.Android.WebViewRenderer)Activator.CreateInstance(type, ActivityStack.Top);
-                renderer.SetElement(w);
+                var renderer = (TRenderer)Activator.CreateInstance(type, ActivityStack.Top);
+                renderer.SetElement((TView)v);
                 return renderer;
-            })?.Control;
+            });
 
         void Line(StringBuilder screen, object target, string text)
         {

@@ -297,10 +297,14 @@ namespace Xamarin.Forms.Platform.Android
 
 namespace Xamarin.Forms.Maps.Android
 {
-    /// <summary>No map is drawn on this device, so no GoogleMap is ever ready and no marker exists.</summary>
+    /// <summary>
+    /// No map is drawn on this device, so no GoogleMap is ever ready; each pin has a plain marker,
+    /// made when it is first asked for.
+    /// </summary>
     public class MapRenderer : ViewRenderer<Map, MapView>
     {
         protected GoogleMap NativeMap;
+        readonly System.Runtime.CompilerServices.ConditionalWeakTable<Pin, Marker> mMarkers = new System.Runtime.CompilerServices.ConditionalWeakTable<Pin, Marker>();
 
         public MapRenderer(Context context) : base(context)
         {
@@ -310,6 +314,7 @@ namespace Xamarin.Forms.Maps.Android
 
         protected virtual MarkerOptions CreateMarker(Pin pin) => new MarkerOptions();
 
-        protected Marker GetMarkerForPin(Pin pin) => null;
+        protected internal Marker GetMarkerForPin(Pin pin) =>
+            pin == null ? null : mMarkers.GetValue(pin, p => new Marker { Position = new LatLng(p.Position.Latitude, p.Position.Longitude) });
     }
 }

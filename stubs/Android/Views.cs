@@ -113,6 +113,14 @@ namespace Android.Views
 
         public virtual bool DispatchTouchEvent(MotionEvent e) => false;
 
+        /// <summary>Places the view, as its parent does in each layout pass; OnLayout is told whether its place changed.</summary>
+        public void Layout(int l, int t, int r, int b)
+        {
+            var changed = l != Left || t != Top || r != Right || b - t != Height;
+            (Left, Top, Right, Width, Height) = (l, t, r, r - l, b - t);
+            OnLayout(changed, l, t, r, b);
+        }
+
         protected virtual void OnLayout(bool changed, int l, int t, int r, int b)
         {
         }

@@ -67,10 +67,12 @@ namespace Loyalty.Mobile.Tests
             app.Tap("Маршрут");
             Assert.Contains("[maps] 39.6548,66.9757", app.Screen);
 
-            // The store's name in its details shows it on the map: the map chapter takes the list's place.
+            // The store's name in its details shows it on the map: the map chapter takes the list's place,
+            // with the store's marker showing its info window.
             app.Tap("Brightleaf Регистан", 1);
             Assert.DoesNotContain("[crash]", app.Screen);
             Assert.DoesNotContain("Самарканд, ул. Регистан, 5", app.Screen);
+            Assert.Contains("[pin*] Brightleaf Регистан", app.Screen);
         }
 
         [Fact]
