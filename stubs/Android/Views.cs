@@ -142,10 +142,6 @@ namespace Android.Views
             public int ScrollX { get; set; }
 
             public int ScrollY { get; set; }
-
-            public int OldScrollX { get; set; }
-
-            public int OldScrollY { get; set; }
         }
     }
 
