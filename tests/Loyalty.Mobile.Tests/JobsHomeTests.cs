@@ -13,6 +13,12 @@ namespace Loyalty.Mobile.Tests
     {
         private const string StorePageAsked = "GET /store/apps/details?id=com.brightleaf.loyalty&hl=en -> 200";
 
+        /// <summary>The month's name in the history's list of months (a month of this year shows without its year).</summary>
+        private static string Month(DateTime month) => month.ToString("MMMM", new CultureInfo("ru-RU")) + (month.Year == DateTime.Today.Year ? "" : month.ToString(" yyyy"));
+
+        /// <summary>The month of cheques 1003 and 1004 of the seed, a day ago: the current month but on its first day.</summary>
+        private static readonly string Yesterday = Month(DateTime.Today.AddDays(-1));
+
         [Fact]
         public void HomeShowsBalanceOffersAndUnreadCountAndRefreshes()
         {
@@ -79,6 +85,7 @@ namespace Loyalty.Mobile.Tests
             app.WaitFor("Добавить карту");
 
             app.Tap("2000000000015");
+            app.Tap(Yesterday);
             app.WaitFor("К оплате 36,000.00 сум +360");
             var month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
             string Date(DateTime d) => Uri.EscapeDataString(d.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
@@ -111,6 +118,7 @@ namespace Loyalty.Mobile.Tests
         {
             using var app = AppSession.SignedInMember();
             app.Tap("chart.png");
+            app.Tap(Yesterday);
             app.WaitFor("Сумма возврата по чеку 18,000.00 сум");
             app.Tap("Сумма возврата по чеку 18,000.00 сум");
 
@@ -123,17 +131,25 @@ namespace Loyalty.Mobile.Tests
         {
             using var app = AppSession.SignedInMember();
             app.Tap("chart.png");
-            app.WaitFor("К оплате 36,000.00 сум +360");
-            app.Tap("К оплате 36,000.00 сум +360");
-            app.WaitFor("ЧАЙ ЗЕЛЁНЫЙ 100 Г");
+            // Cheque 1002 of the seed, 20 days ago.
+            app.Tap(Month(DateTime.Today.AddDays(-20)));
+            app.WaitFor("К оплате 147,500.00 сум +1475");
+            app.Tap("К оплате 147,500.00 сум +1475");
+            app.WaitFor("КОФЕ МОЛОТЫЙ 250 Г");
             // The receipt hides its panels once it has been laid out, 0.8 s after it opens.
             Thread.Sleep(1500);
-            app.Tap("ЧАЙ ЗЕЛЁНЫЙ 100 Г");
+
+            // A tap on the dimmed page closes the panel; a tap on another line opens it for that line.
+            app.Tap("КОФЕ МОЛОТЫЙ 250 Г");
             app.WaitFor("Отправить оценку");
+            app.Run($"tap {app.Number("Кофе молотый 250 г", -2)}");
+            app.WaitGone("Отправить оценку");
+            app.Tap("СЫР ТВЁРДЫЙ 300 Г");
+            app.WaitFor("Сыр твёрдый 300 г");
             Assert.Contains("Комментарий", app.Screen);
 
             // One star (the first after the product's name) asks why; the picker offers the reasons.
-            app.Run($"tap {app.Number("Чай зелёный 100 г", 1)}");
+            app.Run($"tap {app.Number("Сыр твёрдый 300 г", 1)}");
             app.WaitFor("Что не понравилось?");
             app.Tap("Что не понравилось?");
             app.WaitFor("Выберите причину");
@@ -143,10 +159,11 @@ namespace Loyalty.Mobile.Tests
             app.Tap("Отправить оценку");
             app.WaitFor("Оценка отправлена");
             app.Tap("ОК");
+            app.WaitGone("Отправить оценку");
 
             // The receipt has kept its back arrow (above its total), which closes it.
             app.Run($"tap {app.Number("К оплате", -1)}");
-            app.WaitGone("ЧАЙ ЗЕЛЁНЫЙ 100 Г");
+            app.WaitGone("КОФЕ МОЛОТЫЙ 250 Г");
         }
 
         [Fact]
@@ -154,9 +171,7 @@ namespace Loyalty.Mobile.Tests
         {
             using var app = AppSession.SignedInMember();
             app.Tap("chart.png");
-            app.WaitFor("К оплате 36,000.00 сум +360");
-            // The month of cheque 1001 of the seed, 40 days ago (a month of this year shows without its year).
-            string Month(DateTime month) => month.ToString("MMMM", new CultureInfo("ru-RU")) + (month.Year == DateTime.Today.Year ? "" : month.ToString(" yyyy"));
+            // The month of cheque 1001 of the seed, 40 days ago.
             app.Tap(Month(DateTime.Today.AddDays(-40)));
             app.WaitFor("К оплате 28,500.00 сум +285");
 

@@ -29,7 +29,8 @@ namespace Loyalty.Mobile.Views
             _reasonPicker = (View)CreateReasonPicker();
             RootGrid.Children.Add(_reasonPicker);
 
-            SetBinding(IsProductEvaluatorVisibleProperty, new Binding("ProductEvaluationViewModel.IsProductEvaluatorVisible", BindingMode.OneWay));
+            // TwoWay: the panel and a tap on the dimmed page write its visibility back here, which would drop a one-way binding.
+            SetBinding(IsProductEvaluatorVisibleProperty, new Binding("ProductEvaluationViewModel.IsProductEvaluatorVisible", BindingMode.TwoWay));
             // TwoWay, so changes made here flow back to the view model.
             SetBinding(IsLowEvaluationReasonExpanderVisibleProperty, new Binding("ProductEvaluationViewModel.IsLowEvaluationReasonExpanderVisible", BindingMode.TwoWay));
             // TwoWay too: the picker writes its visibility back here, which would drop a one-way binding.
