@@ -528,6 +528,9 @@ namespace Android.Device
             for (var element = target as Element; element != null; element = element.Parent)
                 switch (element)
                 {
+                    // A finger passes through an input-transparent element, and what such a layout holds, to what lies under it.
+                    case VisualElement when PassesTaps(element):
+                        continue;
                     case IButtonController button when element is VisualElement { IsEnabled: true }:
                         button.SendClicked();
                         return;
@@ -552,6 +555,10 @@ namespace Android.Device
             if (target is Image picture && Pictures().FirstOrDefault(p => p.Item1 == picture).Item2 is WebView web)
                 ((ICommand)web.GetType().GetProperty("AccessAreaPressedCommand").GetValue(web)).Execute(Area(picture).Center.Offset(-Area(web).X, -Area(web).Y));
         }
+
+        static bool PassesTaps(Element element, bool itself = true) =>
+            element is VisualElement { InputTransparent: true } visual && (itself || visual is not Layout { CascadeInputTransparent: false })
+            || element.Parent != null && PassesTaps(element.Parent, false);
 
         /// <summary>A pull on the front-most refreshable layout shows its spinner and runs its refresh, as its renderer does.</summary>
         void Pull()

@@ -13,7 +13,8 @@ namespace Loyalty.Mobile.Tests
         private static AppSession SignIn(AppSession app, string code = null)
         {
             app.Tap("Моя карта");
-            app.Tap("Я согласен");
+            // The check box itself (the member's sign-in taps its caption): a finger on it reaches its row.
+            app.Run($"tap {app.Number("[ ]")}");
             app.Type("Введите номер мобильного телефона", Phone.Substring(4));
             app.Tap("Получить код");
             // The server has printed the new code once the code screen shows.
