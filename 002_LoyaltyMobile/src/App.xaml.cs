@@ -126,9 +126,10 @@ namespace Loyalty.Mobile
 
             // Runs on a pool thread and is not awaited. The first screen may therefore be chosen
             // before demo mode, toolbar colours and culture are set.
+            _viewNavigation = _resolvingScope.Resolve<IViewNavigation>();
+
             Task.Run(async () =>
             {
-                _viewNavigation = _resolvingScope.Resolve<IViewNavigation>();
                 _xApplicationProvider = DependencyService.Get<XApplicationProvider>();
 
                 Device.SetFlags(new[] { "StateTriggers_Experimental" });
@@ -154,8 +155,11 @@ namespace Loyalty.Mobile
                     remoteProvider.RaiseOnStopRemoteObserving();
                 }
 
-                Resources[nameof(ToolbarColor)] = _customerProvider.ToolbarColor;
-                Resources[nameof(ToolbarTextColor)] = _customerProvider.ToolbarTextColor;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    Resources[nameof(ToolbarColor)] = _customerProvider.ToolbarColor;
+                    Resources[nameof(ToolbarTextColor)] = _customerProvider.ToolbarTextColor;
+                });
                 // A later change in the localization manager overrides this culture through
                 // CurrentCulture_PropertyChanged.
                 ApplicationResources.Culture = new CultureInfo(_customerProvider.Culture);
