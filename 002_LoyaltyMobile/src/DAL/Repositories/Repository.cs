@@ -158,7 +158,8 @@ namespace Loyalty.Mobile.DAL.Repositories
             // Deleted ids are read before the delete so they can be reported to
             // ProcessRemovedItemIds.
             var getDeletedItems = $"SELECT Id FROM {mDbProvider.Connection.Table<T>().Table.TableName} WHERE Id NOT IN ({sqlRange})";
-            var deletedItemIdCollection = mDbProvider.Connection.CreateCommand(getDeletedItems).ExecuteQuery<long>();
+            var deletedItemIdCollection = mDbProvider.Connection.CreateCommand(getDeletedItems).ExecuteQuery<T>()
+                .Select(x => x.Id.Value).ToList();
 
             var deleteNotExistingItemsSql = $"DELETE FROM {mDbProvider.Connection.Table<T>().Table.TableName} WHERE Id NOT IN ({sqlRange})";
             mDbProvider.Connection.CreateCommand(deleteNotExistingItemsSql).ExecuteNonQuery();
