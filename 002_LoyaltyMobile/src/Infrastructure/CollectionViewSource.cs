@@ -143,8 +143,8 @@ namespace Loyalty.Mobile.Infrastructure
             Source.ChangeWithPermanent(newSourceCollection, IdentityPredicate,
                 _orderingingPredicate, _addingItemAction, _deletingItemAction);
 
-            // Result is refreshed with the current filter but without the add and delete actions.
-            Result.ChangeWithPermanent(Source.Where(_filterPredicate), IdentityPredicate,
+            // Result is refreshed with the current filter, if set, but without the add and delete actions.
+            Result.ChangeWithPermanent(_isFilterSet ? Source.Where(_filterPredicate) : (IEnumerable<T>)Source, IdentityPredicate,
                 _orderingingPredicate);
         }
 
