@@ -11,7 +11,7 @@ namespace Loyalty.Mobile.Infrastructure.Mapper
 
 		public JsCommandResolverBase()
 		{
-			Task.Run(() => Initialize());
+			Initialize();
 		}
 
 		void Initialize()
