@@ -30,19 +30,19 @@ namespace Loyalty.Mobile.Services
         public async Task ApplyAsync()
         {
             var iterations = GetIterations();
-            var iterationList = iterations as (IIteration iteration, int iterationValue)[] ?? iterations.ToArray();
+            var iterationList = iterations.OrderBy(i => i.iterationValue).ToArray();
 
             if (!iterationList.Any())
                 return;
             
-            // Runs in assembly type order, not sorted by iteration value.
+            // Runs in ascending iteration value order.
             foreach (var (iteration, _) in iterationList)
             {
                 await iteration.IterateAsync();
             }
 
-            // Saves the value of the last item in the list, which is the maximum only if types are
-            // found in ascending order; if a step throws, nothing is saved and all run again.
+            // Saves the value of the last item in the list, which is the maximum since the list is
+            // sorted; if a step throws, nothing is saved and all run again.
             _settings.AddOrUpdateValue("last_applyed_iteration", iterationList.Last().iterationValue);
         }
 
