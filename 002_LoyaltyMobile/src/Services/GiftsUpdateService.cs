@@ -72,6 +72,8 @@ namespace Loyalty.Mobile.Services
                 _updateTaskSource = new TaskCompletionSource<bool>();
             }
 
+            try
+            {
             await _urlUpdateService.WithUrlCheck(async () =>
             {
                 var token = await _loyaltyCredentialsProvider.GetTokenAsync();
@@ -91,9 +93,12 @@ namespace Loyalty.Mobile.Services
                 GiftsAreUpdated?.Invoke(this, new GiftContentUpdatedEventArgs { Content = _lastReceivedContent });
                 _hasUpdated = true;
             }, _connectivity).ConfigureAwait(false);
-
-            _updateTaskSource.TrySetResult(true);
-            Interlocked.Exchange(ref _isUpdating, default(int));
+            }
+            finally
+            {
+                _updateTaskSource.TrySetResult(true);
+                Interlocked.Exchange(ref _isUpdating, default(int));
+            }
         }
 
         public async Task<string> GetContentAsync()
