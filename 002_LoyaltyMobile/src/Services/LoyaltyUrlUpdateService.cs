@@ -73,26 +73,34 @@ namespace Loyalty.Mobile.Services
                 return _isChanged;
             }
 
-            var url = _loyaltyCredentialsProvider.Url;
-
-            // If service is alive do not need to check actual url
-            if (await _remoteDataService.CheckAliveAsync(url))
+            try
             {
-                return isChangedRes(false);
+                var url = _loyaltyCredentialsProvider.Url;
+
+                // If service is alive do not need to check actual url
+                if (await _remoteDataService.CheckAliveAsync(url))
+                {
+                    return isChangedRes(false);
+                }
+
+                var token = await _mironorCredentialsProvider.GetTokenAsync();
+                var actualUrl = await _remoteDataService.GetActualLoayltyUrl(token, _buildInfoService.GetVersion(), _customerProvider.ApplicationId, System.Threading.CancellationToken.None);
+
+                // An empty answer, or the same address, counts as unchanged.
+                if (string.IsNullOrEmpty(actualUrl) || actualUrl.Equals(url))
+                {
+                    return isChangedRes(false);
+                }
+
+                _loyaltyCredentialsProvider.SetUrl(actualUrl);
+
+                return isChangedRes(true);
             }
-
-            var token = await _mironorCredentialsProvider.GetTokenAsync();
-            var actualUrl = await _remoteDataService.GetActualLoayltyUrl(token, _buildInfoService.GetVersion(), _customerProvider.ApplicationId, System.Threading.CancellationToken.None);
-
-            // An empty answer, or the same address, counts as unchanged.
-            if (string.IsNullOrEmpty(actualUrl) || actualUrl.Equals(url))
+            catch
             {
-                return isChangedRes(false);
+                isChangedRes(false);
+                throw;
             }
-
-            _loyaltyCredentialsProvider.SetUrl(actualUrl);
-
-            return isChangedRes(true);
         }
 
         /// <summary>
