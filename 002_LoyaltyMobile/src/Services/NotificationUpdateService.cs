@@ -52,6 +52,8 @@ namespace Loyalty.Mobile.Services
                 return;
             }
 
+            try
+            {
             await _urlUpdateService.WithUrlCheck(async () =>
             {
                 var token = await _loyaltyCredentialsProvider.GetTokenAsync();
@@ -70,10 +72,14 @@ namespace Loyalty.Mobile.Services
                 });
             }, _connectivity);
 
-            // The flag is cleared only after this line runs. If the token, the fetch or the sync
-            // throws, the reset is skipped and every later call returns early.
+            // The flag is cleared in the finally block, so a throwing token, fetch or sync does
+            // not leave later calls returning early.
             RemotelyUpdated?.Invoke(this, EventArgs.Empty);
-            Interlocked.Exchange(ref _concurrentBlocker, 0);
+            }
+            finally
+            {
+                Interlocked.Exchange(ref _concurrentBlocker, 0);
+            }
         }
 
         public virtual Task SetNotificationReadStatusAsync(long id, bool isRead, bool shouldFireEvent)
