@@ -187,7 +187,7 @@ namespace Loyalty.Mobile.ViewModels.Abstract
         {
             if (_codeLifetimeCancellationTokenSource != null && !_codeLifetimeCancellationTokenSource.IsCancellationRequested)
             {
-                return;
+                _codeLifetimeCancellationTokenSource.Cancel();
             }
 
             _codeLifetimeCancellationTokenSource?.Cancel();
