@@ -193,7 +193,8 @@ namespace Loyalty.Mobile.ViewModels
 
             IsSplashVisible = false;
 
-            // Added on each display. Unsubscribe, called from ResetAsync, removes one of each.
+            // Added on each display after removing any earlier pair, so only one of each is attached.
+            Unsubscribe();
             _xApplicationProvider.SleepEvent += XApplicationProvider_SleepEvent;
             _xApplicationProvider.ResumeEvent += XApplicationProvider_ResumeEvent;
         }
