@@ -101,7 +101,7 @@ namespace Loyalty.Mobile.ViewModels.Bonuses
             this.IsDataLoading = true;
 
             IDataProviderService dataProvider = App.ApplicationService.GetInterface<IDataProviderService>();
-            // Skip advances by one page before the request; a failed request leaves it advanced.
+            // Skip advances by one page before the request; a failed API request steps it back.
             this.SearchQuery.Skip += this.SearchQuery.Take;
 
             try
@@ -114,6 +114,7 @@ namespace Loyalty.Mobile.ViewModels.Bonuses
             }
             catch (ApiException e)
             {
+                this.SearchQuery.Skip -= this.SearchQuery.Take;
                 await base.DisplayAlert(Resx.AppTitles.error, e.Message);
             }
 
