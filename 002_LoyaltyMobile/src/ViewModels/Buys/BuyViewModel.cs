@@ -107,9 +107,10 @@ namespace Loyalty.Mobile.ViewModels.Buys
 
         private async void ProductEvaluationViewModel_OnProductEvaluationRequest(object sender, ProductEvaluationArgs e)
         {
-            // On the offline and missing-token paths, UploadResultTaskSource is never completed.
+            // On the offline and missing-token paths, UploadResultTaskSource is completed with false.
             if (!_connectivity.IsConnected)
             {
+                e.UploadResultTaskSource.TrySetResult(false);
                 _viewNavigation.DisplayAlert(
                     AppResources.InternetConnectionIsLost,
                     AppResources.InternetConnectionLostDescription,
@@ -120,6 +121,7 @@ namespace Loyalty.Mobile.ViewModels.Buys
             var loyaltyToken = await _loyaltyCredentialsProvider.GetTokenAsync();
             if (string.IsNullOrEmpty(loyaltyToken))
             {
+                e.UploadResultTaskSource.TrySetResult(false);
                 return;
             }
 
