@@ -190,6 +190,8 @@ namespace Loyalty.Mobile.ViewModels
             if (Interlocked.Exchange(ref _concurrentBlocker, 1) != 0)
                 return;
             SetIsLoading(true);
+            try
+            {
             // The setting is in kilobytes; for example, 500 becomes 512000 bytes per attachment.
             var maxBytesCount = _settingsUpdateService.Settings.FeedbackAttachmentKBytesCount * 1024;
             var tasks = Attachments
@@ -271,10 +273,14 @@ namespace Loyalty.Mobile.ViewModels
                                                  .ConfigureAwait(continueOnCapturedContext: false);
                                });
 
-            // Releases the blocker and the loading state only after the success or failure handler
-            // has finished awaiting its alert.
-            Interlocked.Exchange(ref _concurrentBlocker, 0);
-            SetIsLoading(false);
+            }
+            finally
+            {
+                // Releases the blocker and the loading state only after the success or failure handler
+                // has finished awaiting its alert.
+                Interlocked.Exchange(ref _concurrentBlocker, 0);
+                SetIsLoading(false);
+            }
         }
 
         private void CheckSendFeedbackCommandCanExecute() =>
