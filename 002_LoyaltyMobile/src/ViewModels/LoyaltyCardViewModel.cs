@@ -77,7 +77,7 @@ namespace Loyalty.Mobile.ViewModels
                                         // Purchases still needed for the next product. For
                                         // example, 10 per product with 7 bought gives 3, and 0
                                         // once the count is reached.
-                                        BuyQuantityCount = Product.Info.StatusQuantityPerOneProduct - CurrentQuantityCount;
+                                        BuyQuantityCount = Product.Info.StatusQuantityPerOneProduct - (CurrentQuantityCount ?? 0);
                                     }
                                     else
                                     {
@@ -92,7 +92,7 @@ namespace Loyalty.Mobile.ViewModels
 
                                     if (CurrentQuantityCount < Product.Info.StatusQuantityPerOneProduct)
                                     {
-                                        BuyQuantityCount = Product.Info.StatusQuantityPerOneProduct - CurrentQuantityCount;
+                                        BuyQuantityCount = Product.Info.StatusQuantityPerOneProduct - (CurrentQuantityCount ?? 0);
                                     }
                                     else
                                     {
@@ -105,7 +105,7 @@ namespace Loyalty.Mobile.ViewModels
                                     IsVisiblePurposeCount = true;
                                     if (CurrentQuantityCount < Product.Info.StatusQuantityPerOneProduct)
                                     {
-                                        BuyQuantityCount = Product.Info.StatusQuantityPerOneProduct - CurrentQuantityCount;
+                                        BuyQuantityCount = Product.Info.StatusQuantityPerOneProduct - (CurrentQuantityCount ?? 0);
                                         // At status 5 the purpose row shows only when the quantity
                                         // target has been met.
                                         IsVisiblePurposeCount = false;
