@@ -247,7 +247,7 @@ namespace Loyalty.Mobile.ViewModels
             // Computed before the marked items join the pending list, so each is subtracted once:
             // marked ones through markedNotifications, swiped ones through _notificationsToDelete.
             // With 10 shown, 2 marked and 1 swiped, ItemsCount becomes 7.
-            ItemsCount = Notifications.Count - markedNotifications.Count - _notificationsToDelete.Count;
+            ItemsCount = Notifications.Count - markedNotifications.Count - _notificationsToDelete.Count(x => Notifications.Contains(x.notificationViewModel));
 
             _notificationsToDelete.AddRange(markedNotifications.Select(x => (RemovalMode.Selection, x)));
 
@@ -394,9 +394,9 @@ namespace Loyalty.Mobile.ViewModels
                 return;
             }
 
-            // Every page is already loaded. With 25 items and 3 pages, 25 <= 30, so nothing more
-            // is fetched.
-            if (itemsCount <= _groupsLoadedCount * 10)
+            // Every item is already shown or pending deletion. With 25 items and 25 held, 25 <= 25,
+            // so nothing more is fetched.
+            if (_groupsLoadedCount > 0 && itemsCount <= Notifications.Count + _notificationsToDelete.Count)
             {
                 return;
             }
