@@ -175,6 +175,14 @@ namespace Loyalty.Mobile.ViewModels
 
             if (checkupDate > _countDownTimeSpan)
             {
+                // A cached code stays on screen while the device is offline.
+                if (CustomerProvider.ShouldCacheOneTimeCode && !_connectivity.IsConnected)
+                {
+                    CountDown = default;
+
+                    return;
+                }
+
                 ImageSource = default;
                 ResetDisplayOptions();
                 CheckSplash();
@@ -488,6 +496,7 @@ namespace Loyalty.Mobile.ViewModels
         public override async Task ResetAsync()
         {
             _connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+            _isConnetionChangedSubscribed = false;
             _timeCancellationTokenSource?.Cancel();
             _oneTimeCodeCancellationTokenSource?.Cancel();
 
