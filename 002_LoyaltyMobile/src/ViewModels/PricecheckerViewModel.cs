@@ -272,12 +272,15 @@ namespace Loyalty.Mobile.ViewModels
             else if (!status.Equals(PermissionStatus.Granted))
             {
                 status = await _essentials.RequestAsync<Camera>();
-                // If the request is refused, the completion is never set, so a caller awaiting it
-                // keeps waiting.
+                // If the request is refused, the caller gets false.
                 if (status.Equals(PermissionStatus.Granted))
                 {
                     IsPriceCheckSucceededResultVisible = true;
                     completion.TrySetResult(true);
+                }
+                else
+                {
+                    completion.TrySetResult(false);
                 }
             }
             else
@@ -339,13 +342,15 @@ namespace Loyalty.Mobile.ViewModels
                 if (Interlocked.Exchange(ref _concurrentBlocker, 1) == 0)
                 {
                     SetIsLoading(true);
+                    try
+                    {
                     var token = await _loyaltyCredentialsProvider.GetTokenAsync();
 
                     // The currency sign is fetched once and cached for later lookups. It is
                     // fetched again only while it stays null or empty.
                     if (string.IsNullOrEmpty(_currencySign))
                     {
-                        var indicator = await _indicatorUpdateService.UpdateLocallyAsync(false).ConfigureAwait(false);
+                        var indicator = await _indicatorUpdateService.UpdateLocallyAsync(false);
                         _currencySign = indicator.CurrencySign;
                     }
                     await CommonFuncExtentions.WithTryAsync(
@@ -366,10 +371,13 @@ namespace Loyalty.Mobile.ViewModels
                     );
                             
 
-                    // The blocker is reset only after the request finishes. If the token or
-                    // indicator call throws, it stays at 1 and every later lookup is skipped.
+                    }
+                    finally
+                    {
+                    // The blocker is reset once the lookup ends, whether it succeeded or threw.
                     Interlocked.Exchange(ref _concurrentBlocker, 0);
                     SetIsLoading(false);
+                    }
                 }
             }
         }
@@ -387,8 +395,8 @@ namespace Loyalty.Mobile.ViewModels
             _connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
             _isConnetionChangedSubscribed = false;
 
-            // The loading flag is set before the pending lookup runs. If nothing is pending,
-            // nothing here clears it.
+            // The loading flag is set before the pending lookup runs and cleared afterwards
+            // unless another lookup is still running.
             SetIsLoading(true);
 
             IsSplashVisible = false;
@@ -396,6 +404,11 @@ namespace Loyalty.Mobile.ViewModels
             if (_onConnectedDelayFunc != null)
             {
                 await _onConnectedDelayFunc().ConfigureAwait(false);
+            }
+
+            if (Interlocked.CompareExchange(ref _concurrentBlocker, 0, 0) == 0)
+            {
+                SetIsLoading(false);
             }
         }
         protected virtual void SetIsLoading(bool loading) => IsLoading = loading;
