@@ -150,6 +150,7 @@ namespace Loyalty.Mobile.ViewModels
             // Removing a handler that is not attached does nothing, so this may be called at any
             // time.
             _connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+            _isConnetionChangedSubscribed = false;
         }
 
         protected virtual Task LoadingIsCompletedAsync() => Task.CompletedTask;
