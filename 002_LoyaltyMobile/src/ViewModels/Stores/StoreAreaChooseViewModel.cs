@@ -87,10 +87,11 @@ namespace Loyalty.Mobile.ViewModels.Stores
 
         protected override SelectedPositionChangedEventArgs GetSelectedPositionChangedEventArgs(PositionItemViewModel position, bool sameLocationUpdate)
         {
+            var isInitialization = _isInitialization;
             var eventsArgs = base.GetSelectedPositionChangedEventArgs(position, sameLocationUpdate);
 
             eventsArgs.SelectedItem = position;
-            eventsArgs.IsInitialization = _isInitialization;
+            eventsArgs.IsInitialization = isInitialization;
             // True when the newly selected region equals _deselectedItem.
             eventsArgs.SameLocatioUpdate = _deselectedItem == SelectedItem;
 
