@@ -49,33 +49,43 @@ namespace Loyalty.Mobile.ViewModels.Stores
         {
             // Replaced before the first await, so a waiter that starts after this region change
             // waits for this run.
-            _selectedItemResetTask = new TaskCompletionSource<bool>();
+            var resetTask = new TaskCompletionSource<bool>();
+            _selectedItemResetTask = resetTask;
             _sameAreaUpdate = e.SameLocatioUpdate;
 
-            if (e.SelectedItem != null)
+            try
             {
-                await UpdateAsync(() => e.SelectedItem.Id, e.IsInitialization, e.SameLocatioUpdate).ConfigureAwait(false);
-
-                _chooseAreaViewModel.SelectedLocalityTitle = e.SelectedItem.Name;
-                UpdateSelectedLocalityTitle(AppResources.NotIndicated);
-            }
-            else
-            {
-                // No region: empty the list and clear the selection. If nothing was selected
-                // before or after, a change is still raised so listeners hear about it.
-                ItemCollection = Enumerable.Empty<LocalityItemViewModel>();
-                var selectedItem = SelectedItem;
-                SetSelectedItemImplicitly(null, true);
-
-                if (selectedItem == null && SelectedItem == null)
+                if (e.SelectedItem != null)
                 {
-                    RaiseSelectedItemChanged(e.SameLocatioUpdate);
-                }
-                
-                TrySetAvailable();
-            }
+                    await UpdateAsync(() => e.SelectedItem.Id, e.IsInitialization, e.SameLocatioUpdate).ConfigureAwait(false);
 
-            _selectedItemResetTask.TrySetResult(true);
+                    _chooseAreaViewModel.SelectedLocalityTitle = e.SelectedItem.Name;
+                    UpdateSelectedLocalityTitle(AppResources.NotIndicated);
+                }
+                else
+                {
+                    // No region: empty the list and clear the selection. If nothing was selected
+                    // before or after, a change is still raised so listeners hear about it.
+                    ItemCollection = Enumerable.Empty<LocalityItemViewModel>();
+                    var selectedItem = SelectedItem;
+                    SetSelectedItemImplicitly(null, true);
+
+                    if (selectedItem == null && SelectedItem == null)
+                    {
+                        RaiseSelectedItemChanged(e.SameLocatioUpdate);
+                    }
+                    
+                    TrySetAvailable();
+                }
+            }
+            catch (Exception)
+            {
+                // A failed load leaves the list as it is; the handler must not throw from async void.
+            }
+            finally
+            {
+                resetTask.TrySetResult(true);
+            }
         }
 
         /// <summary>
