@@ -793,6 +793,11 @@ namespace Loyalty.Mobile.ViewModels
             // overlay time to show.
             var isBackClick = string.IsNullOrEmpty(searchValue);
 
+            if (_sourceStores == null)
+            {
+                return;
+            }
+
             // Equal counts are taken as "already unfiltered", for example 40 of 40 stores shown.
             if (Stores.Count == _sourceStores.Count && isBackClick)
             {
@@ -1070,7 +1075,11 @@ namespace Loyalty.Mobile.ViewModels
                 _nonAuthorizedInitiallyUpdated = true;
                 SetIsLoading(true);
                 await Task.Delay(1000);
-                await (new Func<Task>(() => _storeUpdateService.GetNonAccountBasedStoresAsync() )).WithTryAsync().ConfigureAwait(false);
+                await (new Func<Task>(() => _storeUpdateService.GetNonAccountBasedStoresAsync() )).WithTryAsync(null, ex =>
+                {
+                    SetIsLoading(false);
+                    DefineSplash();
+                }).ConfigureAwait(false);
             }
             else
             {
