@@ -34,8 +34,8 @@ namespace Loyalty.Mobile.ViewModels.TabbedViewModels
         public override void OnDeselected()
         {
             // Reset runs before base deselection, while AssociatedViewModel is still set; it
-            // assumes the tab was selected at least once.
-            AssociatedViewModel.Reset();
+            // is skipped when no associated view model is present.
+            AssociatedViewModel?.Reset();
             base.OnDeselected();
         }
 
