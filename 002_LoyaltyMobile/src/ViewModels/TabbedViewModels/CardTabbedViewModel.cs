@@ -38,7 +38,7 @@ namespace Loyalty.Mobile.ViewModels.TabbedViewModels
         public override void OnDeselected()
         {
             // Runs before the base call, which clears AssociatedViewModel to null.
-            AssociatedViewModel.ResetViewModel();
+            AssociatedViewModel?.ResetViewModel();
             base.OnDeselected();
         }
 
