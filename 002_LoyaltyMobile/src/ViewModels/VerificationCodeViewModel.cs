@@ -281,9 +281,8 @@ namespace Loyalty.Mobile.ViewModels
                                 var administrativeAreaViewModel = mappedPropertyViewModels.FirstOrDefault(x => x.Id.Equals("AdministrativeArea")) as EnumPropertyViewModel;
                                 var indexOfAdministrativeProperty = mappedPropertyViewModels.IndexOf(administrativeAreaViewModel);
 
-                                // A null Values gives null here, which is not 0, so the sort still
-                                // runs on it.
-                                if (administrativeAreaViewModel.Values?.Count() != 0)
+                                // A null Values is treated as empty, so the sort is skipped.
+                                if ((administrativeAreaViewModel.Values?.Count() ?? 0) != 0)
                                 {
                                     administrativeAreaViewModel.Values = administrativeAreaViewModel.Values.OrderBy(item => item.Name).ToList();
                                     var copy = mappedPropertyViewModels.ToList();
@@ -375,6 +374,8 @@ namespace Loyalty.Mobile.ViewModels
 
             if (_onConnectedDelayFunc != null)
                 await _onConnectedDelayFunc.Invoke().ConfigureAwait(false);
+
+            IsLoading = false;
         }
     }
 }
