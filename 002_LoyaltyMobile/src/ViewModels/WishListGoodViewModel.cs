@@ -82,7 +82,8 @@ namespace Loyalty.Mobile.ViewModels
         {
             // The property is incremented first, so the UI updates at once and the stored value
             // matches it, e.g. 3 becomes 4 in both.
-            return UpdateWishAsync(x => x.Quantity = ++Quantity);
+            var quantity = ++Quantity;
+            return UpdateWishAsync(x => x.Quantity = quantity);
         }
 
         public virtual Task DecreaseQuantityAsync()
@@ -91,7 +92,8 @@ namespace Loyalty.Mobile.ViewModels
             // repository.
             if (Quantity == 1)
                 return Task.CompletedTask;
-            return UpdateWishAsync(x => x.Quantity = --Quantity);
+            var quantity = --Quantity;
+            return UpdateWishAsync(x => x.Quantity = quantity);
         }
 
         public virtual Task GetItemAsync()
