@@ -32,9 +32,9 @@ namespace Loyalty.Mobile.Views
                 view.ContentView.ControlTemplate = (ControlTemplate) view.Resources["DefaultTemplate"];
         }
 
-        public string CustomerProvider
+        public ICustomerProvider CustomerProvider
         {
-            get => (string) GetValue(CustomerProviderProperty);
+            get => (ICustomerProvider) GetValue(CustomerProviderProperty);
             set => SetValue(CustomerProviderProperty, value);
         }
 
