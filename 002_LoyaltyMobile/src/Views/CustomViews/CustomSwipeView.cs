@@ -47,9 +47,9 @@ namespace Loyalty.Mobile.Views.CustomViews
             if (direction.Equals(SwipeDirection.Right)) // Left items
             return currentOffset >= thresholdOffset;
 
-            // Left swipes give a negative offset, so this holds for any leftward offset with a
-            // non-negative total width.
-            return currentOffset <= thresholdOffset; // Right items
+            // Left swipes give a negative offset, so it is compared against the negated total
+            // width.
+            return currentOffset <= -thresholdOffset; // Right items
         }
     }
 }
