@@ -87,8 +87,11 @@ namespace Loyalty.Mobile.Views
 
         private async void CustomWebView_Navigating(object sender, WebNavigatingEventArgs e)
         {
-            // True cancels the web view's own load because the link was handled elsewhere.
-            e.Cancel = await HandleNavigationAsync(e.Url);
+            // Cancels the web view's own load, before any await, when the link will be handled elsewhere.
+            bool isHttp = e.Url.StartsWith(@"http");
+            e.Cancel = !isHttp || ShowReferencesInSeparateView ||
+                       (CustomerProvider != null && CustomerProvider.ShouldRedirectHttpRequestsToNativeWebBrowser);
+            await HandleNavigationAsync(e.Url);
         }
 
         public virtual void Dispose()
