@@ -110,9 +110,9 @@ namespace Loyalty.Mobile.Views
             contentPresenter.HeightRequest = height;
         }
 
-        public bool DesiredHeight
+        public double DesiredHeight
         {
-            get => (bool) GetValue(DesiredHeightProperty);
+            get => (double) GetValue(DesiredHeightProperty);
             set => SetValue(DesiredHeightProperty, value);
         }
 
