@@ -81,8 +81,8 @@ namespace Loyalty.Mobile.Views
             PancakeView.TranslationY = DescriptionLabel.Bounds.Bottom;
             var descriptionLabelY = GetCoordRelToParent(DescriptionLabel, RootGrid).Item2;
             // Space left under the description, e.g. RootGrid height 800, label Y 100 and label
-            // bottom 150 give 800 - 100 - 150 = 550.
-            WorkAreaHeight = RootGrid.Height - descriptionLabelY - DescriptionLabel.Bounds.Bottom;
+            // height 50 give 800 - (100 + 50) = 650.
+            WorkAreaHeight = RootGrid.Height - (descriptionLabelY + DescriptionLabel.Height);
 
             // Yields to the UI loop so each added child can lay out before the next one is built,
             // rather than creating all overlays in one long blocking step.
