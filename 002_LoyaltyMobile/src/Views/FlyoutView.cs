@@ -95,9 +95,9 @@ namespace Loyalty.Mobile.Views
             // Null and false both mean hidden.
             var shouldBeVisible = newValue is bool nValue && nValue;
 
-            // A null old value means this is the first assignment, so the panel is already parked
-            // off-screen and only the request hook runs, without animating.
-            if (oldValue != null)
+            // A null old value means this is the first assignment. The panel is already parked
+            // off-screen, so a first hide only runs the request hook, without animating.
+            if (oldValue != null || shouldBeVisible)
                 await view.MoveAsync(shouldBeVisible);
 
             if (shouldBeVisible)
