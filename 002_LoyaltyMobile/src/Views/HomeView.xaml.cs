@@ -11,7 +11,7 @@ namespace Loyalty.Mobile.Views
             InitializeComponent();
         }
 
-        public ICustomerProvider CustomerProvider { get; set; }
+        public ICustomerProvider CustomerProvider { get => (ICustomerProvider)GetValue(CustomerProviderProperty); set => SetValue(CustomerProviderProperty, value); }
 
         public static readonly BindableProperty CustomerProviderProperty = BindableProperty.Create(
             nameof(CustomerProvider),
@@ -40,7 +40,7 @@ namespace Loyalty.Mobile.Views
 
         private static object CreateIndicatorItemView() => CreateIndicatorDescriptionItemTemplate().CreateContent();
 
-        public ICommand IndicatorDescriptionSwipeCommand { get; set; }
+        public ICommand IndicatorDescriptionSwipeCommand { get => (ICommand)GetValue(IndicatorDescriptionSwipeCommandProperty); set => SetValue(IndicatorDescriptionSwipeCommandProperty, value); }
 
         public static readonly BindableProperty IndicatorDescriptionSwipeCommandProperty = BindableProperty.Create(
            nameof(IndicatorDescriptionSwipeCommand),
