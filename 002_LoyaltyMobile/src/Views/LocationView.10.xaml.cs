@@ -266,10 +266,9 @@ namespace Loyalty.Mobile.Views
                 ReloadMap();
             });
 
-            // Only filters whose Selected flag is true are kept: the test keeps Selected == true
-            // and drops false, so every unselected filter is left out. Distinct removes repeats by
+            // Every filter is kept, whether it is selected or not. Distinct removes repeats by
             // StoreFilter equality, and that equality is not defined in this file.
-            var distinct = this.input.StoreFilters.Where(x => !(x.Selected == false)).Distinct().ToList();
+            var distinct = this.input.StoreFilters.Distinct().ToList();
             this.finalFilters = distinct.ToList();
             viewModel.StoreFilters = new ObservableCollection<StoreFilter>(distinct);
 
