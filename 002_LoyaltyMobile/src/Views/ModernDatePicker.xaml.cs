@@ -119,6 +119,10 @@ namespace Loyalty.Mobile.Views
                 // The year list starts with a padding entry, so this index is already offset by
                 // one. It matches the child index in YearCollectionContainer.
                 var yearIndex = view._yearCollection.IndexOf(dateTime.Year.ToString());
+                if (yearIndex < 0)
+                {
+                    return;
+                }
                 await view.ScrollToDateAsync(dateTime.Day, dateTime.Month, yearIndex, view._initAnimationLength).ConfigureAwait(false);
             }
         }
