@@ -32,6 +32,15 @@ namespace Loyalty.Mobile.Tests
             app.Run("screen");
             Assert.Contains("Скидки выходного дня", app.Screen);
             Assert.DoesNotContain("Уведомление удалено", app.Screen);
+
+            // Unread, mailing 1 has its read swipe too; its delete swipe does not read it.
+            const string unread = @"Бонусы скоро сгорят\s+\d+\s+\[swipe\]\s+(\d+)\s+\[swipe\]\s+\d+\s+Удалить";
+            Assert.Matches(unread, app.Screen);
+            app.Run("tap " + Regex.Match(app.Screen, unread).Groups[1].Value);
+            app.Tap("ОТМЕНА");
+            Thread.Sleep(4000);
+            app.Run("screen");
+            Assert.Matches(unread, app.Screen);
         }
 
         [Fact]

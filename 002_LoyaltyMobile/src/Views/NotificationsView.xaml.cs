@@ -237,7 +237,7 @@ namespace Loyalty.Mobile.Views
         }
 
         /// <summary>
-        /// Any direction other than Up toggles read status for that item and closes the swipe at
+        /// Any direction other than Left toggles read status for that item and closes the swipe at
         /// once.
         /// </summary>
         private void SwipeView_SwipeEnded(object sender, SwipeEndedEventArgs e)
@@ -247,7 +247,7 @@ namespace Loyalty.Mobile.Views
                 return;
             }
             
-            if (!e.SwipeDirection.Equals(SwipeDirection.Up))
+            if (!e.SwipeDirection.Equals(SwipeDirection.Left))
             {
                 SetReadStatusCommand?.Execute(swipeView.BindingContext);
                 swipeView.Close();
@@ -261,7 +261,7 @@ namespace Loyalty.Mobile.Views
                 _lastLeftSwipedNotificationSwipeView?.Close();
             }
 
-            // Starting a selection with an Up swipe first clears every existing mark.
+            // Starting a selection with a Left swipe first clears every existing mark.
             UnmarkAllNotificationsCommand?.Execute(null);
             _lastLeftSwipedNotificationSwipeView = swipeView;
         }
@@ -274,7 +274,7 @@ namespace Loyalty.Mobile.Views
                 return;
             }
 
-            // Marking by tap closes any swipe view left open by an Up swipe.
+            // Marking by tap closes any swipe view left open by a Left swipe.
             _lastLeftSwipedNotificationSwipeView?.Close();
             MarkNotificationCommand?.Execute(tappedEventArgs.Parameter);
         }
