@@ -203,7 +203,7 @@ namespace Loyalty.Mobile.Views
                     _skipedFrame++;
                     _lastSkipedFrameTime = DateTime.Now;
 
-                    _ = Task.Run(ContinueScanning);
+                    Device.BeginInvokeOnMainThread(ContinueScanning);
                 }
             }
 
@@ -222,7 +222,7 @@ namespace Loyalty.Mobile.Views
             if (code.StartsWith("Loyalty/"))
             {
                 var parts = code.Split('/');
-                if (Guid.TryParse(parts[1], out Guid customerId))
+                if (parts.Length > 2 && Guid.TryParse(parts[1], out Guid customerId))
                 {
                     var cardResult = (Application.Current as App).Container.Resolve<ICardService>().GetByCustomerId(customerId);
                     if (cardResult.IsSucceeded)
