@@ -85,7 +85,7 @@ namespace Loyalty.Mobile.Views
                     Binding = new Binding("IsValid"),
                     Value = "False"
                 };
-                igtrgr1.Setters.Add(new Setter { Property = Entry.TextColorProperty, Value = new DynamicResource("RequiredPropertyColor") });
+                igtrgr1.Setters.Add(new Setter { Property = Entry.TextColorProperty, Value = new DynamicResource("InvalidPropertyColor") });
                 ientr.Triggers.Add(igtrgr1);
 
                 var igtrgr2 = new DataTrigger(typeof(Entry))
@@ -93,7 +93,7 @@ namespace Loyalty.Mobile.Views
                     Binding = new Binding("IsValid"),
                     Value = "True"
                 };
-                igtrgr2.Setters.Add(new Setter { Property = Entry.TextColorProperty, Value = new DynamicResource("InvalidPropertyColor") });
+                igtrgr2.Setters.Add(new Setter { Property = Entry.TextColorProperty, Value = new DynamicResource("RequiredPropertyColor") });
                 ientr.Triggers.Add(igtrgr2);
 
                 // ReadOnly is read once, when the binding context is applied. Changing it later
