@@ -79,7 +79,7 @@ namespace Loyalty.Mobile.Views
 					Binding = new Binding("IsValid"),
 					Value = "False"
 				};
-				notValidTrigger.Setters.Add(new Setter { Property = Entry.TextColorProperty, Value = new DynamicResource("RequiredPropertyColor") });
+				notValidTrigger.Setters.Add(new Setter { Property = Entry.TextColorProperty, Value = new DynamicResource("InvalidPropertyColor") });
 				entry.Triggers.Add(notValidTrigger);
 
 				var validTrigger = new DataTrigger(typeof(Entry))
@@ -87,7 +87,7 @@ namespace Loyalty.Mobile.Views
 					Binding = new Binding("IsValid"),
 					Value = "True"
 				};
-				validTrigger.Setters.Add(new Setter { Property = Entry.TextColorProperty, Value = new DynamicResource("InvalidPropertyColor") });
+				validTrigger.Setters.Add(new Setter { Property = Entry.TextColorProperty, Value = new DynamicResource("RequiredPropertyColor") });
 				entry.Triggers.Add(validTrigger);
 
 				// This trigger is added after the IsValid triggers, so when both match, its text
