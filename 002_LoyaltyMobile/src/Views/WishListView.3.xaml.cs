@@ -56,7 +56,7 @@ namespace Loyalty.Mobile.Views
                     RemoveUncommitedItemCommand = new Command(async () => 
                         {
                             if (await UserDialogs.ConfirmInformationalMessageAsync(AppResources.IntentToRemoveTheChosenItemMessage).ConfigureAwait(false))
-                                vm.RemoveCommitedItemCommand.Execute(null);
+                                vm.RemoveUncommitedItemCommand.Execute(null);
                         });
                 }
             };
