@@ -53,16 +53,15 @@ namespace Loyalty.Mobile.DalriVel.Droid.DependencyServices
                         var installedVersionStr = Application.Context.PackageManager.GetPackageInfo(Application.Context.PackageName, 0).VersionName.Trim();
                         var publishedVersionStr = groupMatcher.Value.Trim(' ', '[', ']', '.');
 
-                        var parsedInstalledVersionSucceded = double.TryParse(installedVersionStr, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var installedVersionDouble);
-                        var parsedPublishedVersionSucceded = double.TryParse(publishedVersionStr, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var publishedVersionDouble);
+                        var parsedInstalledVersionSucceded = Version.TryParse(installedVersionStr.Contains(".") ? installedVersionStr : installedVersionStr + ".0", out var installedVersion);
+                        var parsedPublishedVersionSucceded = Version.TryParse(publishedVersionStr, out var publishedVersion);
                         if (!parsedInstalledVersionSucceded || !parsedPublishedVersionSucceded)
                         {
                             return true;
                         }
                         
-                        // Versions are compared as decimals, so 1.10 parses as 1.1 and counts as
-                        // lower than 1.9.
-                        return installedVersionDouble >= publishedVersionDouble;
+                        // Versions are compared part by part, so 1.10 counts as higher than 1.9.
+                        return installedVersion >= publishedVersion;
                     }
                 }
             }
@@ -86,6 +85,7 @@ namespace Loyalty.Mobile.DalriVel.Droid.DependencyServices
             catch (ActivityNotFoundException)
             {
                 var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("https://play.google.com/store/apps/details?id=" + _packageName));
+                intent.SetFlags(ActivityFlags.NewTask);
                 Application.Context.StartActivity(intent);
             }
 
