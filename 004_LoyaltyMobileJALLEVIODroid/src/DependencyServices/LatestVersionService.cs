@@ -45,16 +45,13 @@ namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
             if (!matchGroup.Success)
                 return true;
 
-            // Versions are compared as decimal numbers, so only a major.minor form parses;
-            // anything else counts as current.
-            if (!double.TryParse(Application.Context.PackageManager.GetPackageInfo(Application.Context.PackageName, 0).VersionName.Trim(),
-                                 NumberStyles.AllowDecimalPoint,
-                                 CultureInfo.InvariantCulture,
-                                 out double versionInstalled) ||
-                !double.TryParse(matchGroup.Value.Trim(new[] { ' ', '[', ']', '.' }),
-                                 NumberStyles.AllowDecimalPoint,
-                                 CultureInfo.InvariantCulture,
-                                 out double lastVersion))
+            // Versions are compared part by part, so 1.10 counts as higher than 1.9; a version
+            // that does not parse counts as current.
+            var installedVersionName = Application.Context.PackageManager.GetPackageInfo(Application.Context.PackageName, 0).VersionName.Trim();
+            if (!Version.TryParse(installedVersionName.Contains(".") ? installedVersionName : installedVersionName + ".0",
+                                 out Version versionInstalled) ||
+                !Version.TryParse(matchGroup.Value.Trim(new[] { ' ', '[', ']', '.' }),
+                                 out Version lastVersion))
                 return true;
 
             return versionInstalled >= lastVersion;
@@ -78,6 +75,7 @@ namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
             {
                 // Google Play app isn't installed in the device, open the site
                 var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse($"{_storeUrl}/store/apps/details?id={_packageName}"));
+                intent.SetFlags(ActivityFlags.NewTask);
                 Application.Context.StartActivity(intent);
             }
 
