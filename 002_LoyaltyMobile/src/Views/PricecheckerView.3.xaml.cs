@@ -52,10 +52,10 @@ namespace Loyalty.Mobile.Views
 
             PancakeView.TranslationY = DescriptionLabel.Bounds.Bottom;
             var descriptionLabelXValues = GetCoordRelToParent(DescriptionLabel, RootGrid);
-            // Work area is the scan area less the label's bottom edge; for example, a grid height
-            // of 800, a label Y of 100 and a label bottom of 150 give a work area of 550 and a
+            // Work area is the scan area less the label's height; for example, a grid height
+            // of 800, a label Y of 100 and a label height of 50 give a work area of 650 and a
             // scan area of 700.
-            WorkAreaHeight = RootGrid.Height - descriptionLabelXValues.Item2 - DescriptionLabel.Bounds.Bottom;
+            WorkAreaHeight = RootGrid.Height - (descriptionLabelXValues.Item2 + DescriptionLabel.Height);
             ScanAreaHeight = RootGrid.Height - descriptionLabelXValues.Item2;
 
             // Yielding one tick lets the layout pass using the new heights run before the overlay
