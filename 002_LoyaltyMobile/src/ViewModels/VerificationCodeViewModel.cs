@@ -343,9 +343,9 @@ namespace Loyalty.Mobile.ViewModels
 
         private async Task ResetViewModel()
         {
-            // Unsubscribing is harmless if the handler was never attached, but
-            // _isConnetionChangedSubscribed is not cleared here.
+            // Unsubscribing is harmless if the handler was never attached.
             _connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+            _isConnetionChangedSubscribed = false;
             Interlocked.Exchange(ref _concurrentBlocker, 0);
 
             _smsFreezCancellationTokenSource?.Cancel();
