@@ -6,20 +6,20 @@ namespace Loyalty.Mobile
     /// </summary>
     public static class Constants
     {
-        public const string сConfirmationCodeRequestedDate = "confirmation-code-requested-date";
+        public const string cConfirmationCodeRequestedDate = "confirmation-code-requested-date";
 
         /// <summary>
         /// Renaming this points the app at a different database file.
         /// </summary>
         public const string cDatabaseFileName = "loyalty_mobile.db";
 
-        public const string сAdministrativeAreaPropertyId = "AdministrativeArea";
+        public const string cAdministrativeAreaPropertyId = "AdministrativeArea";
 
-        public const string сEMAILSubscribedPropertyId = "IsEMAILSubscribed";
+        public const string cEMAILSubscribedPropertyId = "IsEMAILSubscribed";
 
-        public const string сSecondNamePropertyId = "SecondName";
+        public const string cSecondNamePropertyId = "SecondName";
 
-        public const string сLastNamePropertyId = "LastName";
+        public const string cLastNamePropertyId = "LastName";
 
         public const string cSMSSubscribedProeprtyId = "IsSMSSubscribed";
 
@@ -33,17 +33,17 @@ namespace Loyalty.Mobile
         /// <summary>
         /// Demo account phone code digit.
         /// </summary>
-        public const string сDemoPhoneDigit = @"0";
+        public const string cDemoPhoneDigit = @"0";
 
         /// <summary>
         /// SMS confirmation code for demo account.
         /// </summary>
-        public const string сConfirmationDemoCode = @"046729138";
+        public const string cConfirmationDemoCode = @"046729138";
 
         /// <summary>
         /// Token for Apple demo account.
         /// </summary>
-        public const string сAppleDemoLoyaltyToken = "<APPLE_DEMO_LOYALTY_TOKEN>";
+        public const string cAppleDemoLoyaltyToken = "<APPLE_DEMO_LOYALTY_TOKEN>";
 
         /// <summary>
         /// Disabled favorite category chapter image name.
@@ -240,7 +240,7 @@ namespace Loyalty.Mobile
         public const string cChannelName = "NewMessages";
 
         //push keys
-        public const string сMessageId = @"message_id";
+        public const string cMessageId = @"message_id";
         /// <summary>
         /// Changing a push key works only if the payload the server sends changes with it.
         /// </summary>
@@ -274,19 +274,19 @@ namespace Loyalty.Mobile
         /// <summary>
         /// Version header name.
         /// </summary>
-        public const string сVersionHeaderName = "Version";
+        public const string cVersionHeaderName = "Version";
 
         /// <summary>
         /// OS device type header name.
         /// </summary>
-        public const string сOSDeviceType = "OS-Device-Type";
+        public const string cOSDeviceType = "OS-Device-Type";
 
         /// <summary>
         /// Request token header name.
         /// </summary>
-        public const string сRequestToken = "Request-Token";
+        public const string cRequestToken = "Request-Token";
 
-        public const string сApiVersionHeaderName = "api-version";
+        public const string cApiVersionHeaderName = "api-version";
 
         /// <summary>
         /// Media type for JSON request bodies.
@@ -475,7 +475,7 @@ namespace Loyalty.Mobile
 
         public const string cTermControllerName = "term";
 
-        public const string сCheckVersionControllerName = "check";
+        public const string cCheckVersionControllerName = "check";
 
         // Request user favorite categories constants.
 
@@ -498,7 +498,7 @@ namespace Loyalty.Mobile
         /// </summary>
         public const string cMessagingControllerName = "messaging";
 
-        public const string сCountersControllerName = "counters";
+        public const string cCountersControllerName = "counters";
 
         public const string cTokenParameterName = "loyaltyToken";
 

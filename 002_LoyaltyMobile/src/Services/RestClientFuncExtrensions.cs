@@ -88,11 +88,11 @@ namespace Loyalty.Mobile.Services
                     headers.Authorization = new AuthenticationHeaderValue(Constants.cBearerAutorizationName, token);
                 headers.Add(Constants.cApplicationIdHeaderName, companyId);
                 if (!string.IsNullOrEmpty(applicationVersion))
-                    headers.Add(Constants.сVersionHeaderName, applicationVersion);
+                    headers.Add(Constants.cVersionHeaderName, applicationVersion);
                 if (!string.IsNullOrEmpty(apiVersion))
-                    headers.Add(Constants.сApiVersionHeaderName, apiVersion);
+                    headers.Add(Constants.cApiVersionHeaderName, apiVersion);
                 if (!string.IsNullOrEmpty(Constants.hCaptchaToken))
-                    headers.Add(Constants.сRequestToken, Constants.hCaptchaToken);
+                    headers.Add(Constants.cRequestToken, Constants.hCaptchaToken);
 
                 HttpResponseMessage response;
                 try

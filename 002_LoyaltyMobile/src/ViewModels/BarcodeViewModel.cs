@@ -167,10 +167,10 @@ namespace Loyalty.Mobile.ViewModels
             DisplayData(format, code, _settingsUpdateService.Settings?.ErrorCorrectionLevel);
         }
 
-        protected virtual void DisplayData(CodeFormat сodeFormat, string code, string errorCorrectionLevel)
+        protected virtual void DisplayData(CodeFormat codeFormat, string code, string errorCorrectionLevel)
         {
             // The first service registered for the format is used.
-            var currentBarcodeService = _barcodeServices.FirstOrDefault(x => x.CodeFormat.Equals(сodeFormat));
+            var currentBarcodeService = _barcodeServices.FirstOrDefault(x => x.CodeFormat.Equals(codeFormat));
 
             if (!currentBarcodeService.IsResultSquare)
             {

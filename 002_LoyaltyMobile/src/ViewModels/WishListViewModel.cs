@@ -138,7 +138,7 @@ namespace Loyalty.Mobile.ViewModels
             WishAndGottenItems.Insert(GetCommitedItemIndex(), newItem);
             // The caller gets the row before the save finishes, so its Id is still unset at that
             // point.
-            eventData.СommitedItemSource?.TrySetResult(newItem);
+            eventData.CommitedItemSource?.TrySetResult(newItem);
 
             WishListGoodModel wishModel = _mapper.Map<WishListGoodModel>(newItem);
             Func<Task<long>> saveWish = () => Task.Run<long>(() => _wishListRepository.SaveWish(wishModel));

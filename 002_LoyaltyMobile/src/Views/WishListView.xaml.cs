@@ -112,13 +112,13 @@ namespace Loyalty.Mobile.Views
             {
                 UncommitedItem = entry.BindingContext,
                 Title = entry.Text,
-                СommitedItemSource = new TaskCompletionSource<object>()
+                CommitedItemSource = new TaskCompletionSource<object>()
             };
             CommitItemCommand?.Execute(eventArgs);
 
             // The view model must complete this source, or the handler never resumes and no scroll
             // happens; a null CommitItemCommand leaves it pending forever.
-            var item = await eventArgs.СommitedItemSource.Task;
+            var item = await eventArgs.CommitedItemSource.Task;
             CollectionView.ScrollTo(item);
         }
         private void SwipeView_SwipeEnded(object sender, SwipeEndedEventArgs e)

@@ -14,7 +14,7 @@ namespace Loyalty.Mobile.Infrastructure.Mapper
     {
         public UserPropertiesProfile(
             ICustomerProvider customerProvider,
-            IEnumerable<IPropertyCustructor> propertyСonstructors)
+            IEnumerable<IPropertyCustructor> propertyConstructors)
         {
             CreateMap<PropertyValueDTO, PropertyValueViewModel>();
             CreateMap<PropertyValueViewModel, PropertyValueDTO>();
@@ -25,7 +25,7 @@ namespace Loyalty.Mobile.Infrastructure.Mapper
                 {
                     // The first registered builder whose Type matches the field type wins, so
                     // duplicate registrations for one type are ignored after the first.
-                    var constructor = propertyСonstructors.FirstOrDefault(x => x.Type.Equals(dto.Type));
+                    var constructor = propertyConstructors.FirstOrDefault(x => x.Type.Equals(dto.Type));
 
                     // An unknown field type stops the whole mapping instead of silently producing
                     // a plain field.
@@ -65,7 +65,7 @@ namespace Loyalty.Mobile.Infrastructure.Mapper
             CreateMap<PropertyViewModel, UploadingPropertyDTO>()
                 .ConstructUsing((viewModel, context) =>
                 {
-                    var constructor = propertyСonstructors.FirstOrDefault(x => x.Type.Equals(viewModel.Type));
+                    var constructor = propertyConstructors.FirstOrDefault(x => x.Type.Equals(viewModel.Type));
 
                     if (constructor == null)
                         throw new NotImplementedException("Конструктор типа не реализован");

@@ -19,13 +19,13 @@ namespace Loyalty.Mobile.ViewModels.Abstract
         public string CommandText { get; set; }
         public virtual ICommand Command { get; set; }
 
-        private bool _сanExecute;
+        private bool _canExecute;
         public bool CanExecute
         {
-            get => _сanExecute;
+            get => _canExecute;
             set
             {
-                SetProperty(ref _сanExecute, value);
+                SetProperty(ref _canExecute, value);
                 (Command as Command)?.ChangeCanExecute();
             }
         }

@@ -9,7 +9,7 @@ namespace Loyalty.Mobile.ViewModels.Args
     public class WishItemCommitedEventArgs : EventArgs
     {
         public object UncommitedItem { get; set; }
-        public TaskCompletionSource<object> СommitedItemSource { get; set; }
+        public TaskCompletionSource<object> CommitedItemSource { get; set; }
         public string Title { get; set; }
     }
 }
