@@ -21,7 +21,7 @@ namespace Loyalty.Mobile
 
         public const string cLastNamePropertyId = "LastName";
 
-        public const string cSMSSubscribedProeprtyId = "IsSMSSubscribed";
+        public const string cSMSSubscribedPropertyId = "IsSMSSubscribed";
 
         public const string cLocalityPropertyId = "Locality";
 
@@ -361,7 +361,7 @@ namespace Loyalty.Mobile
 
         // Request promotion news constants.
 
-        public const string cLoayltyUrlControllerName = "loyaltyurl";
+        public const string cLoyaltyUrlControllerName = "loyaltyurl";
 
         // Request card activity constants.
 

@@ -13,8 +13,8 @@ namespace Loyalty.Mobile.JALLEVIO.Droid
     [Application]
     public class MainApplication : Application
     {
-        public MainApplication(System.IntPtr handle, JniHandleOwnership transer)
-            : base(handle, transer)
+        public MainApplication(System.IntPtr handle, JniHandleOwnership transfer)
+            : base(handle, transfer)
         {}
 
         public override void OnCreate()

@@ -213,12 +213,12 @@ namespace Loyalty.Mobile.Services
             return firstVirtual;
         }
 
-        public void ReplaceMainCard(long? oldMainCardId, long newMianCardId, string newMainCardNumber)
+        public void ReplaceMainCard(long? oldMainCardId, long newMainCardId, string newMainCardNumber)
         {
             if (oldMainCardId.HasValue)
                 _cardRepository.UpdateCard(oldMainCardId.Value, card => card.IsMainCard = false);
 
-            _cardRepository.UpdateCard(newMianCardId, card => card.IsMainCard = true);
+            _cardRepository.UpdateCard(newMainCardId, card => card.IsMainCard = true);
 
             // The settings key keeps the main card number alongside the repository flag.
             _settings.AddOrUpdateValue("MainCardNumber", newMainCardNumber);

@@ -21,23 +21,23 @@ namespace Loyalty.Mobile.Services
 
         #region -- Private helpers --
 
-        private List<(IMigration migration, int value)> _mgrs;
+        private List<(IMigration migration, int value)> _cachedMigrations;
         /// <summary>
         /// Built lazily on first use and cached for the service's lifetime.
         /// </summary>
-        private List<(IMigration migration, int value)> _migrations => _mgrs ?? (_mgrs = GetMigrations());
+        private List<(IMigration migration, int value)> _migrations => _cachedMigrations ?? (_cachedMigrations = GetMigrations());
 
-        private int? _cm;
+        private int? _cachedCurrentMigration;
         private int _currentMigration
         {
             get
             {
-                if (_cm != null)
-                    return _cm.Value;
+                if (_cachedCurrentMigration != null)
+                    return _cachedCurrentMigration.Value;
 
                 // Read once from the repository; later writes by Migrate are not reflected in this
                 // cached value.
-                return (_cm = _migrationRepository.GetCurrentMigrationVersion()).Value;
+                return (_cachedCurrentMigration = _migrationRepository.GetCurrentMigrationVersion()).Value;
             }
         }
         #endregion
@@ -92,7 +92,7 @@ namespace Loyalty.Mobile.Services
 
             _migrationRepository.SetMigrationVersion(maxMigrationVersion);
 
-            _cm = maxMigrationVersion;
+            _cachedCurrentMigration = maxMigrationVersion;
         }
 
         #endregion

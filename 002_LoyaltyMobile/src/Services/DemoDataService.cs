@@ -109,7 +109,7 @@ namespace Loyalty.Mobile.Services
             return responseText;
         }
 
-        public async Task<string> GetActualLoayltyUrl(string serverMpToken, string applicationVersion, string companyId, CancellationToken token)
+        public async Task<string> GetActualLoyaltyUrl(string serverMpToken, string applicationVersion, string companyId, CancellationToken token)
         {
             await Task.Delay(_rnd.Next(1000, 3000));
 
@@ -745,7 +745,7 @@ namespace Loyalty.Mobile.Services
             return Task.Delay(_rnd.Next(1000, 3000));
         }
 
-        public async Task<SuccessRegistrationDTO> UploadRegistrationProperties(string serverMpToken, string loayltyRegistrationToken, string promotionCode, string applicationVersion, IEnumerable<UploadingPropertyDTO> properties, string companyId, CancellationToken token)
+        public async Task<SuccessRegistrationDTO> UploadRegistrationProperties(string serverMpToken, string loyaltyRegistrationToken, string promotionCode, string applicationVersion, IEnumerable<UploadingPropertyDTO> properties, string companyId, CancellationToken token)
         {
             await Task.Delay(_rnd.Next(1000, 3000));
             // Registration always succeeds and returns a fixed token. The uploaded properties are

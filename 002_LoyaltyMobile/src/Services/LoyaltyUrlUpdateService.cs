@@ -84,7 +84,7 @@ namespace Loyalty.Mobile.Services
                 }
 
                 var token = await _mironorCredentialsProvider.GetTokenAsync();
-                var actualUrl = await _remoteDataService.GetActualLoayltyUrl(token, _buildInfoService.GetVersion(), _customerProvider.ApplicationId, System.Threading.CancellationToken.None);
+                var actualUrl = await _remoteDataService.GetActualLoyaltyUrl(token, _buildInfoService.GetVersion(), _customerProvider.ApplicationId, System.Threading.CancellationToken.None);
 
                 // An empty answer, or the same address, counts as unchanged.
                 if (string.IsNullOrEmpty(actualUrl) || actualUrl.Equals(url))

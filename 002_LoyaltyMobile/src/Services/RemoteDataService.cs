@@ -216,7 +216,7 @@ namespace Loyalty.Mobile.Services
         /// Despite its name, this call goes to the proxy with the server token, not a loyalty
         /// token. The applicationVersion argument is accepted but never passed on.
         /// </summary>
-        public Task<string> GetActualLoayltyUrl(string serverMpToken, string applicationVersion, string companyId, CancellationToken token)
+        public Task<string> GetActualLoyaltyUrl(string serverMpToken, string applicationVersion, string companyId, CancellationToken token)
         {
             return RestClientFuncExtrensions.WithAuthorization<string>(
                 (client, uri) => client.GetAsync(uri, token),
@@ -742,7 +742,7 @@ namespace Loyalty.Mobile.Services
         /// not a loyalty token.
         /// </summary>
         public Task<SuccessRegistrationDTO> UploadRegistrationProperties(string serverMpToken,
-            string loayltyRegistrationToken,
+            string loyaltyRegistrationToken,
             string promotionCode,
             string applicationVersion,
             IEnumerable<UploadingPropertyDTO> properties,
@@ -751,7 +751,7 @@ namespace Loyalty.Mobile.Services
         {
             var parameters = new List<Tuple<string, object>>()
             {
-                    new Tuple<string, object>("loyaltyToken", loayltyRegistrationToken),
+                    new Tuple<string, object>("loyaltyToken", loyaltyRegistrationToken),
                     new Tuple<string, object>("coupon", promotionCode)
             };
 

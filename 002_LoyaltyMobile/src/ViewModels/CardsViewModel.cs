@@ -188,12 +188,12 @@ namespace Loyalty.Mobile.ViewModels
         /// Returns why a remote refresh cannot run, or null when it can. Connectivity is checked
         /// first, then the configured server URL.
         /// </summary>
-        protected virtual string GetReachable()
+        protected virtual string GetUnreachableReason()
         {
             if (!_connectivity.IsConnected) //не подключился к интернет
                 return AppResources.InternetConnectionIsLost;
-            var ip = _settings.GetValueOrDefault(@"LoyaltyUrl", string.Empty);
-            if (string.IsNullOrEmpty(ip)) //не настроил ip
+            var loyaltyUrl = _settings.GetValueOrDefault(@"LoyaltyUrl", string.Empty);
+            if (string.IsNullOrEmpty(loyaltyUrl)) //не настроил ip
                 return AppResources.LoyaltyServerIsNotSet;
             return null;
         }
@@ -232,9 +232,9 @@ namespace Loyalty.Mobile.ViewModels
 
         public async Task UpdateAsync()
         {
-            var groups = GetReachable();
+            var unreachableReason = GetUnreachableReason();
             // Any non-null reason skips the remote refresh without showing a message.
-            if (!string.IsNullOrEmpty(groups))
+            if (!string.IsNullOrEmpty(unreachableReason))
             {
                 await Task.Delay(10);
                 return;

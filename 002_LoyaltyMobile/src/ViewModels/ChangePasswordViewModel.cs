@@ -45,15 +45,15 @@ namespace Loyalty.Mobile.ViewModels
 
         #region Passwords
 
-        private string _mewPassword;
+        private string _newPassword;
         private string _confirmedPassword;
 
         public string NewPassword
         {
-            get => _mewPassword;
+            get => _newPassword;
             set
             {
-                SetProperty(ref _mewPassword, value);
+                SetProperty(ref _newPassword, value);
                 UpdateCanExecute();
             }
         }

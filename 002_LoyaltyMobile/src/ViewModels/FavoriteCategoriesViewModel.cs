@@ -61,7 +61,7 @@ namespace Loyalty.Mobile.ViewModels
 
         private string _comment;
         private WebViewSource _source;
-        private bool _isFlyouCommitButtonVisible;
+        private bool _isFlyoutCommitButtonVisible;
         private bool _isFlyoutVisible;
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Loyalty.Mobile.ViewModels
         private TaskCompletionSource<bool> _autoHidingTaskCompletionSource = new TaskCompletionSource<bool>();
         /// <summary>
         /// Completed by DraggableOnHidedCommand when the view finishes its hide animation;
-        /// HydeDraggableAsync awaits it so a new flyout is never shown while the old one is still
+        /// HideDraggableAsync awaits it so a new flyout is never shown while the old one is still
         /// sliding out.
         /// </summary>
         private TaskCompletionSource<bool> _draggableHidingCompletedTaskCompletionSource = new TaskCompletionSource<bool>();
@@ -117,8 +117,8 @@ namespace Loyalty.Mobile.ViewModels
 
         public bool IsFlyoutCommitButtonVisible
         {
-            get => _isFlyouCommitButtonVisible;
-            private set => SetProperty(ref _isFlyouCommitButtonVisible, value);
+            get => _isFlyoutCommitButtonVisible;
+            private set => SetProperty(ref _isFlyoutCommitButtonVisible, value);
         }
 
         public bool IsFlyoutVisible
@@ -287,7 +287,7 @@ namespace Loyalty.Mobile.ViewModels
                             // Short pause after the splash hides before the first hint slides in.
                             await Task.Delay(TimeSpan.FromSeconds(1));
 
-                            await ShowTempFlayoutAsync(commentText).ConfigureAwait(false);
+                            await ShowTempFlyoutAsync(commentText).ConfigureAwait(false);
                         }
                         else
                         {
@@ -357,7 +357,7 @@ namespace Loyalty.Mobile.ViewModels
             {
                 int days = (_nextChangeDate.Value.Date - _serverDateTime.Date).Days;
 
-                await ShowTempFlayoutAsync(
+                await ShowTempFlyoutAsync(
                     $"{AppResources.ChangingYourFavoriteCategoryIsAvailableThrough} "
                         + $"{days} {_conjugator.GetInDayConjugation(days)}")
                 .ConfigureAwait(false);
@@ -369,7 +369,7 @@ namespace Loyalty.Mobile.ViewModels
             // At the limit, only deselecting an already chosen category is allowed.
             if ((choosenCategoriesCount >= _maxCategoriesCount) && !selectedFavoriteCategorie.IsChoosen)
             {
-                await ShowTempFlayoutAsync(
+                await ShowTempFlyoutAsync(
                     AppResources.ChoosenCategoryCountExceeded + " " + _favoriteCategoriesOfUnits.ToLowerInvariant() + ".")
                 .ConfigureAwait(false);
 
@@ -428,7 +428,7 @@ namespace Loyalty.Mobile.ViewModels
             }
             else
             {
-                await HydeDraggableAsync();
+                await HideDraggableAsync();
             }
 
             ShowFlyout(commentStringBuilder.ToString(), true);
@@ -553,7 +553,7 @@ namespace Loyalty.Mobile.ViewModels
                             : $"{AppResources.ChangingYourFavoriteCategoryIsAvailableThrough} " +
                                 $"{days} {_conjugator.GetInDayConjugation(days)}";
 
-                        await ShowTempFlayoutAsync(message).ConfigureAwait(false);
+                        await ShowTempFlyoutAsync(message).ConfigureAwait(false);
                     },
                     ex =>
                     {
@@ -600,7 +600,7 @@ namespace Loyalty.Mobile.ViewModels
 
             await Task.WhenAny(Task.Delay(TimeSpan.FromSeconds(5)), registredTaskCompletionSource.Task);
 
-            await HydeDraggableAsync().ConfigureAwait(false);
+            await HideDraggableAsync().ConfigureAwait(false);
 
             // True only when the hint was ended early by completing the auto-hide source, not by
             // the five-second timeout.
@@ -616,7 +616,7 @@ namespace Loyalty.Mobile.ViewModels
             IsFlyoutVisible = true;
         }
 
-        private async Task ShowTempFlayoutAsync(string comment)
+        private async Task ShowTempFlyoutAsync(string comment)
         {
             // Records whether this call interrupts another temporary hint; only the outermost call
             // clears the flag and restores.
@@ -628,7 +628,7 @@ namespace Loyalty.Mobile.ViewModels
                 // nested hints never save another hint as the state to return to.
                 _shouldRefly = _isFlyoutVisible;
                 _reflyComment = _comment;
-                _reflyCommitButtonVisible = _isFlyouCommitButtonVisible;
+                _reflyCommitButtonVisible = _isFlyoutCommitButtonVisible;
             }
             else
             {
@@ -640,7 +640,7 @@ namespace Loyalty.Mobile.ViewModels
 
             if (_isFlyoutVisible)
             {
-                await HydeDraggableAsync();
+                await HideDraggableAsync();
             }
 
             bool isComplete = await ShowFlyoutWithAutoHideAsync(comment);
@@ -690,7 +690,7 @@ namespace Loyalty.Mobile.ViewModels
             return _autoHidingTaskCompletionSource;
         }
 
-        private async Task HydeDraggableAsync()
+        private async Task HideDraggableAsync()
         {
             // A hidden flyout raises no hide animation, so waiting here would never finish.
             if (!_isFlyoutVisible)

@@ -346,9 +346,9 @@ namespace Loyalty.Mobile.ViewModels
                     if (ex is OperationCanceledByUserException)
                         return;
 
-                    if (ex is LoyaltyException tse2)
+                    if (ex is LoyaltyException loyaltyException)
                     {
-                        _viewNavigation.DisplayAlert(Resources.AppResources.Warning, tse2.Message, Resources.AppResources.Ok);
+                        _viewNavigation.DisplayAlert(Resources.AppResources.Warning, loyaltyException.Message, Resources.AppResources.Ok);
                     }
                     else
                     {

@@ -217,8 +217,8 @@ namespace Loyalty.Mobile.ViewModels
             await Task.Delay(1);
             // When the countdown ends, the code is renewed, as on the card tab.
             this.OneTimeCodeViewModel.CountDownIsExpired += async (sender, e) =>
-                await ((OneTimeCodeViewModel)sender).DisplasyBarcodeImageAsync(mainCardNumber).ConfigureAwait(false);
-            await this.OneTimeCodeViewModel.DisplasyBarcodeImageAsync(mainCardNumber).ConfigureAwait(false);
+                await ((OneTimeCodeViewModel)sender).DisplayBarcodeImageAsync(mainCardNumber).ConfigureAwait(false);
+            await this.OneTimeCodeViewModel.DisplayBarcodeImageAsync(mainCardNumber).ConfigureAwait(false);
         }
 
         /// <summary>

@@ -110,7 +110,7 @@ namespace Loyalty.Mobile.ViewModels
         #region Commands
         public ICommand RestoreRemovedCommand { get; }
         public ICommand CommitRemovingCommand { get; }
-        public ICommand DeleteSwipedNotificaitonCommand { get; }
+        public ICommand DeleteSwipedNotificationCommand { get; }
         public ICommand ShowNotificationContentCommand { get; }
         public ICommand MarkNotificationCommand { get; }
         public ICommand SetReadStatusCommand { get; }
@@ -146,7 +146,7 @@ namespace Loyalty.Mobile.ViewModels
             // Cancelling this token ends the running undo delay, which triggers the restore path
             // in WaitForRestoreAsync.
             RestoreRemovedCommand = new Command(() => _restoreNotificationsTokenSource.Cancel());
-            DeleteSwipedNotificaitonCommand = new Command(async x => await DeleteSwipedNotificaitonCommandHandlerAsync(x).ConfigureAwait(false));
+            DeleteSwipedNotificationCommand = new Command(async x => await DeleteSwipedNotificationCommandHandlerAsync(x).ConfigureAwait(false));
             ShowNotificationContentCommand = new Command(async x => await ShowNotificationContentCommandAsync(x).ConfigureAwait(false));
             SetReadStatusCommand = new Command(async x => await SetReadStatusCommandHandlerAsync(x).ConfigureAwait(false));
             PullToRefreshCommand = new Command(async x => await PullToRefreshCommandHandlerAsync(x).ConfigureAwait(false));
@@ -172,7 +172,7 @@ namespace Loyalty.Mobile.ViewModels
             Interlocked.Exchange(ref _concurrentBlocker, 0);
         }
 
-        protected virtual Task DeleteSwipedNotificaitonCommandHandlerAsync(object parameter)
+        protected virtual Task DeleteSwipedNotificationCommandHandlerAsync(object parameter)
         {
             NotificationViewModel notification = parameter as NotificationViewModel;
 
@@ -459,9 +459,9 @@ namespace Loyalty.Mobile.ViewModels
             IsRefreshing = false;
         }
 
-        private void UnmarkAllCommandHandler(object parameter) => UnmarkAllNotificaations();
+        private void UnmarkAllCommandHandler(object parameter) => UnmarkAllNotifications();
 
-        private void UnmarkAllNotificaations()
+        private void UnmarkAllNotifications()
         {
             IsMarkStatePanelVisible = false;
 

@@ -510,12 +510,12 @@ namespace Loyalty.Mobile.ViewModels
             Unsubscribe();
         }
 
-        public void IsNotCards()
+        public void ShowNoActiveCardSplash()
         {
             SetSplash(AppResources.Warning, AppResources.NoActiveCardFound);
         }
 
-        public Task DisplasyBarcodeImageAsync(string barcodeValue)
+        public Task DisplayBarcodeImageAsync(string barcodeValue)
         {
             return CommandHandlerAsync(barcodeValue);
         }

@@ -18,8 +18,8 @@ namespace Loyalty.Mobile.Views
             // Clear triggers first so no fade or visibility action touches a disposed overlay.
             ModernEmptySplashView.Triggers.Clear();
             ModernEmptySplashView.Dispose();
-            ModerActivityIndicatorView.Triggers.Clear();
-            ModerActivityIndicatorView.Dispose();
+            ModernActivityIndicatorView.Triggers.Clear();
+            ModernActivityIndicatorView.Dispose();
             base.Dispose();
         }
     }

@@ -158,10 +158,10 @@ namespace Loyalty.Mobile.Views
                 {
                     // Move the activity indicator to the end of RootGrid's children so it draws
                     // above the dimmed background. If it is already last, nothing is moved.
-                    if (thisView.RootGrid.Children.LastOrDefault() == thisView.ModerActivityIndicatorView)
+                    if (thisView.RootGrid.Children.LastOrDefault() == thisView.ModernActivityIndicatorView)
                         return;
 
-                    thisView._activityIndicator = thisView.ModerActivityIndicatorView;
+                    thisView._activityIndicator = thisView.ModernActivityIndicatorView;
                     thisView.RootGrid.Children.Remove(thisView._activityIndicator);
                     thisView.RootGrid.Children.Add(thisView._activityIndicator);
                 });

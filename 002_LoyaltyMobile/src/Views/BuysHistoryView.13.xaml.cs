@@ -53,7 +53,7 @@ namespace Loyalty.Mobile.Views
             var listView = new ListView(ListViewCachingStrategy.RecycleElement);
             var heightBehavior = new ListViewContentHeightBehavior();
             var emptySplashView = new ModernEmptySplashView();
-            var activityIndicatorView = new ModerActivityIndicatorView();
+            var activityIndicatorView = new ModernActivityIndicatorView();
 
             // The grid gets its own name scope so these names resolve per template instance and
             // don't collide with names registered on the page.
@@ -67,10 +67,10 @@ namespace Loyalty.Mobile.Views
                 emptySplashView.StyleId = "ModernEmptySplashView";
             }
 
-            ((INameScope)nameScope).RegisterName("ModerActivityIndicatorView", activityIndicatorView);
+            ((INameScope)nameScope).RegisterName("ModernActivityIndicatorView", activityIndicatorView);
             if (activityIndicatorView.StyleId == null)
             {
-                activityIndicatorView.StyleId = "ModerActivityIndicatorView";
+                activityIndicatorView.StyleId = "ModernActivityIndicatorView";
             }
 
             // The whole range view shows only while the filter type is Range.
@@ -106,13 +106,13 @@ namespace Loyalty.Mobile.Views
 
             // Walks up to the nearest BuysHistoryViewModel binding context, so the indicator binds
             // to the page view model even inside the template.
-            activityIndicatorView.SetBinding(ModerActivityIndicatorView.CustomerProviderProperty,
+            activityIndicatorView.SetBinding(ModernActivityIndicatorView.CustomerProviderProperty,
                 new Binding("CustomerProvider", BindingMode.OneTime, source: CreateViewModelSource()));
-            activityIndicatorView.SetBinding(ModerActivityIndicatorView.IsIndicatorTitleVisibleProperty,
+            activityIndicatorView.SetBinding(ModernActivityIndicatorView.IsIndicatorTitleVisibleProperty,
                 new Binding("IsLoadingIndicatorTitleVisible", source: CreateViewModelSource()));
-            activityIndicatorView.SetBinding(ModerActivityIndicatorView.IsBackgroundVisibleProperty,
+            activityIndicatorView.SetBinding(ModernActivityIndicatorView.IsBackgroundVisibleProperty,
                 new Binding("IsLoadingBackgroundVisible", BindingMode.OneWay, source: CreateViewModelSource()));
-            activityIndicatorView.Triggers.Add(CreateFadeTrigger(typeof(ModerActivityIndicatorView), "RangeTransactionsLoading"));
+            activityIndicatorView.Triggers.Add(CreateFadeTrigger(typeof(ModernActivityIndicatorView), "RangeTransactionsLoading"));
             grid.Children.Add(activityIndicatorView);
 
             return grid;

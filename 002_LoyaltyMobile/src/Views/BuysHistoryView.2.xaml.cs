@@ -222,10 +222,10 @@ namespace Loyalty.Mobile.Views
             contentStackLayout.Children.Add(MainContentGrid);
             RootGrid.Children.Add(contentStackLayout);
 
-            ModernActivityIndicatorView = new ModerActivityIndicatorView();
-            ModernActivityIndicatorView.SetBinding(ModerActivityIndicatorView.CustomerProviderProperty, new Binding("CustomerProvider", BindingMode.OneTime));
+            ModernActivityIndicatorView = new ModernActivityIndicatorView();
+            ModernActivityIndicatorView.SetBinding(ModernActivityIndicatorView.CustomerProviderProperty, new Binding("CustomerProvider", BindingMode.OneTime));
 
-            var loadingTrigger = new DataTrigger(typeof(ModerActivityIndicatorView))
+            var loadingTrigger = new DataTrigger(typeof(ModernActivityIndicatorView))
             {
                 Binding = new Binding("IsChequeDetalizationLoading", BindingMode.OneWay),
                 Value = "True"

@@ -28,7 +28,7 @@ namespace Loyalty.Mobile.Views {
             MonthScrollView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.ScrollView>(this, "MonthScrollView");
             MonthStackLayout = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.StackLayout>(this, "MonthStackLayout");
             ContentScrollableCollectionView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.CollectionView>(this, "ContentScrollableCollectionView");
-            ModernActivityIndicatorView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Loyalty.Mobile.Views.ModerActivityIndicatorView>(this, "ModernActivityIndicatorView");
+            ModernActivityIndicatorView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Loyalty.Mobile.Views.ModernActivityIndicatorView>(this, "ModernActivityIndicatorView");
         }
 
         private async void LoadDeferredViews() {

@@ -16,7 +16,7 @@ namespace Loyalty.Mobile.Views
         private ScrollView MonthScrollView;
         private StackLayout MonthStackLayout;
         private CollectionView ContentScrollableCollectionView;
-        private ModerActivityIndicatorView ModernActivityIndicatorView;
+        private ModernActivityIndicatorView ModernActivityIndicatorView;
 
         private sealed class MonthFilterItemTemplateLoader
         {

@@ -40,7 +40,7 @@ namespace Loyalty.Mobile.Views
 
         async Task RotateImage(int delay, CancellationToken token)
         {
-            double angel = 0;
+            double angle = 0;
             int factor = 1;
 
             while (!token.IsCancellationRequested)
@@ -50,12 +50,12 @@ namespace Loyalty.Mobile.Views
                 // Dispose.
                 await Task.Delay(TimeSpan.FromSeconds(delay));
 
-                await RotatedImage.RotateTo(angel);
+                await RotatedImage.RotateTo(angle);
 
                 factor *= -1;
                 // Angles alternate 0, -90, 0, -90: factor flips to -1 giving 0 - 90 = -90, then to
                 // 1 giving -90 + 90 = 0.
-                angel += 90 * factor;
+                angle += 90 * factor;
             }
         }
 

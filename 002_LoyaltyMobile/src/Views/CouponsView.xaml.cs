@@ -16,8 +16,8 @@ namespace Loyalty.Mobile.Views
         public override void Dispose()
         {
             JsCommandWebView.Dispose();
-            ModerActivityIndicatorView.Triggers.Clear();
-            ModerActivityIndicatorView.Dispose();
+            ModernActivityIndicatorView.Triggers.Clear();
+            ModernActivityIndicatorView.Dispose();
             ModernEmptySplashView.Triggers.Clear();
             ModernEmptySplashView.Dispose();
             

@@ -44,8 +44,8 @@ namespace Loyalty.Mobile.Views
         {
             JsWebView.Dispose();
             
-            ModerActivityIndicatorView.Triggers.Clear();
-            ModerActivityIndicatorView.Dispose();
+            ModernActivityIndicatorView.Triggers.Clear();
+            ModernActivityIndicatorView.Dispose();
 
             ModernEmptySplashView.Triggers.Clear();
             ModernEmptySplashView.Dispose();

@@ -55,11 +55,11 @@ namespace Loyalty.Mobile.Views
             pickerLayout.Children.Add(caption);
             pickerLayout.Children.Add(storePicker);
 
-            var indicator = new ModerActivityIndicatorView();
-            indicator.SetValue(ModerActivityIndicatorView.IndicatorVerticalOptionsProperty, LayoutOptions.CenterAndExpand);
-            indicator.SetBinding(ModerActivityIndicatorView.CustomerProviderProperty, new Binding("CustomerProvider", BindingMode.OneTime));
+            var indicator = new ModernActivityIndicatorView();
+            indicator.SetValue(ModernActivityIndicatorView.IndicatorVerticalOptionsProperty, LayoutOptions.CenterAndExpand);
+            indicator.SetBinding(ModernActivityIndicatorView.CustomerProviderProperty, new Binding("CustomerProvider", BindingMode.OneTime));
 
-            var loadingTrigger = new DataTrigger(typeof(ModerActivityIndicatorView))
+            var loadingTrigger = new DataTrigger(typeof(ModernActivityIndicatorView))
             {
                 Binding = new Binding("StorePickerViewModel.IsLoading", BindingMode.OneWay),
                 Value = "True"

@@ -23,14 +23,14 @@ namespace Loyalty.Mobile.Views
         {
             return new DataTemplate(() =>
             {
-                var indicator = new ModerActivityIndicatorView();
+                var indicator = new ModernActivityIndicatorView();
                 // OneTime means the indicator reads CustomerProvider once, when the binding
                 // context is set, and later changes to it are not picked up.
-                indicator.SetBinding(ModerActivityIndicatorView.CustomerProviderProperty, new Binding("CustomerProvider", BindingMode.OneTime));
+                indicator.SetBinding(ModernActivityIndicatorView.CustomerProviderProperty, new Binding("CustomerProvider", BindingMode.OneTime));
 
                 // Value is the string "True" because the trigger compares it against the bound
                 // IsLoading value; the trigger enters while loading and exits once loading ends.
-                var loadingTrigger = new DataTrigger(typeof(ModerActivityIndicatorView))
+                var loadingTrigger = new DataTrigger(typeof(ModernActivityIndicatorView))
                 {
                     Binding = new Binding("IsLoading", BindingMode.OneWay),
                     Value = "True"

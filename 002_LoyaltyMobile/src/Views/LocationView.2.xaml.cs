@@ -314,11 +314,11 @@ namespace Loyalty.Mobile.Views
             Grid.SetRow(SplashContentView, 2);
             RootGrid.Children.Add(SplashContentView);
 
-            ModerActivityIndicatorView = new ModerActivityIndicatorView();
-            Grid.SetRow(ModerActivityIndicatorView, 1);
-            Grid.SetRowSpan(ModerActivityIndicatorView, 2);
-            ModerActivityIndicatorView.SetBinding(Loyalty.Mobile.Views.ModerActivityIndicatorView.CustomerProviderProperty, new Binding("CustomerProvider", BindingMode.OneTime));
-            var loadingTrigger = new DataTrigger(typeof(ModerActivityIndicatorView))
+            ModernActivityIndicatorView = new ModernActivityIndicatorView();
+            Grid.SetRow(ModernActivityIndicatorView, 1);
+            Grid.SetRowSpan(ModernActivityIndicatorView, 2);
+            ModernActivityIndicatorView.SetBinding(Loyalty.Mobile.Views.ModernActivityIndicatorView.CustomerProviderProperty, new Binding("CustomerProvider", BindingMode.OneTime));
+            var loadingTrigger = new DataTrigger(typeof(ModernActivityIndicatorView))
             {
                 Binding = new Binding("IsLoading", BindingMode.OneWay),
                 Value = "True"
@@ -327,8 +327,8 @@ namespace Loyalty.Mobile.Views
             loadingTrigger.EnterActions.Add(new ViewOpacityAnimation { SourceOpacity = 0, TargetOpacity = 1, Duration = 150 });
             loadingTrigger.ExitActions.Add(new ViewOpacityAnimation { SourceOpacity = 1, TargetOpacity = 0, Duration = 150 });
             loadingTrigger.ExitActions.Add(new VisibilityAction { SourceVisibility = true, TargetVisibility = false, Delay = 150 });
-            ModerActivityIndicatorView.Triggers.Add(loadingTrigger);
-            RootGrid.Children.Add(ModerActivityIndicatorView);
+            ModernActivityIndicatorView.Triggers.Add(loadingTrigger);
+            RootGrid.Children.Add(ModernActivityIndicatorView);
 
             outerGrid.Children.Add(RootGrid);
             Content = outerGrid;

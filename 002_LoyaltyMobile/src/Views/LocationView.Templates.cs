@@ -16,7 +16,7 @@ namespace Loyalty.Mobile.Views
         private ContentView SplashContentView;
         private NonBorderedEntry SearchEntry;
         private SwitchView CustomToolbar;
-        private ModerActivityIndicatorView ModerActivityIndicatorView;
+        private ModernActivityIndicatorView ModernActivityIndicatorView;
 
         private abstract class TemplateLoader
         {

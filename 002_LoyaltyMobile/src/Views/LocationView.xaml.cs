@@ -518,8 +518,8 @@ namespace Loyalty.Mobile.Views
             (_locationFilteView as DisposableView)?.Dispose();
             (_locationPickerView as DisposableView)?.Dispose();
             
-            ModerActivityIndicatorView.Triggers.Clear();
-            ModerActivityIndicatorView.Dispose();
+            ModernActivityIndicatorView.Triggers.Clear();
+            ModernActivityIndicatorView.Dispose();
 
             // The background grid's binding, effects and press handler are removed so the grid no
             // longer refers back to this view.

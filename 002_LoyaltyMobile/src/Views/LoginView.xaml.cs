@@ -38,8 +38,8 @@ namespace Loyalty.Mobile.Views
                 }
             });
 
-            ModerActivityIndicatorView.Triggers.Clear();
-            ModerActivityIndicatorView.Dispose();
+            ModernActivityIndicatorView.Triggers.Clear();
+            ModernActivityIndicatorView.Dispose();
 
             base.Dispose();
         }

@@ -193,8 +193,8 @@ namespace Loyalty.Mobile.Views
             // child views are disposed.
             this.ModernEmptySplashView.Triggers.Clear();
             this.ModernEmptySplashView.Dispose();
-            this.ModerActivityIndicatorView.Triggers.Clear();
-            this.ModerActivityIndicatorView.Dispose();
+            this.ModernActivityIndicatorView.Triggers.Clear();
+            this.ModernActivityIndicatorView.Dispose();
             this.PullToRefreshLayout.Triggers.Clear();
 
             base.Dispose();

@@ -90,18 +90,18 @@ namespace Loyalty.Mobile.Views
 
             // The indicator starts fully transparent and hidden, so it matches the state the
             // trigger's exit actions leave it in.
-            var loadingIndicator = new ModerActivityIndicatorView
+            var loadingIndicator = new ModernActivityIndicatorView
             {
                 Opacity = 0d,
                 IsVisible = false
             };
-            loadingIndicator.SetValue(ModerActivityIndicatorView.IsIndicatorTitleVisibleProperty, false);
-            loadingIndicator.SetValue(ModerActivityIndicatorView.IsBackgroundVisibleProperty, true);
-            loadingIndicator.SetBinding(ModerActivityIndicatorView.CustomerProviderProperty, new Binding("CustomerProvider", BindingMode.OneTime));
+            loadingIndicator.SetValue(ModernActivityIndicatorView.IsIndicatorTitleVisibleProperty, false);
+            loadingIndicator.SetValue(ModernActivityIndicatorView.IsBackgroundVisibleProperty, true);
+            loadingIndicator.SetBinding(ModernActivityIndicatorView.CustomerProviderProperty, new Binding("CustomerProvider", BindingMode.OneTime));
 
             // The trigger value is the string "True", which the data trigger compares against the
             // bound boolean IsLoading.
-            var loadingTrigger = new DataTrigger(typeof(ModerActivityIndicatorView))
+            var loadingTrigger = new DataTrigger(typeof(ModernActivityIndicatorView))
             {
                 Binding = new Binding("IsLoading", BindingMode.OneWay),
                 Value = "True"

@@ -57,7 +57,7 @@ namespace Loyalty.Mobile.Views
                     Children = { new Image { WidthRequest = 20, HeightRequest = 20, VerticalOptions = LayoutOptions.EndAndExpand, Source = PlatformImage("red_trash.png") }, deleteCaption }
                 }
             };
-            deleteItem.SetBinding(SwipeItemView.CommandProperty, new Binding(nameof(NotificationsViewModel.DeleteSwipedNotificaitonCommand), source: notificationsViewModel));
+            deleteItem.SetBinding(SwipeItemView.CommandProperty, new Binding(nameof(NotificationsViewModel.DeleteSwipedNotificationCommand), source: notificationsViewModel));
             deleteItem.SetBinding(SwipeItemView.CommandParameterProperty, new Binding("."));
 
             var dateLabel = new Label

@@ -25,8 +25,8 @@ namespace Loyalty.Mobile.Views
 
             StackLayout.GestureRecognizers.Clear();
             ActionButton.Dispose();
-            ModerActivityIndicatorView.Triggers.Clear();
-            ModerActivityIndicatorView.Dispose();
+            ModernActivityIndicatorView.Triggers.Clear();
+            ModernActivityIndicatorView.Dispose();
 
             base.Dispose();
         }

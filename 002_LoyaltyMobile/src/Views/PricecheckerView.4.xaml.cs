@@ -50,13 +50,13 @@ namespace Loyalty.Mobile.Views
                 stackLayout.Children.Add(captionLabel);
                 stackLayout.Children.Add(storePicker);
 
-                var activityIndicator = new ModerActivityIndicatorView();
-                activityIndicator.SetValue(ModerActivityIndicatorView.IndicatorVerticalOptionsProperty, LayoutOptions.CenterAndExpand);
-                activityIndicator.SetBinding(ModerActivityIndicatorView.CustomerProviderProperty, new Binding("CustomerProvider", BindingMode.OneTime));
+                var activityIndicator = new ModernActivityIndicatorView();
+                activityIndicator.SetValue(ModernActivityIndicatorView.IndicatorVerticalOptionsProperty, LayoutOptions.CenterAndExpand);
+                activityIndicator.SetBinding(ModernActivityIndicatorView.CustomerProviderProperty, new Binding("CustomerProvider", BindingMode.OneTime));
 
                 // The trigger value is the string "True", matched against the bound IsLoading
                 // flag, so the indicator shows only while the store list is loading.
-                var loadingTrigger = new DataTrigger(typeof(ModerActivityIndicatorView))
+                var loadingTrigger = new DataTrigger(typeof(ModernActivityIndicatorView))
                 {
                     Binding = new Binding("StorePickerViewModel.IsLoading", BindingMode.OneWay),
                     Value = "True"

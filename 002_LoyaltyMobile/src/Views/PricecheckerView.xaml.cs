@@ -235,8 +235,8 @@ namespace Loyalty.Mobile.Views
 			// before the failed one is created and added.
 			await Task.Delay(1);
 
-			if (view.Resources["PriceCheckFailedResultTemplate"] is DataTemplate priveCheckFailedResultLayoutTemplate &&
-			    priveCheckFailedResultLayoutTemplate.CreateContent() is DraggableView priceCheckFailedResultView)
+			if (view.Resources["PriceCheckFailedResultTemplate"] is DataTemplate priceCheckFailedResultLayoutTemplate &&
+			    priceCheckFailedResultLayoutTemplate.CreateContent() is DraggableView priceCheckFailedResultView)
 			{
 				view._priceCheckFailedResultDraggableView = priceCheckFailedResultView;
 				view.RootGrid.Children.Add(priceCheckFailedResultView);

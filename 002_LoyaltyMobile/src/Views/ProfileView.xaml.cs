@@ -250,8 +250,8 @@ namespace Loyalty.Mobile.Views
             CheckmarkStackLayout.Triggers.Clear();
             CheckmarkStackLayout.GestureRecognizers.Clear();
 
-            ModerActivityIndicatorView.Triggers.Clear();
-            ModerActivityIndicatorView.Dispose();
+            ModernActivityIndicatorView.Triggers.Clear();
+            ModernActivityIndicatorView.Dispose();
 
             ModernEmptySplashView.Triggers.Clear();
             ModernEmptySplashView.Dispose();

@@ -39,7 +39,7 @@ namespace Loyalty.Mobile.Infrastructure.Autofac
             // This is transient, so each resolve creates a new migration runner.
             builder.RegisterType<DataMigrationService>();
 
-            builder.RegisterType<AreaUpdateSerivce>().PropertiesAutowired(PropertyWiringOptions.AllowCircularDependencies).SingleInstance();
+            builder.RegisterType<AreaUpdateService>().PropertiesAutowired(PropertyWiringOptions.AllowCircularDependencies).SingleInstance();
             builder.RegisterType<LocalityUpdateService>().PropertiesAutowired(PropertyWiringOptions.AllowCircularDependencies).SingleInstance();
             builder.RegisterType<SettingsUpdateService>().PropertiesAutowired(PropertyWiringOptions.AllowCircularDependencies).As<ISettingsUpdateService>().SingleInstance();
             builder.RegisterType<LoyaltyUrlUpdateService>().As<IUrlUpdateService>().SingleInstance();

@@ -95,7 +95,7 @@ namespace Loyalty.Mobile.Services.Abstract
         /// Asks which loyalty URL the other calls should use for this company and application
         /// version.
         /// </summary>
-        Task<string> GetActualLoayltyUrl(string serverMpToken, string applicationVersion, string companyId, CancellationToken token = default);
+        Task<string> GetActualLoyaltyUrl(string serverMpToken, string applicationVersion, string companyId, CancellationToken token = default);
         Task<bool> GetUpToDateBuildInfo(string serverMpToken, string applicationVersion, string companyId, CancellationToken token = default);
 
         Task<SettingsDTO> GetSettingsAsync(string loyaltyUrl, string loyaltyToken, string companyId, CancellationToken token = default);
@@ -116,7 +116,7 @@ namespace Loyalty.Mobile.Services.Abstract
         /// Finishes registration with the registration token, an optional promotion code and the
         /// entered properties.
         /// </summary>
-        Task<SuccessRegistrationDTO> UploadRegistrationProperties(string serverMpToken, string loayltyRegistrationToken,
+        Task<SuccessRegistrationDTO> UploadRegistrationProperties(string serverMpToken, string loyaltyRegistrationToken,
             string promotionCode, string applicationVersion, IEnumerable<UploadingPropertyDTO> properties, string companyId, CancellationToken token = default);
         /// <summary>
         /// Takes no cancellation token, so it cannot be cancelled by the caller.

@@ -41,8 +41,8 @@ namespace Loyalty.Mobile.ViewModels.Profile
 			// 1924-05-10 to 2024-05-10.
 			var minDate = DateTime.Now.AddYears(-100);
 			var inMinDate = minDate.Date;
-			var SingUpPageMaxDate = DateTime.Now;
-			var inMaxDate = SingUpPageMaxDate.Date;
+			var maxDate = DateTime.Now;
+			var inMaxDate = maxDate.Date;
 
 			// The time part of the server value is cut off to match the date-only picker.
 			var viewModel = new DatePropertyViewModel(inMinDate, inMaxDate)

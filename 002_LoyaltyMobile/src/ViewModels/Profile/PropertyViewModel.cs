@@ -51,12 +51,12 @@ namespace Loyalty.Mobile.ViewModels.Profile
         public PropertyViewModel() { }
         /// <summary>
         /// The dependency must be non-null; its value changes are forwarded to
-        /// DependencyValueCahnged.
+        /// DependencyValueChanged.
         /// </summary>
         public PropertyViewModel(PropertyViewModel dependency)
         {
             _dependency = dependency;
-            _dependency.ValueChanged += DependencyValueCahnged;
+            _dependency.ValueChanged += DependencyValueChanged;
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace Loyalty.Mobile.ViewModels.Profile
             InitAssignedValue();
         }
 
-        public virtual void DependencyValueCahnged(object sender, EventArgs args) { }
+        public virtual void DependencyValueChanged(object sender, EventArgs args) { }
 
         public virtual void Reset()
         {

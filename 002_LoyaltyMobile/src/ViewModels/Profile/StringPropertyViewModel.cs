@@ -117,7 +117,7 @@ namespace Loyalty.Mobile.ViewModels.Profile
             OnPropertyChanged(nameof(StringValue));
         }
 
-        public override void DependencyValueCahnged(object sender, System.EventArgs args)
+        public override void DependencyValueChanged(object sender, System.EventArgs args)
         {
             OnPropertyChanged(nameof(IsValid));
         }

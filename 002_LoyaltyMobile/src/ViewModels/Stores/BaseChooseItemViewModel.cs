@@ -131,12 +131,12 @@ namespace Loyalty.Mobile.ViewModels.Stores
                 SelectedItemExplicitlyChanged();
         }
 
-        protected void SetSelectedItemImplicitly(T value, bool shouldRaiseSlecetedItemChangedEvent)
+        protected void SetSelectedItemImplicitly(T value, bool shouldRaiseSelectedItemChangedEvent)
         {
             // Implicit changes skip SelectedItemExplicitlyChanged. Afterwards the event is always
             // re-enabled.
             _isSelectedItemChangingImplicitly = true;
-            _shouldRaiseSelectedItemChangedEvent = shouldRaiseSlecetedItemChangedEvent;
+            _shouldRaiseSelectedItemChangedEvent = shouldRaiseSelectedItemChangedEvent;
             SetSelectedItem(value);
             _shouldRaiseSelectedItemChangedEvent = true;
             _isSelectedItemChangingImplicitly = false;

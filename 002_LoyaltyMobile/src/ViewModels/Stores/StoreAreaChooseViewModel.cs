@@ -16,14 +16,14 @@ namespace Loyalty.Mobile.ViewModels.Stores
     /// </summary>
     public class StoreAreaChooseViewModel : BaseChooseItemViewModel<AreaItemViewModel>
     {
-        private AreaUpdateSerivce _areaUpdateSerivce;
+        private AreaUpdateService _areaUpdateService;
         private bool _hasUpdatedLocally;
 
         public StoreLocalityChooseViewModel ChooseLocalityViewModel { get; set; }
 
-        public StoreAreaChooseViewModel(ILoyaltyCredentialsProvider loyaltyConnectionProvider, AreaUpdateSerivce areaUpdateSerivce) : base(loyaltyConnectionProvider)
+        public StoreAreaChooseViewModel(ILoyaltyCredentialsProvider loyaltyConnectionProvider, AreaUpdateService areaUpdateService) : base(loyaltyConnectionProvider)
         {
-            _areaUpdateSerivce = areaUpdateSerivce;
+            _areaUpdateService = areaUpdateService;
             Title = Resources.AppResources.Region;
         }
 
@@ -113,7 +113,7 @@ namespace Loyalty.Mobile.ViewModels.Stores
             // returns.
             if (!_connectivity.IsConnected)
             {
-                var viewModels = await _areaUpdateSerivce.GetLocally();
+                var viewModels = await _areaUpdateService.GetLocally();
 
                 if (viewModels != null && viewModels.Any())
                 {
@@ -145,7 +145,7 @@ namespace Loyalty.Mobile.ViewModels.Stores
 
         private async Task _updateAsync()
         {
-            var viewModels = await _areaUpdateSerivce.GetRemotelyAsync();
+            var viewModels = await _areaUpdateService.GetRemotelyAsync();
             UpdateItemCollection(viewModels);
         }
 

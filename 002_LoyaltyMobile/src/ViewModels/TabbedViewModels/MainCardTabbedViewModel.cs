@@ -50,7 +50,7 @@ namespace Loyalty.Mobile.ViewModels.TabbedViewModels
             if (mainCardNumber is null)
             {
                 // With no main card number, an empty state is shown instead of a barcode.
-                AssociatedViewModel.IsNotCards();
+                AssociatedViewModel.ShowNoActiveCardSplash();
                 return;
             }
 
@@ -59,7 +59,7 @@ namespace Loyalty.Mobile.ViewModels.TabbedViewModels
             AssociatedViewModel.CountDownIsExpired += AssociatedViewModel_CountDownIsExpired;
 
             await AssociatedViewModel
-                .DisplasyBarcodeImageAsync(mainCardNumber)
+                .DisplayBarcodeImageAsync(mainCardNumber)
                 .ConfigureAwait(false);
         }
 
@@ -73,7 +73,7 @@ namespace Loyalty.Mobile.ViewModels.TabbedViewModels
             }
 
             await AssociatedViewModel
-                .DisplasyBarcodeImageAsync(mainCardNumber)
+                .DisplayBarcodeImageAsync(mainCardNumber)
                 .ConfigureAwait(false);
         }
 

@@ -14,7 +14,7 @@ namespace Loyalty.Mobile.Views.CustomViews
             nameof(DigitsCount),
             typeof(int),
             typeof(CodeValidationView),
-            propertyChanged: DigitsCountProeprtyChanged);
+            propertyChanged: DigitsCountPropertyChanged);
 
         public static readonly BindableProperty CodeCompleteCommandProperty = BindableProperty.Create(
             nameof(CodeCompleteCommand),
@@ -38,7 +38,7 @@ namespace Loyalty.Mobile.Views.CustomViews
             InitializeComponent();
         }
 
-        private static void DigitsCountProeprtyChanged(BindableObject bindable, object oldValue, object newValue)
+        private static void DigitsCountPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var view = bindable as CodeValidationView;
 

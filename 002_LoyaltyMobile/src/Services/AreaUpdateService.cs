@@ -15,11 +15,11 @@ using Loyalty.Mobile.ViewModels.Extensions;
 
 namespace Loyalty.Mobile.Services
 {
-    public class AreaUpdateSerivce : UpdateService
+    public class AreaUpdateService : UpdateService
     {
         IAreaRepository _areaRepository;
 
-        public AreaUpdateSerivce(
+        public AreaUpdateService(
             IRemoteDataService remoteDataService,
             ICustomerProvider customerProvider,
             ILoyaltyCredentialsProvider loyaltyCredentialsProvider,

@@ -9,18 +9,18 @@ namespace Loyalty.Mobile.Views
     /// Keeps hit rectangles for the card, toolbar buttons and indicator description, then turns
     /// taps and swipes inside them into the matching commands.
     /// </summary>
-    public class TramsparentBackgroundWebView : CustomWebView
+    public class TransparentBackgroundWebView : CustomWebView
     {
-        public static readonly BindableProperty IndicatorDescriptionSwipeCommandProperty = BindableProperty.Create(nameof(IndicatorDescriptionSwipeCommand), typeof(ICommand), typeof(TramsparentBackgroundWebView), default(ICommand), BindingMode.OneWay);
-        public static readonly BindableProperty CurrentOfferOffsetProperty = BindableProperty.Create(nameof(CurrentOfferOffset), typeof(int), typeof(TramsparentBackgroundWebView), default(int), BindingMode.OneWay);
+        public static readonly BindableProperty IndicatorDescriptionSwipeCommandProperty = BindableProperty.Create(nameof(IndicatorDescriptionSwipeCommand), typeof(ICommand), typeof(TransparentBackgroundWebView), default(ICommand), BindingMode.OneWay);
+        public static readonly BindableProperty CurrentOfferOffsetProperty = BindableProperty.Create(nameof(CurrentOfferOffset), typeof(int), typeof(TransparentBackgroundWebView), default(int), BindingMode.OneWay);
         /// <summary>
         /// Defaults to true until a binding sets it.
         /// </summary>
-        public static readonly BindableProperty IsSourceEmptyProperty = BindableProperty.Create(nameof(IsSourceEmpty), typeof(bool), typeof(TramsparentBackgroundWebView), true, BindingMode.OneWay);
-        public static readonly BindableProperty SplashCardViewPressedCommandProperty = BindableProperty.Create(nameof(SplashCardViewPressedCommand), typeof(ICommand), typeof(TramsparentBackgroundWebView), default(ICommand), BindingMode.OneWay);
-        public static readonly BindableProperty BuysHistoryToolbarItemButtonPressedCommandProperty = BindableProperty.Create(nameof(BuysHistoryToolbarItemButtonPressedCommand), typeof(ICommand), typeof(TramsparentBackgroundWebView), default(ICommand), BindingMode.OneWay);
-        public static readonly BindableProperty NotificationsToolbarItemButtonPressedCommandProperty = BindableProperty.Create(nameof(NotificationsToolbarItemButtonPressedCommand), typeof(ICommand), typeof(TramsparentBackgroundWebView), default(ICommand), BindingMode.OneWay);
-        public static readonly BindableProperty PricecheckerToolbarItemButtonPressedCommandProperty = BindableProperty.Create(nameof(PricecheckerToolbarItemButtonPressedCommand), typeof(ICommand), typeof(TramsparentBackgroundWebView), default(ICommand), BindingMode.OneWay);
+        public static readonly BindableProperty IsSourceEmptyProperty = BindableProperty.Create(nameof(IsSourceEmpty), typeof(bool), typeof(TransparentBackgroundWebView), true, BindingMode.OneWay);
+        public static readonly BindableProperty SplashCardViewPressedCommandProperty = BindableProperty.Create(nameof(SplashCardViewPressedCommand), typeof(ICommand), typeof(TransparentBackgroundWebView), default(ICommand), BindingMode.OneWay);
+        public static readonly BindableProperty BuysHistoryToolbarItemButtonPressedCommandProperty = BindableProperty.Create(nameof(BuysHistoryToolbarItemButtonPressedCommand), typeof(ICommand), typeof(TransparentBackgroundWebView), default(ICommand), BindingMode.OneWay);
+        public static readonly BindableProperty NotificationsToolbarItemButtonPressedCommandProperty = BindableProperty.Create(nameof(NotificationsToolbarItemButtonPressedCommand), typeof(ICommand), typeof(TransparentBackgroundWebView), default(ICommand), BindingMode.OneWay);
+        public static readonly BindableProperty PricecheckerToolbarItemButtonPressedCommandProperty = BindableProperty.Create(nameof(PricecheckerToolbarItemButtonPressedCommand), typeof(ICommand), typeof(TransparentBackgroundWebView), default(ICommand), BindingMode.OneWay);
 
         Rectangle _cardRect;
         Rectangle _buysHistoryToolbarItemRect;
@@ -57,7 +57,7 @@ namespace Loyalty.Mobile.Views
         /// These plain command properties are created once here so callers can pass a view, point
         /// or height as the parameter. Replacing one disconnects it from its handler below.
         /// </summary>
-        public TramsparentBackgroundWebView()
+        public TransparentBackgroundWebView()
         {
             SplashCardViewSizeChangedCommand = new Command(SplashCardFrame_SizeChanged);
             BuysHistoryToolbarItemButtonSizeChangedCommand = new Command(BuysHistoryToolbarItemButton_SizeChanged);

@@ -7,26 +7,26 @@ namespace Loyalty.Mobile.Views
     /// A busy overlay: a running indicator in the customer's color over the page background (or
     /// over nothing when IsBackgroundVisible is false). It starts hidden; the page's triggers show it.
     /// </summary>
-    public class ModerActivityIndicatorView : DisposableView
+    public class ModernActivityIndicatorView : DisposableView
     {
         public static readonly BindableProperty CustomerProviderProperty = BindableProperty.Create(
-            nameof(CustomerProvider), typeof(ICustomerProvider), typeof(ModerActivityIndicatorView), null,
+            nameof(CustomerProvider), typeof(ICustomerProvider), typeof(ModernActivityIndicatorView), null,
             propertyChanged: (bindable, oldValue, newValue) =>
             {
                 if (newValue is ICustomerProvider provider)
-                    ((ModerActivityIndicatorView)bindable)._indicator.Color = provider.ActivityIndicatorColor;
+                    ((ModernActivityIndicatorView)bindable)._indicator.Color = provider.ActivityIndicatorColor;
             });
         public static readonly BindableProperty IsBackgroundVisibleProperty = BindableProperty.Create(
-            nameof(IsBackgroundVisible), typeof(bool), typeof(ModerActivityIndicatorView), true,
-            propertyChanged: (bindable, oldValue, newValue) => ((ModerActivityIndicatorView)bindable).ApplyBackground());
+            nameof(IsBackgroundVisible), typeof(bool), typeof(ModernActivityIndicatorView), true,
+            propertyChanged: (bindable, oldValue, newValue) => ((ModernActivityIndicatorView)bindable).ApplyBackground());
         public static readonly BindableProperty IndicatorVerticalOptionsProperty = BindableProperty.Create(
-            "IndicatorVerticalOptions", typeof(LayoutOptions), typeof(ModerActivityIndicatorView), LayoutOptions.Center,
-            propertyChanged: (bindable, oldValue, newValue) => ((ModerActivityIndicatorView)bindable)._indicator.VerticalOptions = (LayoutOptions)newValue);
+            "IndicatorVerticalOptions", typeof(LayoutOptions), typeof(ModernActivityIndicatorView), LayoutOptions.Center,
+            propertyChanged: (bindable, oldValue, newValue) => ((ModernActivityIndicatorView)bindable)._indicator.VerticalOptions = (LayoutOptions)newValue);
         /// <summary>
         /// The indicator has no title of its own; pages set this to say whether one would show.
         /// </summary>
         public static readonly BindableProperty IsIndicatorTitleVisibleProperty = BindableProperty.Create(
-            "IsIndicatorTitleVisible", typeof(bool), typeof(ModerActivityIndicatorView), false);
+            "IsIndicatorTitleVisible", typeof(bool), typeof(ModernActivityIndicatorView), false);
 
         private readonly ActivityIndicator _indicator = new ActivityIndicator
         {
@@ -48,7 +48,7 @@ namespace Loyalty.Mobile.Views
             set => SetValue(IsBackgroundVisibleProperty, value);
         }
 
-        public ModerActivityIndicatorView()
+        public ModernActivityIndicatorView()
         {
             IsVisible = false;
             Opacity = 0.0;

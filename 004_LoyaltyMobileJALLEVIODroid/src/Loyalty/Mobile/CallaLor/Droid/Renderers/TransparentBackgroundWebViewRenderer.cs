@@ -15,7 +15,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.Graphics.Drawables;
 
-[assembly: ExportRenderer(typeof(TramsparentBackgroundWebView), typeof(TramsparentBackgroundWebViewRenderer))]
+[assembly: ExportRenderer(typeof(TransparentBackgroundWebView), typeof(TransparentBackgroundWebViewRenderer))]
 namespace Loyalty.Mobile.CallaLor.Droid.Renderers
 {
     /// <summary>
@@ -23,7 +23,7 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
     /// element. It snaps the page back to the top when scrolling stops short of that area. Pixel
     /// values become dp by dividing by screen density.
     /// </summary>
-    class TramsparentBackgroundWebViewRenderer : CustomWebViewRenderer
+    class TransparentBackgroundWebViewRenderer : CustomWebViewRenderer
     {
         /// <summary>
         /// Scroll tracking for API levels below 23, where View.ScrollChange is unavailable. The
@@ -31,7 +31,7 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
         /// </summary>
         private class OnScrollChangedListener : Java.Lang.Object, ViewTreeObserver.IOnScrollChangedListener
         {
-            private TramsparentBackgroundWebView _tramsparentBackgroundWebView;
+            private TransparentBackgroundWebView _transparentBackgroundWebView;
             private Android.Webkit.WebView _webView;
             private double _ratio;
             private CancellationTokenSource _cts;
@@ -40,10 +40,10 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
             public event EventHandler _onScrollYAnimationStarted;
             public event EventHandler _onScrollYAnimationEnded;
 
-            public OnScrollChangedListener(TramsparentBackgroundWebView tramsparentBackgroundWebView, Android.Webkit.WebView webView,
+            public OnScrollChangedListener(TransparentBackgroundWebView transparentBackgroundWebView, Android.Webkit.WebView webView,
                 Func<CancellationToken, Task> waitForScrollAnimationYEnds, double ratio)
             {
-                _tramsparentBackgroundWebView = tramsparentBackgroundWebView;
+                _transparentBackgroundWebView = transparentBackgroundWebView;
                 _waitForScrollAnimationYEnds = waitForScrollAnimationYEnds;
                 _webView = webView;
                 _ratio = ratio;
@@ -52,7 +52,7 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
             public void OnScrollChanged()
             {
                 _onScrollYAnimationStarted?.Invoke(this, EventArgs.Empty);
-                _tramsparentBackgroundWebView?.SetValue(TramsparentBackgroundWebView.CurrentOfferOffsetProperty,
+                _transparentBackgroundWebView?.SetValue(TransparentBackgroundWebView.CurrentOfferOffsetProperty,
                     (int) (_webView.ScrollY / _ratio));
 
                 // Each scroll event cancels the previous wait, so the ended event fires once,
@@ -83,7 +83,7 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
         /// Picker height in pixels, e.g. 120 dp at density 2.75 gives 330.
         /// </summary>
         private double _pickerHeight;
-        private TramsparentBackgroundWebView _tramsparentBackgroundWebView;
+        private TransparentBackgroundWebView _transparentBackgroundWebView;
         private double _ratio;
         private bool _isManuallyScrolling = false;
         private bool _isScrolling = false;
@@ -91,7 +91,7 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
         private OnScrollChangedListener _scrollChangedListener;
         private bool _disposed;
 
-        public TramsparentBackgroundWebViewRenderer(Context context) : base(context)
+        public TransparentBackgroundWebViewRenderer(Context context) : base(context)
         {
         }
 
@@ -101,10 +101,10 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
             base.OnElementChanged(e);
 
             // The previous element is unhooked first so it keeps no handlers into this renderer.
-            if (e.OldElement is TramsparentBackgroundWebView oldWebView)
+            if (e.OldElement is TransparentBackgroundWebView oldWebView)
                 OnDisposing(oldWebView);
 
-            if (e.NewElement is TramsparentBackgroundWebView tramsparentBackgroundWebView)
+            if (e.NewElement is TransparentBackgroundWebView transparentBackgroundWebView)
             {
                 var displayMetrics = Android.Content.Res.Resources.System.DisplayMetrics;
                 _ratio = displayMetrics.Density;
@@ -117,7 +117,7 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
                         Control.ScrollChange += ScrollChanged;
                     else
                     {
-                        _scrollChangedListener = new OnScrollChangedListener(tramsparentBackgroundWebView, Control,
+                        _scrollChangedListener = new OnScrollChangedListener(transparentBackgroundWebView, Control,
                             WaitForScrollAnimationEnds, _ratio);
 
                         _scrollChangedListener._onScrollYAnimationStarted +=
@@ -127,8 +127,8 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
                     }
                 }
 
-                _tramsparentBackgroundWebView = tramsparentBackgroundWebView;
-                _tramsparentBackgroundWebView.OffsetHeightChanged += TramsparentBackgroundWebView_PickerHeightChanged;
+                _transparentBackgroundWebView = transparentBackgroundWebView;
+                _transparentBackgroundWebView.OffsetHeightChanged += TransparentBackgroundWebView_OffsetHeightChanged;
             }
         }
 
@@ -139,13 +139,13 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
                 return;
             _disposed = true;
 
-            if (Element is TramsparentBackgroundWebView oldWebView)
+            if (Element is TransparentBackgroundWebView oldWebView)
                 OnDisposing(oldWebView);
 
             base.Dispose(disposing);
         }
 
-        private void OnDisposing(TramsparentBackgroundWebView tramsparentBackgroundWebView)
+        private void OnDisposing(TransparentBackgroundWebView transparentBackgroundWebView)
         {
             if (Control != null)
             {
@@ -162,8 +162,8 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
                 }
             }
 
-            tramsparentBackgroundWebView.OffsetHeightChanged -= TramsparentBackgroundWebView_PickerHeightChanged;
-            _tramsparentBackgroundWebView = null;
+            transparentBackgroundWebView.OffsetHeightChanged -= TransparentBackgroundWebView_OffsetHeightChanged;
+            _transparentBackgroundWebView = null;
         }
 
         private void ScrollChangedListener_OnScrollYAnimationStarted(object sender, EventArgs e)
@@ -180,7 +180,7 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
             ObjectAnimator.OfInt(Control, "ScrollY", 0).SetDuration(150).Start();
         }
 
-        private void TramsparentBackgroundWebView_PickerHeightChanged(object sender, EventArgs e)
+        private void TransparentBackgroundWebView_OffsetHeightChanged(object sender, EventArgs e)
         {
             if (e is not CommonArgs<double> commonArgs)
                 return;
@@ -217,7 +217,7 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
                         // point is passed in dp.
                         var offsetX = e.Event.GetX() - _runningX;
                         var offsetY = e.Event.GetY() - _runningY;
-                        _tramsparentBackgroundWebView.Swiped(
+                        _transparentBackgroundWebView.Swiped(
                             new Point(_startEventX / _ratio, _startEventY / _ratio), offsetX,
                             offsetY);
                         _runningX += offsetX;
@@ -233,7 +233,7 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
                     if (inDotArea)
                         if (Math.Abs(e.Event.GetX() - _startEventX) < _touchEpsilon &&
                             Math.Abs(e.Event.GetY() - _startEventY) < _touchEpsilon)
-                            _tramsparentBackgroundWebView?.AccessAreaPressedCommand?.Execute(
+                            _transparentBackgroundWebView?.AccessAreaPressedCommand?.Execute(
                                 new Point(_startEventX / _ratio, _startEventY / _ratio));
 
                     _startEventX = _startEventY = 0;
@@ -251,7 +251,7 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
         {
             ScrollChangedListener_OnScrollYAnimationStarted(null, null);
             // The offset is reported in dp, e.g. 550 px at density 2.75 gives 200.
-            _tramsparentBackgroundWebView?.SetValue(TramsparentBackgroundWebView.CurrentOfferOffsetProperty,
+            _transparentBackgroundWebView?.SetValue(TransparentBackgroundWebView.CurrentOfferOffsetProperty,
                 (int) (args.ScrollY / _ratio));
 
             _cts?.Cancel();
