@@ -64,7 +64,7 @@ namespace Loyalty.Mobile.Tests
                 new Tuple<string, object>("take", 10)
             };
 
-            var dto = await RestClientFuncExtrensions.WithAuthorization<CardVerificationDTO>((c, u) => c.GetAsync(u),
+            var dto = await RestClientFuncExtensions.WithAuthorization<CardVerificationDTO>((c, u) => c.GetAsync(u),
                 $"{url}/api/x", "tok", "brightleaf", parameters, "2.0");
 
             var r = await request;
@@ -83,7 +83,7 @@ namespace Loyalty.Mobile.Tests
             Constants.hCaptchaToken = "captcha";
             try
             {
-                var dto = await RestClientFuncExtrensions.WithoutAuthorization<VerificationCodeDTO>((c, u) => c.GetAsync(u),
+                var dto = await RestClientFuncExtensions.WithoutAuthorization<VerificationCodeDTO>((c, u) => c.GetAsync(u),
                     $"{url}/mobile/login", "brightleaf", "1.2.3");
                 Assert.Null(dto);
             }
@@ -104,7 +104,7 @@ namespace Loyalty.Mobile.Tests
             var (url, _) = Serve(400, "{\"loyalty-code\":7,\"Message\":\"Неверный проверочный код\"}");
 
             var ex = await Assert.ThrowsAsync<LoyaltyException>(() =>
-                RestClientFuncExtrensions.WithAuthorization((c, u) => c.GetAsync(u), $"{url}/api/x", "tok", "brightleaf"));
+                RestClientFuncExtensions.WithAuthorization((c, u) => c.GetAsync(u), $"{url}/api/x", "tok", "brightleaf"));
 
             Assert.Equal(7, ex.LoyaltyCode);
             Assert.Equal("Неверный проверочный код", ex.Message);
@@ -116,7 +116,7 @@ namespace Loyalty.Mobile.Tests
             var (url, _) = Serve(404, "{\"Message\":\"Not found\"}");
 
             var ex = await Assert.ThrowsAnyAsync<Exception>(() =>
-                RestClientFuncExtrensions.WithAuthorization<CardDTO>((c, u) => c.GetAsync(u), $"{url}/api/x", "tok", "brightleaf"));
+                RestClientFuncExtensions.WithAuthorization<CardDTO>((c, u) => c.GetAsync(u), $"{url}/api/x", "tok", "brightleaf"));
 
             Assert.IsNotType<LoyaltyException>(ex);
             Assert.NotEqual("Not found", ex.Message);
@@ -129,7 +129,7 @@ namespace Loyalty.Mobile.Tests
             var cts = new CancellationTokenSource(200);
 
             await Assert.ThrowsAsync<OperationCanceledByUserException>(() =>
-                RestClientFuncExtrensions.WithAuthorization<IEnumerable<CardDTO>>((c, u) => c.GetAsync(u, cts.Token),
+                RestClientFuncExtensions.WithAuthorization<IEnumerable<CardDTO>>((c, u) => c.GetAsync(u, cts.Token),
                     $"{url}/api/x", "tok", "brightleaf"));
         }
 

@@ -16,7 +16,7 @@ namespace Loyalty.Mobile.Services
 {
     /// <summary>
     /// Thin client over the loyalty web services and the mobile proxy. Each method builds the query
-    /// parameters or JSON body and hands one HTTP call to RestClientFuncExtrensions, which supplies
+    /// parameters or JSON body and hands one HTTP call to RestClientFuncExtensions, which supplies
     /// the client and the final URI. Methods that call the loyalty server take its base URL, token
     /// and company id from the caller. Nothing here caches results or retries calls.
     /// </summary>
@@ -30,7 +30,7 @@ namespace Loyalty.Mobile.Services
             // Only the endpoint path and the HTTP verb differ between most methods here. The
             // lambda receives a client and a URI already built, so each call site chooses just the
             // verb and passes its own cancellation token.
-            return RestClientFuncExtrensions.WithAuthorization<CardVerificationDTO>((client, uri) => client.GetAsync(uri, token),
+            return RestClientFuncExtensions.WithAuthorization<CardVerificationDTO>((client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/discountCard/getvirtualcardverification",
                 loyaltyToken,
                 companyId);
@@ -45,7 +45,7 @@ namespace Loyalty.Mobile.Services
 
             // The call is typed as CardVerificationDTO, but this method returns a plain Task, so
             // the caller never sees the response value.
-            return RestClientFuncExtrensions.WithAuthorization<CardVerificationDTO>((client, uri) => client.PutAsync(uri, content, token),
+            return RestClientFuncExtensions.WithAuthorization<CardVerificationDTO>((client, uri) => client.PutAsync(uri, content, token),
                 $"{loyaltyUrl}/api/discountCard/setvirtualcardbindingagreement",
                 loyaltyToken,
                 companyId);
@@ -64,7 +64,7 @@ namespace Loyalty.Mobile.Services
                 new Tuple<string, object>("number", cardNumber)
             };
 
-            return RestClientFuncExtrensions.WithAuthorization<CardVerificationDTO>((client, uri) => client.GetAsync(uri, token),
+            return RestClientFuncExtensions.WithAuthorization<CardVerificationDTO>((client, uri) => client.GetAsync(uri, token),
             $"{loyaltyUrl}/api/discountCard/getphysicalcardverification", loyaltyToken, companyId, parameters);
         }
 
@@ -81,7 +81,7 @@ namespace Loyalty.Mobile.Services
 
             var content = new StringContent(string.Empty, Encoding.UTF8, "application/json");
 
-            return RestClientFuncExtrensions.WithAuthorization<CardVerificationDTO>(
+            return RestClientFuncExtensions.WithAuthorization<CardVerificationDTO>(
             (client, uri) => client.PutAsync(uri, content, token),
             $"{loyaltyUrl}/api/discountCard/setphysicalcardbindingagreement", loyaltyToken, companyId, parameters);
         }
@@ -106,7 +106,7 @@ namespace Loyalty.Mobile.Services
 
             var content = new StringContent(string.Empty, Encoding.UTF8, "application/json");
 
-            return RestClientFuncExtrensions.WithAuthorization<CardVerificationDTO>(
+            return RestClientFuncExtensions.WithAuthorization<CardVerificationDTO>(
             (client, uri) => client.PutAsync(uri, content, token),
             $"{loyaltyUrl}/api/discountCard/checkphysicalcardverificationvalue", loyaltyToken, companyId, parameters);
         }
@@ -124,7 +124,7 @@ namespace Loyalty.Mobile.Services
 
             var content = new StringContent(string.Empty, Encoding.UTF8, "application/json");
 
-            return RestClientFuncExtrensions.WithAuthorization<HttpResponseMessage>(
+            return RestClientFuncExtensions.WithAuthorization<HttpResponseMessage>(
                 (client, uri) => client.PutAsync(uri, content, token),
                 $"{loyaltyUrl}/api/discountCard/blockDiscountCard", loyaltyToken, companyId, parameters);
         }
@@ -136,7 +136,7 @@ namespace Loyalty.Mobile.Services
         /// </summary>
         public Task<CaptchaModel> UseCaptchaConfig(string applicationVersion, string companyId, CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithoutAuthorization<CaptchaModel>(
+            return RestClientFuncExtensions.WithoutAuthorization<CaptchaModel>(
               (client, uri) => client.GetAsync(uri, token),
               $"{Constants.cMobileAppServerUrl}/config",
               companyId,
@@ -150,7 +150,7 @@ namespace Loyalty.Mobile.Services
         public Task<VerificationCodeDTO> CheckPhoneNumber(string phoneNumber, string applicationVersion, string companyId,
             CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithoutAuthorization<VerificationCodeDTO>(
+            return RestClientFuncExtensions.WithoutAuthorization<VerificationCodeDTO>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{Constants.cMobileAppServerUrl}/login",
                 companyId,
@@ -171,7 +171,7 @@ namespace Loyalty.Mobile.Services
             string companyId,
             CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithoutAuthorization<VerificationCodeInfoDTO>(
+            return RestClientFuncExtensions.WithoutAuthorization<VerificationCodeInfoDTO>(
                         (client, uri) => client.GetAsync(uri, token),
                         $"{Constants.cMobileAppServerUrl}/checkcode",
                         companyId,
@@ -195,7 +195,7 @@ namespace Loyalty.Mobile.Services
 
             StringContent content = new StringContent(jsonString, Encoding.UTF8, "application/json");
 
-            return RestClientFuncExtrensions.WithAuthorization(
+            return RestClientFuncExtensions.WithAuthorization(
                 (client, uri) => client.SendAsync(new HttpRequestMessage(HttpMethod.Delete, uri) { Content = content }, token),
                 $"{loyaltyUrl}/api/mailing/delete",
                 loyaltyToken,
@@ -205,7 +205,7 @@ namespace Loyalty.Mobile.Services
 
         public Task<string> GetAboutLoyaltyProgramm(string loyaltyUrl, string loyaltyToken, string companyId, CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<string>(
+            return RestClientFuncExtensions.WithAuthorization<string>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/promotionProgram/getAboutProgramText",
                 loyaltyToken,
@@ -218,7 +218,7 @@ namespace Loyalty.Mobile.Services
         /// </summary>
         public Task<string> GetActualLoyaltyUrl(string serverMpToken, string applicationVersion, string companyId, CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<string>(
+            return RestClientFuncExtensions.WithAuthorization<string>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{Constants.cMobileAppServerUrl}/loyaltyurl",
                 serverMpToken,
@@ -235,7 +235,7 @@ namespace Loyalty.Mobile.Services
             CancellationToken token)
         {
             // Null values for skip, take, from and to are still added as entries. How a null entry
-            // appears in the URI is up to RestClientFuncExtrensions. Dates use the invariant
+            // appears in the URI is up to RestClientFuncExtensions. Dates use the invariant
             // format, so the result does not depend on the device culture, for example "03/15/2024
             // 00:00:00".
             var parameters = new List<Tuple<string, object>>()
@@ -246,7 +246,7 @@ namespace Loyalty.Mobile.Services
                 new Tuple<string, object>("dtTo", Convert.ToString(to, CultureInfo.InvariantCulture))
             };
 
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<BonusDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<BonusDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/transaction/getBonus",
                 loyaltyToken,
@@ -273,7 +273,7 @@ namespace Loyalty.Mobile.Services
                 new Tuple<string, object>("dtTo", Convert.ToString(toDate, CultureInfo.InvariantCulture)),
             };
 
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<BonusDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<BonusDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/transaction/getBonus",
                 loyaltyToken,
@@ -296,7 +296,7 @@ namespace Loyalty.Mobile.Services
                 new Tuple<string, object>("dtTo", DateTime.Now.AddDays(7).ToString(CultureInfo.InvariantCulture))
             };
 
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<BurningBonusDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<BurningBonusDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/transaction/GetRetirementBonus", loyaltyToken, companyId,
                 parameters);
@@ -307,7 +307,7 @@ namespace Loyalty.Mobile.Services
             string companyId,
             CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<CardDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<CardDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/discountCard/get", loyaltyToken, companyId);
         }
@@ -317,7 +317,7 @@ namespace Loyalty.Mobile.Services
             string companyId,
             CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<FavoriteCategoriesDTO>(
+            return RestClientFuncExtensions.WithAuthorization<FavoriteCategoriesDTO>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/favoriteItem/get", loyaltyToken, companyId);
         }
@@ -331,7 +331,7 @@ namespace Loyalty.Mobile.Services
             // The trailing "2.0" is passed as an extra argument to WithAuthorization after the
             // parameters. It looks like an API version selector for this endpoint, as in the other
             // calls that pass "2.0".
-            return RestClientFuncExtrensions.WithAuthorization<ChequeDTO>(
+            return RestClientFuncExtensions.WithAuthorization<ChequeDTO>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/cheque/get",
                 loyaltyToken,
@@ -364,7 +364,7 @@ namespace Loyalty.Mobile.Services
                 new Tuple<string, object>("dtTo", Convert.ToString(to, CultureInfo.InvariantCulture))
             };
 
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<ModernChequeRefDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<ModernChequeRefDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/cheque/getcheques",
                 loyaltyToken,
@@ -391,7 +391,7 @@ namespace Loyalty.Mobile.Services
                 new Tuple<string, object>("dtTo", Convert.ToString(toDate, CultureInfo.InvariantCulture))
             };
 
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<ModernChequeRefDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<ModernChequeRefDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/cheque/getcheques",
                 loyaltyToken,
@@ -404,7 +404,7 @@ namespace Loyalty.Mobile.Services
             string companyId,
             CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<CouponDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<CouponDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/mailing/getByCoupon", loyaltyToken, companyId);
         }
@@ -414,7 +414,7 @@ namespace Loyalty.Mobile.Services
             string companyId,
             CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<IndicatorDTO>(
+            return RestClientFuncExtensions.WithAuthorization<IndicatorDTO>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/indicator/get", loyaltyToken, companyId);
         }
@@ -426,7 +426,7 @@ namespace Loyalty.Mobile.Services
         {
             // Here "2.0" is passed straight after companyId, with no parameter list, which selects
             // a different WithAuthorization overload from the calls that pass parameters as well.
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<NotificationRefDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<NotificationRefDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/mailing/Get", loyaltyToken, companyId, "2.0");
         }
@@ -442,7 +442,7 @@ namespace Loyalty.Mobile.Services
                     new Tuple<string, object>("id", id)
             };
 
-            return RestClientFuncExtrensions.WithAuthorization<NotificationContentDTO>(
+            return RestClientFuncExtensions.WithAuthorization<NotificationContentDTO>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/mailing/getcontent", loyaltyToken, companyId, parameters);
         }
@@ -458,7 +458,7 @@ namespace Loyalty.Mobile.Services
                     new Tuple<string, object>("id", id)
             };
 
-            return RestClientFuncExtrensions.WithAuthorization<NotificationDTO>(
+            return RestClientFuncExtensions.WithAuthorization<NotificationDTO>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/mailing/getById", loyaltyToken, companyId, parameters);
         }
@@ -468,7 +468,7 @@ namespace Loyalty.Mobile.Services
             string companyId,
             CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<PromotionProgramOfferDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<PromotionProgramOfferDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/promotionProgram/get", loyaltyToken, companyId);
         }
@@ -478,7 +478,7 @@ namespace Loyalty.Mobile.Services
             string companyId,
              CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<PointDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<PointDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/point", loyaltyToken, companyId);
         }
@@ -488,7 +488,7 @@ namespace Loyalty.Mobile.Services
             string companyId,
             CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<PropertyDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<PropertyDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/customer/get", loyaltyToken, companyId, "2.0");
         }
@@ -506,7 +506,7 @@ namespace Loyalty.Mobile.Services
                new Tuple<string, object>("areaId", areaId)
             };
 
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<LocalityDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<LocalityDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/locality/get", loyaltyToken, companyId, parameters, "2.0");
         }
@@ -516,7 +516,7 @@ namespace Loyalty.Mobile.Services
             string companyId,
             CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<SettingsDTO>(
+            return RestClientFuncExtensions.WithAuthorization<SettingsDTO>(
                (client, uri) => client.GetAsync(uri, token),
                $"{loyaltyUrl}/api/settings/get", loyaltyToken, companyId);
         }
@@ -532,7 +532,7 @@ namespace Loyalty.Mobile.Services
                 new Tuple<string, object>("storeId", storeId)
             };
 
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<StorePropertyDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<StorePropertyDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/store/properties", loyaltyToken, companyId, parameters);
         }
@@ -605,14 +605,14 @@ namespace Loyalty.Mobile.Services
             string companyId,
             CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<StoreDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<StoreDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/store/get", loyaltyToken, companyId, parameters);
         }
 
         public Task<string> GetTermsOfUse(string applicationVersion, string companyId, CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithoutAuthorization<string>(
+            return RestClientFuncExtensions.WithoutAuthorization<string>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{Constants.cMobileAppServerUrl}/term",
                 companyId,
@@ -628,7 +628,7 @@ namespace Loyalty.Mobile.Services
             string companyId,
             CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<bool>(
+            return RestClientFuncExtensions.WithAuthorization<bool>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{Constants.cMobileAppServerUrl}/check",
                 serverMpToken,
@@ -648,7 +648,7 @@ namespace Loyalty.Mobile.Services
 
             HttpContent httpContent = new StringContent(jsonString, Encoding.UTF8, "application/json");
 
-            return RestClientFuncExtrensions.WithAuthorization(
+            return RestClientFuncExtensions.WithAuthorization(
                    (client, uri) => client.PostAsync(uri, httpContent),
                    $"{loyaltyUrl}/api/favoriteItem/save",
                    loyaltyToken,
@@ -665,7 +665,7 @@ namespace Loyalty.Mobile.Services
 
             StringContent content = new StringContent(jsonString, Encoding.UTF8, "application/json");
 
-            return RestClientFuncExtrensions.WithAuthorization<object>(
+            return RestClientFuncExtensions.WithAuthorization<object>(
                 (client, uri) => client.PostAsync(uri, content, token),
                 $"{loyaltyUrl}/api/customer/save",
                 loyaltyToken,
@@ -694,7 +694,7 @@ namespace Loyalty.Mobile.Services
 
             HttpContent httpContent = new StringContent(jsonString, Encoding.UTF8, "application/json");
 
-            return RestClientFuncExtrensions.WithAuthorization(
+            return RestClientFuncExtensions.WithAuthorization(
                    (client, uri) => client.PutAsync(uri, httpContent),
                    $"{Constants.cMobileAppServerUrl}/messaging",
                    serverMpToken,
@@ -713,7 +713,7 @@ namespace Loyalty.Mobile.Services
             var content = JsonConvert.SerializeObject(new List<long> { notificationId });
             StringContent httpContent = new StringContent(content, Encoding.UTF8, "application/json");
 
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<NotificationRefDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<NotificationRefDTO>>(
                 (client, uri) => client.PutAsync(uri, httpContent, token),
                 $"{loyaltyUrl}/api/mailing/setRead", loyaltyToken, companyId);
         }
@@ -728,7 +728,7 @@ namespace Loyalty.Mobile.Services
 
             HttpContent httpContent = new StringContent(jsonString, Encoding.UTF8, "application/json");
 
-            return RestClientFuncExtrensions.WithAuthorization(
+            return RestClientFuncExtensions.WithAuthorization(
                    (client, uri) => client.PutAsync(uri, httpContent, token),
                    $"{Constants.cMobileAppServerUrl}/counters",
                    serverMpToken,
@@ -759,7 +759,7 @@ namespace Loyalty.Mobile.Services
 
             StringContent content = new StringContent(jsonString, Encoding.UTF8, "application/json");
 
-            return RestClientFuncExtrensions.WithAuthorization<SuccessRegistrationDTO>(
+            return RestClientFuncExtensions.WithAuthorization<SuccessRegistrationDTO>(
                 async (client, uri) => await client.PostAsync(uri, content, token),
                 $"{Constants.cMobileAppServerUrl}/saveclient",
                 serverMpToken,
@@ -775,7 +775,7 @@ namespace Loyalty.Mobile.Services
                     new Tuple<string, object>("number", cardNumber)
             };
 
-            return RestClientFuncExtrensions.WithAuthorization<OneTimeCodeDTO>(
+            return RestClientFuncExtensions.WithAuthorization<OneTimeCodeDTO>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/discountCard/onetimecode", loyaltyToken, companyId, parameters);
         }
@@ -785,7 +785,7 @@ namespace Loyalty.Mobile.Services
           string companyId,
           CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<VerificationCodeDTO>(
+            return RestClientFuncExtensions.WithAuthorization<VerificationCodeDTO>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/customer/getverificationcode", loyaltyToken, companyId);
         }
@@ -809,7 +809,7 @@ namespace Loyalty.Mobile.Services
 
             var content = new StringContent(jsonString, Encoding.UTF8, "application/json");
 
-            return RestClientFuncExtrensions.WithAuthorization<PasswordDescriptionDto>(
+            return RestClientFuncExtensions.WithAuthorization<PasswordDescriptionDto>(
                (client, uri) => client.PutAsync(uri, content, token),
                $"{loyaltyUrl}/api/customer/checkverificationcode", loyaltyToken, companyId);
 
@@ -836,7 +836,7 @@ namespace Loyalty.Mobile.Services
 
             var content = new StringContent(jsonString, Encoding.UTF8, "application/json");
 
-            return RestClientFuncExtrensions.WithAuthorization(
+            return RestClientFuncExtensions.WithAuthorization(
                 (client, uri) => client.PutAsync(uri, content, token),
                 $"{loyaltyUrl}/api/customer/updatepassword", loyaltyToken, companyId);
         }
@@ -846,7 +846,7 @@ namespace Loyalty.Mobile.Services
             string companyId,
             CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<AreaDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<AreaDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/area", loyaltyToken, companyId);
         }
@@ -864,7 +864,7 @@ namespace Loyalty.Mobile.Services
 
             // The push id stays a string here, because it comes from the push payload. The body is
             // an empty StringContent with no JSON media type, unlike the other PUTs.
-            return RestClientFuncExtrensions.WithAuthorization(
+            return RestClientFuncExtensions.WithAuthorization(
                 (client, uri) => client.PutAsync(uri, new StringContent(string.Empty), token),
                 $"{loyaltyUrl}/api/mailing/setReceived", loyaltyToken, companyId, parameters);
         }
@@ -875,7 +875,7 @@ namespace Loyalty.Mobile.Services
         /// </summary>
         public Task<bool> CheckAliveAsync(string endpointAddress)
         {
-            return RestClientFuncExtrensions.CheckAliveAsync(
+            return RestClientFuncExtensions.CheckAliveAsync(
                 (client, uri) => client.GetAsync(uri), $"{endpointAddress}/api/alive");
         }
 
@@ -895,7 +895,7 @@ namespace Loyalty.Mobile.Services
                 new Tuple<string, object>("code", itemCode)
             };
 
-            return RestClientFuncExtrensions.WithAuthorization<PricecheckerResultDTO>(
+            return RestClientFuncExtensions.WithAuthorization<PricecheckerResultDTO>(
                 (client, uri) => client.GetAsync(uri),
                 $"{loyaltyUrl}/api/pricechecker",
                 loyaltyToken,
@@ -908,7 +908,7 @@ namespace Loyalty.Mobile.Services
             string companyId,
             CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<IEnumerable<FeedbackReasonDTO>>(
+            return RestClientFuncExtensions.WithAuthorization<IEnumerable<FeedbackReasonDTO>>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/feedback/getreasons", loyaltyToken, companyId);
         }
@@ -923,7 +923,7 @@ namespace Loyalty.Mobile.Services
 
             HttpContent requestContent = new StringContent(postClient, Encoding.UTF8, "application/json");
 
-            return RestClientFuncExtrensions.WithAuthorization(
+            return RestClientFuncExtensions.WithAuthorization(
                 (client, uri) => client.PostAsync(uri, requestContent, token),
                 $"{loyaltyUrl}/api/feedback/uploadfeedback", loyaltyToken, companyId);
         }
@@ -953,7 +953,7 @@ namespace Loyalty.Mobile.Services
 
             HttpContent requestContent = new StringContent(postForm, Encoding.UTF8, "application/json");
 
-            return RestClientFuncExtrensions.WithAuthorization(
+            return RestClientFuncExtensions.WithAuthorization(
                 (client, uri) => client.PutAsync(uri, requestContent, cancellationToken),
                 $"{loyaltyUrl}/api/productitem/evaluate", loyaltyToken, companyId);
         }
@@ -976,7 +976,7 @@ namespace Loyalty.Mobile.Services
                   new Tuple<string, object>("discountcardid", discountCardId),
             };
 
-            return RestClientFuncExtrensions.WithAuthorization<ReportDTO>(
+            return RestClientFuncExtensions.WithAuthorization<ReportDTO>(
                            (client, uri) => client.GetAsync(uri, cancellationToken),
                            $"{loyaltyUrl}/api/cheque/getreport",
                            loyaltyToken,
@@ -989,7 +989,7 @@ namespace Loyalty.Mobile.Services
             string companyId,
             CancellationToken token)
         {
-            return RestClientFuncExtrensions.WithAuthorization<CardActivityDTO>(
+            return RestClientFuncExtensions.WithAuthorization<CardActivityDTO>(
                 (client, uri) => client.GetAsync(uri, token),
                 $"{loyaltyUrl}/api/discountCard/getcardactivity",
                 loyaltyToken,

@@ -10,7 +10,7 @@ namespace Loyalty.Mobile.Views
 {
     public partial class BuysHistoryView : DisposableView
     {
-        private sealed partial class ag
+        private sealed partial class DateRangeTemplateFactory
         {
             /// <summary>
             /// Builds the slide-down date-range panel: a title, tappable From/To rows and an apply

@@ -27,10 +27,10 @@ namespace Loyalty.Mobile.Views
         private sealed class DateRangeTemplateLoader
         {
             internal BuysHistoryView root;
-            internal object LoadDataTemplate() => new ag { root = root, parentValues = new object[] { root } }.LoadDataTemplate();
+            internal object LoadDataTemplate() => new DateRangeTemplateFactory { root = root, parentValues = new object[] { root } }.LoadDataTemplate();
         }
 
-        private sealed partial class ag
+        private sealed partial class DateRangeTemplateFactory
         {
             internal BuysHistoryView root;
             internal object[] parentValues;

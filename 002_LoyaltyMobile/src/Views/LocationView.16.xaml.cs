@@ -3,7 +3,7 @@ using Xamarin.Forms.Internals;
 
 namespace Loyalty.Mobile.Views {
     public partial class LocationView : DisposableView {
-        private sealed partial class dp {
+        private sealed partial class ChapterItemTemplateFactory {
             /// <summary>
             /// Each call builds a fresh Label, so every row gets its own visual states.
             /// </summary>

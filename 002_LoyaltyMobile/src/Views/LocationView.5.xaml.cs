@@ -5,7 +5,7 @@ namespace Loyalty.Mobile.Views
 {
     public partial class LocationView : DisposableView
     {
-        private sealed partial class dc
+        private sealed partial class NameUnavailableStoreTemplateFactory
         {
             /// <summary>
             /// Builds one store-location entry in code: the address, then a horizontal row with the

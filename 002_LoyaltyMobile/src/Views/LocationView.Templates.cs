@@ -32,7 +32,7 @@ namespace Loyalty.Mobile.Views
 
         private sealed class NameUnavailableStoreTemplateLoader : TemplateLoader
         {
-            internal override object LoadDataTemplate() => new dc().LoadDataTemplate();
+            internal override object LoadDataTemplate() => new NameUnavailableStoreTemplateFactory().LoadDataTemplate();
         }
 
         private sealed class StoreItemCollectionTemplateLoader : TemplateLoader
@@ -84,7 +84,7 @@ namespace Loyalty.Mobile.Views
 
         private sealed class ChapterItemTemplateLoader : TemplateLoader
         {
-            internal override object LoadDataTemplate() => new dp().LoadDataTemplate();
+            internal override object LoadDataTemplate() => new ChapterItemTemplateFactory().LoadDataTemplate();
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ using Xamarin.Forms.Internals;
 namespace Loyalty.Mobile.Views {
     public partial class ProfileView : DisposableView {
         
-        private sealed partial class gr {
+        private sealed partial class DateChooserTemplateFactory {
             
             /// <summary>
             /// Builds the date-chooser panel in code; each call returns a new instance, so each

@@ -2,7 +2,7 @@ namespace Loyalty.Mobile.Views
 {
     public partial class ProfileView : DisposableView
     {
-        private sealed partial class gr
+        private sealed partial class DateChooserTemplateFactory
         {
             internal ProfileView root;
             internal object[] parentValues;

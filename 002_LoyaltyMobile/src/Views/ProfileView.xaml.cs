@@ -87,7 +87,7 @@ namespace Loyalty.Mobile.Views
 
             InitializeComponent();
             Resources.Add("EnumChooserDataTemplate", new DataTemplate(LoadDataTemplate));
-            Resources.Add("DateChooserDataTemplate", new DataTemplate(new gr { root = this, parentValues = new object[] { this } }.LoadDataTemplate));
+            Resources.Add("DateChooserDataTemplate", new DataTemplate(new DateChooserTemplateFactory { root = this, parentValues = new object[] { this } }.LoadDataTemplate));
             var selector = (Selectors.ProfilePropertyTemplateSelector) Resources["ProfilePropertyTemplateSelector"];
             selector.LabelTemplate = new DataTemplate(new LabelTemplateLoader().LoadDataTemplate);
             selector.IntegerTemplate = new DataTemplate(new IntegerTemplateFactory().LoadDataTemplate);

@@ -17,7 +17,7 @@ namespace Loyalty.Mobile.Services
     /// with the query parameters, reads the JSON answer and turns a failure into the exceptions the
     /// callers tell apart.
     /// </summary>
-    public static class RestClientFuncExtrensions
+    public static class RestClientFuncExtensions
     {
         private static readonly HttpClientHandler _handler = new HttpClientHandler();
 
