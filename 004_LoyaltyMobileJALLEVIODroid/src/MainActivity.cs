@@ -63,7 +63,7 @@ namespace Loyalty.Mobile.JALLEVIO.Droid
             LoadApplication(new App(GetPushData(Intent)));
             
             // Check if we're running on Android 13 (API level 33) or higher
-            if ((int)Build.VERSION.SdkInt >= 33)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu)
             {
                 // Check if your app already has the permission.
                 if (CheckSelfPermission(Android.Manifest.Permission.PostNotifications) != 

@@ -28,7 +28,7 @@ namespace Loyalty.Mobile.JALLEVIO.Droid
             FirebasePushNotificationManager.SoundUri = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
             // Notification channels exist only from Android 8.0 on. The channel id is the app name
             // string.
-            if ((int)Build.VERSION.SdkInt >= (int) Android.OS.BuildVersionCodes.O)
+            if (Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
             {
                 FirebasePushNotificationManager.DefaultNotificationChannelId = Resources.GetText(Resource.String.app_name);
                 FirebasePushNotificationManager.DefaultNotificationChannelName = Resources.GetText(Resource.String.app_name_desc);

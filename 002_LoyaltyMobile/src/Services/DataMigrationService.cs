@@ -101,7 +101,7 @@ namespace Loyalty.Mobile.Services
 
         private List<(IMigration migration, int value)> GetMigrations()
         {
-            var ls = typeof(DataMigrationService)
+            return typeof(DataMigrationService)
                 .Assembly
                 .GetTypes()
                 .Aggregate(new List<(IMigration migration, int value)>(), (curr, next) =>
@@ -117,8 +117,6 @@ namespace Loyalty.Mobile.Services
                     curr.Add((migration, attr.MigrationVersion));
                     return curr;
                 });
-
-            return ls;
         }
 
         #endregion

@@ -89,9 +89,7 @@ namespace Loyalty.Mobile.Services
                     // synchronized result is what listeners receive.
                     var synchRes = _indicatorRepository.Synchronize(new[] { model });
 
-                    var indicator = Mapper.Map<ViewModels.IndicatorViewModel>(synchRes.FirstOrDefault());
-
-                    return indicator;
+                    return Mapper.Map<ViewModels.IndicatorViewModel>(synchRes.FirstOrDefault());
                 });
 
                 IndicatorsUpdated?.Invoke(this, new IndicatorUpdatedEventArgs { Indicator = result });

@@ -102,9 +102,7 @@ namespace Loyalty.Mobile.Services
                 // to it.
                 _oneTimeCodeRepository.UpdateCode(model);
 
-                var viewModel = Mapper.Map<OneTimeCodeInfoViewModel>(model);
-
-                return viewModel;
+                return Mapper.Map<OneTimeCodeInfoViewModel>(model);
             }, _connectivity);
         }
     }

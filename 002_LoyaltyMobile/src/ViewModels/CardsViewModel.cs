@@ -226,8 +226,7 @@ namespace Loyalty.Mobile.ViewModels
 
             var cards = await _cardUpdateService.UpdateLocallyAsync(false);
 
-            var cards1 = cards as List<CardViewModel> ?? cards.ToList();
-            UpdateCards(cards1);
+            UpdateCards(cards);
         }
 
         public async Task UpdateAsync()

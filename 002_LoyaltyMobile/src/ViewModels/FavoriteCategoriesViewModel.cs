@@ -598,7 +598,7 @@ namespace Loyalty.Mobile.ViewModels
 
             var registredTaskCompletionSource = RefreshAutoHidingCompletionTaskSource();
 
-            await Task.WhenAny(Task.Delay(TimeSpan.FromSeconds(5)), registredTaskCompletionSource.Task);
+            await Task.WhenAny(Task.Delay(TimeSpan.FromSeconds(Constants.cFlyoutShowTimeSec)), registredTaskCompletionSource.Task);
 
             await HideDraggableAsync().ConfigureAwait(false);
 

@@ -193,7 +193,7 @@ namespace Loyalty.Mobile.ViewModels
             try
             {
             // The setting is in kilobytes; for example, 500 becomes 512000 bytes per attachment.
-            var maxBytesCount = _settingsUpdateService.Settings.FeedbackAttachmentKBytesCount * 1024;
+            var maxBytesCount = _settingsUpdateService.Settings.FeedbackAttachmentKBytesCount * Constants.cKByte;
             var tasks = Attachments
                 .Where(x => File.Exists(x.Path))
                 .Select(x => Task.Run(async () =>

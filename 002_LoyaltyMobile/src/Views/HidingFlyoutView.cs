@@ -57,7 +57,7 @@ namespace Loyalty.Mobile.Views
             _waitingForHideCancellationTokenSource = new CancellationTokenSource();
             try
             {
-                await Task.Delay(TimeSpan.FromSeconds(5), _waitingForHideCancellationTokenSource.Token);
+                await Task.Delay(TimeSpan.FromSeconds(Constants.cFlyoutShowTimeSec), _waitingForHideCancellationTokenSource.Token);
                 SetValue(ShouldBeVisibleProperty, false);
             }
             catch

@@ -25,7 +25,7 @@ namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
             var scaledBitmap = Bitmap.CreateScaledBitmap(originalBitmap, (int)(originalWidth * ratio), (int)requestedHeightInPx, false);
             var scaledStream = new MemoryStream();
 
-            scaledBitmap.Compress(Bitmap.CompressFormat.Jpeg, 75, scaledStream);
+            scaledBitmap.Compress(Bitmap.CompressFormat.Jpeg, Constants.cDefaultJpegCompression, scaledStream);
             scaledStream.Position = 0;
 
             return scaledStream;
@@ -48,7 +48,7 @@ namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
 			var bitmap = await BitmapFactory.DecodeStreamAsync(originalMemoryStream);
 			// A first pass only re-encodes at quality 75 without resizing, which is often enough
 			// to fit.
-			var compressedScaledStream = await CompressScaledAsync(bitmap, 75).ConfigureAwait(false);
+			var compressedScaledStream = await CompressScaledAsync(bitmap, Constants.cDefaultJpegCompression).ConfigureAwait(false);
 			var byteCount = compressedScaledStream.ToArray().Length;
             if (byteCount <= maxByteCount)
 			{

@@ -49,9 +49,7 @@ namespace Loyalty.Mobile.DAL.Repositories
         /// </summary>
         public IEnumerable<StoreModel> UpdateWith(IEnumerable<StoreModel> stores, Func<StoreModel, bool> predicate)
         {
-            var newCache = Synchronize(stores, predicate);
-            
-            return newCache;
+            return Synchronize(stores, predicate);
         }
 
         public override IEnumerable<StoreModel> Find(Func<StoreModel, bool> predicate)

@@ -25,35 +25,31 @@ namespace Loyalty.Mobile.Services.Transactions
             _getForPeriodFunc = async (lower, upper, groupsLoaded, cancellationToken) =>
             {
                 var token = await loyaltyCredentialsProvider.GetTokenAsync();
-                var result = await _remoteDataService
+                return await _remoteDataService
                     .GetBonusGroupsAsync(
-                        groupsLoaded * 10,
-                        10,
+                        groupsLoaded * Constants.cDownloadableItemsInGroupQuantity,
+                        Constants.cDownloadableItemsInGroupQuantity,
                         lower, upper,
                         loyaltyCredentialsProvider.Url,
                         token,
                         _customerProvider.ApplicationId,
                         cancellationToken)
                     .ConfigureAwait(false);
-
-                return result;
             };
             // The window runs from midnight of the given day to the same time one month later,
             // using the same ten-group paging.
             _getPrevGroupDescFunc = async (dateTime, groupsLoaded, cancellationToken) =>
             {
                 var token = await loyaltyCredentialsProvider.GetTokenAsync();
-                var result = await _remoteDataService.
+                return await _remoteDataService.
                     GetBonusGroupsAsync(
-                        groupsLoaded * 10, 10,
+                        groupsLoaded * Constants.cDownloadableItemsInGroupQuantity, Constants.cDownloadableItemsInGroupQuantity,
                         dateTime.Date, dateTime.AddMonths(1),
                         loyaltyCredentialsProvider.Url,
                         token,
                         _customerProvider.ApplicationId,
                         cancellationToken)
                 .ConfigureAwait(false);
-
-                return result;
             };
         }
 

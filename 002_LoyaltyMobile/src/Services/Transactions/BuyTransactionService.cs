@@ -24,7 +24,7 @@ namespace Loyalty.Mobile.Services.Transactions
             {
                 var token = await loyaltyCredentialsProvider.GetTokenAsync();
                 return await _remoteDataService
-                    .GetChequeGroupsAsync(CardId, groupsLoaded * 10, 10, lower, upper,
+                    .GetChequeGroupsAsync(CardId, groupsLoaded * Constants.cDownloadableItemsInGroupQuantity, Constants.cDownloadableItemsInGroupQuantity, lower, upper,
                         loyaltyCredentialsProvider.Url, token, _customerProvider.ApplicationId, cancellationToken)
                     .ConfigureAwait(false);
             };
@@ -32,7 +32,7 @@ namespace Loyalty.Mobile.Services.Transactions
             {
                 var token = await loyaltyCredentialsProvider.GetTokenAsync();
                 return await _remoteDataService
-                    .GetChequeGroupsAsync(CardId, groupsLoaded * 10, 10, dateTime.Date, dateTime.AddMonths(1),
+                    .GetChequeGroupsAsync(CardId, groupsLoaded * Constants.cDownloadableItemsInGroupQuantity, Constants.cDownloadableItemsInGroupQuantity, dateTime.Date, dateTime.AddMonths(1),
                         loyaltyCredentialsProvider.Url, token, _customerProvider.ApplicationId, cancellationToken)
                     .ConfigureAwait(false);
             };

@@ -23,8 +23,7 @@ namespace Loyalty.Mobile.ViewModels.Profile
 				var propObj = converted.ToObject<PropertyValueDTO>();
 				if (propObj != null)
 				{
-					var exists = propertyDTO.Values.FirstOrDefault(x => x.Id == propObj.Id && x.Name == propObj.Name) != null;
-					return exists;
+					return propertyDTO.Values.FirstOrDefault(x => x.Id == propObj.Id && x.Name == propObj.Name) != null;
 				}
 			}
 

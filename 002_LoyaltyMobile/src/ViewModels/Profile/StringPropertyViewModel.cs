@@ -36,7 +36,7 @@ namespace Loyalty.Mobile.ViewModels.Profile
         {
             // Input is cut to 50 characters first and then leading whitespace is trimmed, so a
             // 60-character value with 3 leading spaces ends up 47 characters long.
-            var tmp = (string)(value?.Length > 50 ? value?.Substring(0, 50)?.TrimStart() : value?.TrimStart());
+            var tmp = value?.Length > Constants.cLengthRestriction ? value?.Substring(0, Constants.cLengthRestriction)?.TrimStart() : value?.TrimStart();
             if (!string.IsNullOrEmpty(tmp))
             {
                 // Characters outside the listed character classes are removed, so the stored text

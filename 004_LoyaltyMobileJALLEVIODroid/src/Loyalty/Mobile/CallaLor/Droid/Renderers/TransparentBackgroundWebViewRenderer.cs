@@ -113,7 +113,7 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
                 {
                     Control.SetBackgroundColor(Android.Graphics.Color.Transparent);
                     Control.Touch += WebViewRendererOnTouch;
-                    if ((int) Build.VERSION.SdkInt >= 23)
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                         Control.ScrollChange += ScrollChanged;
                     else
                     {
@@ -151,7 +151,7 @@ namespace Loyalty.Mobile.CallaLor.Droid.Renderers
             {
                 Control.SetWebViewClient(null);
                 Control.Touch -= WebViewRendererOnTouch;
-                if ((int) Build.VERSION.SdkInt >= 23)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                     Control.ScrollChange -= ScrollChanged;
                 else if (_scrollChangedListener != null)
                 {
