@@ -251,7 +251,6 @@ namespace Loyalty.Mobile.Views
                 this.input.StoreFilters.AddRange(filters.Filters);
             }
             
-            //ST-2472: Dodati Open Now kao filter u Search.
             if(ViewConstants.IsOpenNowFilterEnabledOnStores)
                 this.input.StoreFilters.Insert(0, new StoreFilter { Id = ConstantsHelper.OpenNowFilterId, Name = ConstantsHelper.OpenNowFilterName, Selected = false, Properties = null });
             
