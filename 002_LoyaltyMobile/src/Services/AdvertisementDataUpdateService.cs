@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using System.Threading.Tasks;
-using Loyalty.Mobile.Services.Anstract;
+using Loyalty.Mobile.Services.Abstract;
 using Loyalty.Mobile.ViewModels.Args;
 using Loyalty.Mobile.ViewModels.Extensions;
 

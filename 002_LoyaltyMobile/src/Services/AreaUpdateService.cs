@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.ViewModels.Abstract;
 using System.Linq;
-using Loyalty.Mobile.Services.Anstract;
 using Loyalty.Mobile.Services.Abstract;
 using Loyalty.Mobile.Services.DTOs;
 using System.Threading;

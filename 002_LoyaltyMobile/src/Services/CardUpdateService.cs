@@ -8,7 +8,6 @@ using Loyalty.Mobile.Enums;
 using Loyalty.Mobile.Extensions;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Services.Abstract;
-using Loyalty.Mobile.Services.Anstract;
 using Loyalty.Mobile.Services.DTOs;
 using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.ViewModels.Abstract;

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Loyalty.Mobile.DAL.Repositories;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Services.Abstract;
-using Loyalty.Mobile.Services.Anstract;
 using Loyalty.Mobile.ViewModels.Abstract;
 
 namespace Loyalty.Mobile.Services

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Loyalty.Mobile.Extensions;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Services.Abstract;
-using Loyalty.Mobile.Services.Anstract;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Xamarin.Essentials;
 using Loyalty.Mobile.ViewModels.Args;

@@ -7,7 +7,6 @@ using Loyalty.Mobile.Enums;
 using Loyalty.Mobile.Extensions;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Services.Abstract;
-using Loyalty.Mobile.Services.Anstract;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.ViewModels.Args;
 using Newtonsoft.Json;

@@ -5,7 +5,6 @@ using Loyalty.Mobile.DAL.Model;
 using Loyalty.Mobile.DAL.Repositories.Abstract;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Services.Abstract;
-using Loyalty.Mobile.Services.Anstract;
 using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.ViewModels.Extensions;

@@ -6,7 +6,6 @@ using Loyalty.Mobile.Extensions;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Resources;
 using Loyalty.Mobile.Services.Abstract;
-using Loyalty.Mobile.Services.Anstract;
 using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.ViewModels.Abstract;
 using System;

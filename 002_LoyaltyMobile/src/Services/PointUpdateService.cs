@@ -1,7 +1,6 @@
 using Loyalty.Mobile.Extensions;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Services.Abstract;
-using Loyalty.Mobile.Services.Anstract;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.ViewModels.Args;
 using System;

@@ -2,7 +2,6 @@ using Loyalty.Mobile.DAL.Model;
 using Loyalty.Mobile.DAL.Repositories.Abstract;
 using Loyalty.Mobile.Providers;
 using Loyalty.Mobile.Services.Abstract;
-using Loyalty.Mobile.Services.Anstract;
 using Loyalty.Mobile.Services.DTOs;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.ViewModels.Args;

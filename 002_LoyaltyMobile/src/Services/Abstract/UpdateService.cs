@@ -9,7 +9,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Forms.Internals;
 
-namespace Loyalty.Mobile.Services.Anstract
+namespace Loyalty.Mobile.Services.Abstract
 {
     /// <summary>
     /// Base for services that call the server. It keeps a current remote data source that
