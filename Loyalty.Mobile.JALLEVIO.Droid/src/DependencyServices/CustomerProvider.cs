@@ -166,8 +166,8 @@ namespace Loyalty.Mobile.JALLEVIO.Droid.DependencyServices
         /// </summary>
         public CustomerProvider()
         {
-            TemplatesResourceDictionary c = new TemplatesResourceDictionary();
-            AppUpdateTemplate = (ControlTemplate)c["AppUpdateTemplate"];
+            TemplatesResourceDictionary templates = new TemplatesResourceDictionary();
+            AppUpdateTemplate = (ControlTemplate)templates["AppUpdateTemplate"];
         }
         #endregion
     }
