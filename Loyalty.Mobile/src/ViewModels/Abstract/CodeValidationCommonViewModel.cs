@@ -185,11 +185,6 @@ namespace Loyalty.Mobile.ViewModels.Abstract
 
         protected void RefreshCodeLifetimeCancellationTokenSource()
         {
-            if (_codeLifetimeCancellationTokenSource != null && !_codeLifetimeCancellationTokenSource.IsCancellationRequested)
-            {
-                _codeLifetimeCancellationTokenSource.Cancel();
-            }
-
             _codeLifetimeCancellationTokenSource?.Cancel();
             _codeLifetimeCancellationTokenSource = new CancellationTokenSource();
         }
