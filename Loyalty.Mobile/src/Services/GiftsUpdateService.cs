@@ -73,25 +73,25 @@ namespace Loyalty.Mobile.Services
 
             try
             {
-            await _urlUpdateService.WithUrlCheck(async () =>
-            {
-                var token = await _loyaltyCredentialsProvider.GetTokenAsync();
-                var dtos = await _remoteDataService.GetOffers(_loyaltyCredentialsProvider.Url, token, _customerProvider.ApplicationId, System.Threading.CancellationToken.None);
-
-                // An empty reply keeps the previously received content, and the event still fires
-                // with it.
-                if (dtos != null && dtos.Any())
+                await _urlUpdateService.WithUrlCheck(async () =>
                 {
-                    var builder = new StringBuilder();
-                    // Offers from every returned item are appended in order with no separator.
-                    dtos.SelectMany(x => x.Offers).ToList().ForEach(x => builder.Append(x));
+                    var token = await _loyaltyCredentialsProvider.GetTokenAsync();
+                    var dtos = await _remoteDataService.GetOffers(_loyaltyCredentialsProvider.Url, token, _customerProvider.ApplicationId, System.Threading.CancellationToken.None);
 
-                    _lastReceivedContent = builder.ToString();
-                }
+                    // An empty reply keeps the previously received content, and the event still fires
+                    // with it.
+                    if (dtos != null && dtos.Any())
+                    {
+                        var builder = new StringBuilder();
+                        // Offers from every returned item are appended in order with no separator.
+                        dtos.SelectMany(x => x.Offers).ToList().ForEach(x => builder.Append(x));
 
-                GiftsAreUpdated?.Invoke(this, new GiftContentUpdatedEventArgs { Content = _lastReceivedContent });
-                _hasUpdated = true;
-            }, _connectivity).ConfigureAwait(false);
+                        _lastReceivedContent = builder.ToString();
+                    }
+
+                    GiftsAreUpdated?.Invoke(this, new GiftContentUpdatedEventArgs { Content = _lastReceivedContent });
+                    _hasUpdated = true;
+                }, _connectivity).ConfigureAwait(false);
             }
             finally
             {

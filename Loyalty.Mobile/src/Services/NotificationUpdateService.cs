@@ -53,27 +53,27 @@ namespace Loyalty.Mobile.Services
 
             try
             {
-            await _urlUpdateService.WithUrlCheck(async () =>
-            {
-                var token = await _loyaltyCredentialsProvider.GetTokenAsync();
-
-                var dtos = await _remoteDataService.GetNotifications(
-                    _loyaltyCredentialsProvider.Url,
-                    token,
-                    _customerProvider.ApplicationId);
-
-                // Mapping and repository synchronization run on a worker thread so a large
-                // notification list does not block the caller's context.
-                await Task.Run(() =>
+                await _urlUpdateService.WithUrlCheck(async () =>
                 {
-                    var models = Mapper.Map<System.Collections.Generic.IEnumerable<NotificationModel>>(dtos);
-                    _notificationRepository.Synchronize(models);
-                });
-            }, _connectivity);
+                    var token = await _loyaltyCredentialsProvider.GetTokenAsync();
 
-            // The flag is cleared in the finally block, so a throwing token, fetch or sync does
-            // not leave later calls returning early.
-            RemotelyUpdated?.Invoke(this, EventArgs.Empty);
+                    var dtos = await _remoteDataService.GetNotifications(
+                        _loyaltyCredentialsProvider.Url,
+                        token,
+                        _customerProvider.ApplicationId);
+
+                    // Mapping and repository synchronization run on a worker thread so a large
+                    // notification list does not block the caller's context.
+                    await Task.Run(() =>
+                    {
+                        var models = Mapper.Map<System.Collections.Generic.IEnumerable<NotificationModel>>(dtos);
+                        _notificationRepository.Synchronize(models);
+                    });
+                }, _connectivity);
+
+                // The flag is cleared in the finally block, so a throwing token, fetch or sync does
+                // not leave later calls returning early.
+                RemotelyUpdated?.Invoke(this, EventArgs.Empty);
             }
             finally
             {

@@ -192,86 +192,86 @@ namespace Loyalty.Mobile.ViewModels
             SetIsLoading(true);
             try
             {
-            // The setting is in kilobytes; for example, 500 becomes 512000 bytes per attachment.
-            var maxBytesCount = _settingsUpdateService.Settings.FeedbackAttachmentKBytesCount * Constants.cKByte;
-            var tasks = Attachments
-                .Where(x => File.Exists(x.Path))
-                .Select(x => Task.Run(async () =>
-                                      {
-                                          using Stream cacheImageStream = File.OpenRead(x.Path);
-                                          using Stream byteRestrictedStream = await _imageSizeService.GetByteLengthRestrictedImageAsync(cacheImageStream, maxBytesCount);
-                                          using var memoryStream = new MemoryStream();
-                                          await byteRestrictedStream.CopyToAsync(memoryStream);
-                                          var resultData = memoryStream.ToArray();
+                // The setting is in kilobytes; for example, 500 becomes 512000 bytes per attachment.
+                var maxBytesCount = _settingsUpdateService.Settings.FeedbackAttachmentKBytesCount * Constants.cKByte;
+                var tasks = Attachments
+                    .Where(x => File.Exists(x.Path))
+                    .Select(x => Task.Run(async () =>
+                                          {
+                                              using Stream cacheImageStream = File.OpenRead(x.Path);
+                                              using Stream byteRestrictedStream = await _imageSizeService.GetByteLengthRestrictedImageAsync(cacheImageStream, maxBytesCount);
+                                              using var memoryStream = new MemoryStream();
+                                              await byteRestrictedStream.CopyToAsync(memoryStream);
+                                              var resultData = memoryStream.ToArray();
                                             
-                                          return (filename: Path.GetFileName(x.Path), binaryData: resultData);
-                                      })).ToList();
-            await Task.WhenAll(tasks);
-            // Every task has finished after WhenAll, so Result does not block here; the list keeps
-            // the order of Attachments.
-            var loadedAttachments = tasks.Select(x => x.Result).ToList();
+                                              return (filename: Path.GetFileName(x.Path), binaryData: resultData);
+                                          })).ToList();
+                await Task.WhenAll(tasks);
+                // Every task has finished after WhenAll, so Result does not block here; the list keeps
+                // the order of Attachments.
+                var loadedAttachments = tasks.Select(x => x.Result).ToList();
 
-            var feedback = new FeedbackDTO
-            {
-                ReasonType = SelectedReason.Index,
-                Content = ReasonContent,
-                StoreID = SelectedStoreInfoViewModel?.Id,
-                CallbackRequest = ShouldCallbackUser,
-                Attachments = loadedAttachments.Select(x => new FeedbackAttachmentDTO
+                var feedback = new FeedbackDTO
                 {
-                    Filename = x.filename,
-                    BinaryData = x.binaryData
-                })
-            };
+                    ReasonType = SelectedReason.Index,
+                    Content = ReasonContent,
+                    StoreID = SelectedStoreInfoViewModel?.Id,
+                    CallbackRequest = ShouldCallbackUser,
+                    Attachments = loadedAttachments.Select(x => new FeedbackAttachmentDTO
+                    {
+                        Filename = x.filename,
+                        BinaryData = x.binaryData
+                    })
+                };
 
-            string token = await _loyaltyCredentialsProvider.GetTokenAsync();
-            await CommonFuncExtentions.WithTryAsync(() => _remoteDataService.UploadFeedbackAsync(_loyaltyCredentialsProvider.Url,
-                                                                                    token,
-                                                                                    CustomerProvider.ApplicationId,
-                                                                                    feedback,
-                                                                                    CancellationToken.None),
-                               async () =>
-                               {
-                                   string content = AppResources.FeedbackSuccessSentMessage;
-
-                                   if (ShouldCallbackUser)
-                                       content = content + ". " + AppResources.FeedbackCallbackMessage;
-
-                                   // Iterates over a copy, because removing items while
-                                   // enumerating the ObservableCollection itself would throw.
-                                   Attachments.ToList().ForEach(x =>
+                string token = await _loyaltyCredentialsProvider.GetTokenAsync();
+                await CommonFuncExtentions.WithTryAsync(() => _remoteDataService.UploadFeedbackAsync(_loyaltyCredentialsProvider.Url,
+                                                                                        token,
+                                                                                        CustomerProvider.ApplicationId,
+                                                                                        feedback,
+                                                                                        CancellationToken.None),
+                                   async () =>
                                    {
-                                       _ = Attachments.Remove(x);
-                                       File.Delete(x.Path);
+                                       string content = AppResources.FeedbackSuccessSentMessage;
+
+                                       if (ShouldCallbackUser)
+                                           content = content + ". " + AppResources.FeedbackCallbackMessage;
+
+                                       // Iterates over a copy, because removing items while
+                                       // enumerating the ObservableCollection itself would throw.
+                                       Attachments.ToList().ForEach(x =>
+                                       {
+                                           _ = Attachments.Remove(x);
+                                           File.Delete(x.Path);
+                                       });
+
+                                       // Navigation happens before the alert, so the confirmation
+                                       // shows over the home screen.
+                                       _viewNavigation.Navigate<HomeTabbedViewModel>();
+
+                                       await _viewNavigation.DisplayAlertAsync(title: AppResources.FeedbackSentTitle,
+                                                                        message: content,
+                                                                        accept: null,
+                                                                        cancel: AppResources.Ok)
+                                                     .ConfigureAwait(continueOnCapturedContext: false);
+                                   },
+                                   async x =>
+                                   {
+                                       string content;
+
+                                       // A LoyaltyException message is put into the text in lower
+                                       // case; any other failure gets only the generic wording.
+                                       if (x is LoyaltyException loyaltyException)
+                                           content = AppResources.FeedbackFailSentHeaderMessage + " (" + loyaltyException.Message.ToLowerInvariant() + "). " + AppResources.FeedbackFailSentDescriptionMessage;
+                                       else
+                                           content = AppResources.FeedbackFailSentHeaderMessage + ". " + AppResources.FeedbackFailSentDescriptionMessage;
+
+                                       await _viewNavigation.DisplayAlertAsync(title: AppResources.FeedbackSentTitle,
+                                                                        message: content,
+                                                                        accept: null,
+                                                                        cancel: AppResources.Ok)
+                                                     .ConfigureAwait(continueOnCapturedContext: false);
                                    });
-
-                                   // Navigation happens before the alert, so the confirmation
-                                   // shows over the home screen.
-                                   _viewNavigation.Navigate<HomeTabbedViewModel>();
-
-                                   await _viewNavigation.DisplayAlertAsync(title: AppResources.FeedbackSentTitle,
-                                                                    message: content,
-                                                                    accept: null,
-                                                                    cancel: AppResources.Ok)
-                                                 .ConfigureAwait(continueOnCapturedContext: false);
-                               },
-                               async x =>
-                               {
-                                   string content;
-
-                                   // A LoyaltyException message is put into the text in lower
-                                   // case; any other failure gets only the generic wording.
-                                   if (x is LoyaltyException loyaltyException)
-                                       content = AppResources.FeedbackFailSentHeaderMessage + " (" + loyaltyException.Message.ToLowerInvariant() + "). " + AppResources.FeedbackFailSentDescriptionMessage;
-                                   else
-                                       content = AppResources.FeedbackFailSentHeaderMessage + ". " + AppResources.FeedbackFailSentDescriptionMessage;
-
-                                   await _viewNavigation.DisplayAlertAsync(title: AppResources.FeedbackSentTitle,
-                                                                    message: content,
-                                                                    accept: null,
-                                                                    cancel: AppResources.Ok)
-                                                 .ConfigureAwait(continueOnCapturedContext: false);
-                               });
 
             }
             finally

@@ -344,39 +344,39 @@ namespace Loyalty.Mobile.ViewModels
                     SetIsLoading(true);
                     try
                     {
-                    var token = await _loyaltyCredentialsProvider.GetTokenAsync();
+                        var token = await _loyaltyCredentialsProvider.GetTokenAsync();
 
-                    // The currency sign is fetched once and cached for later lookups. It is
-                    // fetched again only while it stays null or empty.
-                    if (string.IsNullOrEmpty(_currencySign))
-                    {
-                        var indicator = await _indicatorUpdateService.UpdateLocallyAsync(false);
-                        _currencySign = indicator.CurrencySign;
-                    }
-                    await CommonFuncExtentions.WithTryAsync(
-                        () => _remoteDataService.CheckPriceAsync(_loyaltyCredentialsProvider.Url, token, 
-                            CustomerProvider.ApplicationId, StoreInfoViewModel.Uid, scannerResult.Text),
-                        dto => 
-                        { 
-                            PricecheckerResultViewModel = _mapper.Map<PricecheckerResultViewModel>(dto,
-                                opt => 
-                                { 
-                                    // The mapper reads "currency" and "code" from these option
-                                    // items when it builds the result view model.
-                                    opt.Items.Add("currency", _currencySign);
-                                    opt.Items.Add("code", scannerResult.Text);
-                                });
-                        },
-                        ex => IsPriceCheckFailedResultVisible = true
-                    );
+                        // The currency sign is fetched once and cached for later lookups. It is
+                        // fetched again only while it stays null or empty.
+                        if (string.IsNullOrEmpty(_currencySign))
+                        {
+                            var indicator = await _indicatorUpdateService.UpdateLocallyAsync(false);
+                            _currencySign = indicator.CurrencySign;
+                        }
+                        await CommonFuncExtentions.WithTryAsync(
+                            () => _remoteDataService.CheckPriceAsync(_loyaltyCredentialsProvider.Url, token, 
+                                CustomerProvider.ApplicationId, StoreInfoViewModel.Uid, scannerResult.Text),
+                            dto => 
+                            { 
+                                PricecheckerResultViewModel = _mapper.Map<PricecheckerResultViewModel>(dto,
+                                    opt => 
+                                    { 
+                                        // The mapper reads "currency" and "code" from these option
+                                        // items when it builds the result view model.
+                                        opt.Items.Add("currency", _currencySign);
+                                        opt.Items.Add("code", scannerResult.Text);
+                                    });
+                            },
+                            ex => IsPriceCheckFailedResultVisible = true
+                        );
                             
 
                     }
                     finally
                     {
-                    // The blocker is reset once the lookup ends, whether it succeeded or threw.
-                    Interlocked.Exchange(ref _concurrentBlocker, 0);
-                    SetIsLoading(false);
+                        // The blocker is reset once the lookup ends, whether it succeeded or threw.
+                        Interlocked.Exchange(ref _concurrentBlocker, 0);
+                        SetIsLoading(false);
                     }
                 }
             }
