@@ -339,6 +339,11 @@ namespace Android.Gms.Maps
 
         public event EventHandler<MarkerClickEventArgs> MarkerClick;
 
+        /// <summary>Nothing draws an info window here, so the adapter is not asked for contents.</summary>
+        public void SetInfoWindowAdapter(IInfoWindowAdapter adapter)
+        {
+        }
+
         public interface IInfoWindowAdapter
         {
             Android.Views.View GetInfoContents(Model.Marker marker);

@@ -116,6 +116,9 @@ namespace Loyalty.Mobile.Tests
                 app.Tap("Ещё");
                 app.Tap("Профиль");
                 app.WaitFor("aziz@example.uz");
+                // The brand shows the last name and the patronymic.
+                Assert.Contains("Каримов", app.Screen);
+                Assert.Contains("Рустамович", app.Screen);
                 app.Type("Имя", "Азизбек");
                 app.Run($"tap {app.Number("Профиль", 1)}");
                 app.WaitFor("Главная");

@@ -5,12 +5,14 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Loyalty.Mobile.Providers;
+using Loyalty.Mobile.Services.Abstract;
 using Loyalty.Mobile.ViewModels;
 using Loyalty.Mobile.ViewModels.Abstract;
 using Loyalty.Mobile.ViewModels.Buys;
 using Loyalty.Mobile.ViewModels.BuysHistoryViewModels;
 using Loyalty.Mobile.ViewModels.Extensions;
 using Loyalty.Mobile.ViewModels.TabbedViewModels;
+using Plugin.Connectivity.Abstractions;
 using Xunit;
 
 namespace Loyalty.Mobile.Tests
@@ -151,6 +153,41 @@ namespace Loyalty.Mobile.Tests
 
             Assert.Equal(7, result);
             Assert.IsType<InvalidOperationException>(caught);
+        }
+
+        [Fact]
+        public async Task WithTryAsync_PassesALaterFailureOfTheSuccessHandlerToTheHandler()
+        {
+            Exception caught = null;
+            Func<Task<int>> operation = () => Task.FromResult(1);
+            async Task FailLater(int value) { await Task.Yield(); throw new InvalidOperationException(); }
+
+            await operation.WithTryAsync(FailLater, ex => { caught = ex; return Task.CompletedTask; });
+            Assert.IsType<InvalidOperationException>(caught);
+
+            caught = null;
+            await operation.WithTryAsync(FailLater, ex => { caught = ex; return Task.CompletedTask; }, defaultResult: 0);
+            Assert.IsType<InvalidOperationException>(caught);
+        }
+
+        private class About : AboutViewModel
+        {
+            public About(IRemoteDataService remote) : base(Fake<ICustomerProvider>.With(), remote, null,
+                Fake<ILoyaltyCredentialsProvider>.With(new Dictionary<string, object> { ["GetTokenAsync"] = Task.FromResult("token") })) =>
+                _connectivity = Fake<IConnectivity>.With(new Dictionary<string, object> { ["IsConnected"] = true });
+        }
+
+        [Fact]
+        public void About_APullWhileTheTextIsStillLoadingStopsItsSpinner()
+        {
+            var text = new TaskCompletionSource<string>();
+            var about = new About(Fake<IRemoteDataService>.With(new Dictionary<string, object> { ["GetAboutLoyaltyProgramm"] = text.Task }));
+
+            about.PullToRefreshCommand.Execute(null);
+            about.PullToRefreshCommand.Execute(null);
+
+            Assert.False(about.IsRefreshing);
+            text.SetResult("<p>Один бонус</p>");
         }
     }
 }

@@ -1,9 +1,11 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Autofac;
 using Loyalty.Mobile.Providers;
+using Loyalty.Mobile.ViewModels.Profile;
 using Loyalty.Mobile.Views;
 using Loyalty.Mobile.Views.Actions;
 using Loyalty.Mobile.Views.Behaviors;
@@ -179,6 +181,36 @@ namespace Loyalty.Mobile.Tests
             await WaitUntil(() => target.Opacity == 0);
             Assert.Equal(0, target.Opacity);
             Assert.Equal(1, sender.Opacity);
+        }
+
+        [Fact]
+        public void WrapRuleLabelBreaksAWordOnceAtItsSign()
+        {
+            // Every text measures 100 wide here, so 25 fits four of the word's sixteen letters a line.
+            var testLabel = new Label();
+            typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(testLabel, true);
+            var label = new WrapRuleLabel { WrapSign = "*", WrapText = "Любимые*категории", WidthConstraint = 25, TestLabel = testLabel };
+
+            label.Layout(new Rectangle(0, 0, 25, 40));
+
+            Assert.Equal("Любимые-категории", label.Text);
+        }
+
+        [Fact]
+        public void ModernPickerTakesItsItemsFromAQueryAndOffersTheFirst()
+        {
+            var picker = new ModernPicker { Path = nameof(PropertyValueViewModel.Name) };
+
+            picker.ItemsSource = new[] { "Ташкент", "Самарканд" }.Select(x => new PropertyValueViewModel { Name = x });
+
+            Assert.Equal("Ташкент", ((PropertyValueViewModel)picker.CurrentlySelectedItem).Name);
+        }
+
+        [Fact]
+        public async Task AReceiptLeftBeforeItsFirstLayoutIsDisposed()
+        {
+            // Off xunit's context, which waits for async handlers: the panels' wait for a first layout that never comes here.
+            Assert.Null(await Task.Run(() => Record.Exception(() => new BuyView().Dispose())));
         }
 
         [Fact]

@@ -112,6 +112,7 @@ namespace Loyalty.Mobile.JALLEVIO.Droid.Renderers
         {
             base.OnMapReady(map);
 
+            map.SetInfoWindowAdapter(this);
             map.MarkerClick += Map_MarkerClick;
         }
 
@@ -303,7 +304,7 @@ namespace Loyalty.Mobile.JALLEVIO.Droid.Renderers
             {
                 CustomMapPin customPin = GetCustomPin(_lastTouchedMarker);
 
-                if (IsShowRouteTouched(e, customPin.IsFavorite == true ? _favoriteMarkerPicHeight : _defaultMarkerPicHeight) == true)
+                if (IsShowRouteTouched(e, customPin?.IsFavorite == true ? _favoriteMarkerPicHeight : _defaultMarkerPicHeight) == true)
                 {
                     // Every event over the link is consumed, but only the finger lift raises the
                     // route request.

@@ -121,7 +121,11 @@ namespace Loyalty.Mobile.ViewModels
             // Only one fetch runs at a time. A call made while another is in progress returns at
             // once.
             if (Interlocked.Exchange(ref _concurrentBlocker, 1) != 0)
+            {
+                // The running fetch shows its own loading, so a pull's spinner stops here.
+                IsRefreshing = false;
                 return;
+            }
 
             IsSplashVisible = false;
             IsRefreshing = false;

@@ -165,6 +165,8 @@ namespace Loyalty.Mobile.ViewModels
             }
 
             DisplayData(format, code, _settingsUpdateService.Settings?.ErrorCorrectionLevel);
+
+            IsLoading = false;
         }
 
         protected virtual void DisplayData(CodeFormat codeFormat, string code, string errorCorrectionLevel)

@@ -111,7 +111,7 @@ namespace Loyalty.Mobile.Views
                         return result;
                 }
             }
-            else if (rootView is T typedRoot)
+            else if (rootView is T typedRoot && rootView.AutomationId == name)
             {
                 return typedRoot;
             }
@@ -344,11 +344,16 @@ namespace Loyalty.Mobile.Views
             RemoveBinding(IsReasonPickerVisibleProperty);
 
             LayoutChanged -= BuyView_LayoutChanged;
-            _tonedBackgroundGrid.RemoveBinding(BackgroundColorProperty);
+            // The dimmed background is found on the first layout pass; a view disposed before it
+            // has none to detach.
+            if (_tonedBackgroundGrid != null)
+            {
+                _tonedBackgroundGrid.RemoveBinding(BackgroundColorProperty);
 
-            _tonedBackgroundGrid.Effects.Clear();
+                _tonedBackgroundGrid.Effects.Clear();
 
-            _tonedBackgroundGrid.OnPress -= TonedBackgroundVGrid_OnPress;
+                _tonedBackgroundGrid.OnPress -= TonedBackgroundVGrid_OnPress;
+            }
 
             if (_productEvaluator is DisposableView productEvaluatorView)
                 productEvaluatorView.Dispose();

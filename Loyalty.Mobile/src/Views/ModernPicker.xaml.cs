@@ -24,7 +24,6 @@ namespace Loyalty.Mobile.Views {
             if (!(newValue is System.Collections.IEnumerable newEnumerable)) return;
 
             var enumerator = newEnumerable.GetEnumerator();
-            enumerator.Reset();
             view._collection.Add(new DisplayItemViewModel { Value = "0" });
             while (enumerator.MoveNext())
             {
@@ -86,7 +85,8 @@ namespace Loyalty.Mobile.Views {
             var index = 1;
             if (newValue != null)
             {
-                index = view._collection.IndexOf(view._collection.First(x => x.Object == newValue));
+                // An item missing from the list keeps the first one in the middle.
+                index = Math.Max(1, view._collection.FindIndex(x => Equals(x.Object, newValue)));
             }
 
             await view.ScrollToAsync(view.CollectionScrollView, view.CollectionContainer, index, 0).ConfigureAwait(false);
@@ -185,7 +185,7 @@ namespace Loyalty.Mobile.Views {
             var centerAreaHeight = scrollView.Height / 3;
             var centerArea = new Rectangle(0, scrollView.ScrollY + centerAreaHeight,1, centerAreaHeight);  
             
-            for(int i = 1; i < stackLayout.Children.Count; i++) 
+            for(int i = 1; i < stackLayout.Children.Count - 1; i++) 
             {
                var visibleChild = stackLayout.Children.ElementAt(i);
                var point = scrollView.GetScrollPositionForElement(visibleChild, ScrollToPosition.Start);

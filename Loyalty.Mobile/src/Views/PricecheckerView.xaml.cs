@@ -435,20 +435,24 @@ namespace Loyalty.Mobile.Views
 
 		private void ZXingScannerView_OnScanResult(ZXing.Result result)
 		{
-			// Fades the scan overlay out on every result, even when the price check command can't
-			// run.
-			_scanView!.AnimateDoubleTo(1, 0, 1, d => { _scanView!.Opacity = d; }, 150,
-				null, () => _scanView!.IsVisible = false);
-
-			if (CheckPriceCommand is not Xamarin.Forms.Command command ||
-			    !command.CanExecute(null))
+			// The scanner reports on its own thread; the overlay and the command are the main thread's.
+			Device.BeginInvokeOnMainThread(() =>
 			{
-				return;
-			}
+				// Fades the scan overlay out on every result, even when the price check command can't
+				// run.
+				_scanView!.AnimateDoubleTo(1, 0, 1, d => { _scanView!.Opacity = d; }, 150,
+					null, () => _scanView!.IsVisible = false);
 
-			command?.Execute(result);
+				if (CheckPriceCommand is not Xamarin.Forms.Command command ||
+				    !command.CanExecute(null))
+				{
+					return;
+				}
 
-			_zXingScannerView.IsAnalyzing = false;
+				command?.Execute(result);
+
+				_zXingScannerView.IsAnalyzing = false;
+			});
 		}
 
 		private void ScanView_LayoutChanged(object sender, EventArgs e)

@@ -116,8 +116,9 @@ namespace Loyalty.Mobile.Views
                     if (currentSignPos >= 0 && (currentSpacePos < newText.Length + 1 - textLabelCountLimit || currentSpacePos < currentSignPos))
                     {
                         // currentSignPos is an index into newText, so the hyphen lands exactly
-                        // where the wrap sign was dropped.
+                        // where the wrap sign was dropped. Each sign breaks one line only.
                         newText = newText.Insert(currentSignPos, "-");
+                        currentSignPos = -1;
                     }
                 }
 

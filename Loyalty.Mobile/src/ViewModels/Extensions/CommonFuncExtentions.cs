@@ -52,9 +52,7 @@ namespace Loyalty.Mobile.ViewModels.Extensions
             try
             {
                 data = await operation?.Invoke();
-                // The success task is not awaited, so exceptions it throws later are not caught
-                // here.
-                successHandler?.Invoke(data);
+                await (successHandler?.Invoke(data) ?? Task.CompletedTask);
             }
             catch (Exception e)
             {
@@ -75,7 +73,7 @@ namespace Loyalty.Mobile.ViewModels.Extensions
             try
             {
                 data = await operation?.Invoke();
-                successHandler?.Invoke(data);
+                await (successHandler?.Invoke(data) ?? Task.CompletedTask);
             }
             catch (Exception e)
             {

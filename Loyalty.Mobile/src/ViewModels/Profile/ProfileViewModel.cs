@@ -94,7 +94,7 @@ namespace Loyalty.Mobile.ViewModels.Profile
                   )
         {
             // The name visibility flag is read only for authorized users; otherwise it stays false
-            // and no name fields are removed.
+            // and the name fields are left out.
             if (settingsUpdateService.Settings.IsAuthorized == true)
             {
                 IsSecondNameAndLastNameVisible = customerProvider.IsSecondNameAndLastNameVisible;
@@ -240,12 +240,11 @@ namespace Loyalty.Mobile.ViewModels.Profile
                             }
                         }
 
-                        if(IsSecondNameAndLastNameVisible)
+                        // Hidden name fields are left out; one the server did not send has nothing to remove.
+                        if(!IsSecondNameAndLastNameVisible)
                         {
-                            // RemoveAt with index -1 throws, so both fields must be present
-                            // whenever this flag is set.
-                            properties.RemoveAt(properties.IndexOf(x => x.Id.Equals("LastName")));
-                            properties.RemoveAt(properties.IndexOf(x => x.Id.Equals("SecondName")));
+                            properties.RemoveAll(x => x.Id.Equals("LastName"));
+                            properties.RemoveAll(x => x.Id.Equals("SecondName"));
                         }
 
                         // Action rows are appended after the data fields so they always appear
