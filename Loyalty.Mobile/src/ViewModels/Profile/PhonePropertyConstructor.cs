@@ -31,8 +31,8 @@ namespace Loyalty.Mobile.ViewModels.Profile
             var viewModel = new PhonePropertyViewModel(_CustomerProvider);
             if (dto.Value is string value)
             {
-                // Strips the country prefix for editing; for example, with a prefix of "+7",
-                // "+79001234567" becomes "9001234567".
+                // Strips the number prefix for editing and keeps the country code the check needs;
+                // for example, with the prefix "+", "+998901234567" becomes "998901234567".
                 viewModel.StringValue = value.Replace(_CustomerProvider.PhoneNumberPrefix, string.Empty);
             }
 
